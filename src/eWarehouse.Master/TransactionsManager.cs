@@ -246,7 +246,7 @@ namespace eWarehouse.Master
                                     {
                                         foreach (DataRow row in ds.Tables[1].Rows)
                                         {
-                                            foreach (ReceiptLinesReq receiptLine in confirmReceiptLinesRequest.SELRODEXReceipt.ReceiptLines)
+                                            foreach (ReceiptLinesReq receiptLine in confirmReceiptLinesRequest.BCIReceipt.ReceiptLines)
                                             {
                                                 if (receiptLine.Part.Trim().ToLower() == row["Part"].ToString().Trim().ToLower())
                                                 {
@@ -285,7 +285,7 @@ namespace eWarehouse.Master
                                     {
                                         foreach (DataRow row in ds.Tables[1].Rows)
                                         {
-                                            foreach (CycleCountOrderLinesRequest cylCntLine in processCycleCountOrderLinesRequest.SELRODEXCycleCount.CycleCountOrderLines)
+                                            foreach (CycleCountOrderLinesRequest cylCntLine in processCycleCountOrderLinesRequest.BCICycleCount.CycleCountOrderLines)
                                             {
                                                 if (cylCntLine.Part.Trim().ToLower() == row["Part"].ToString().Trim().ToLower())
                                                 {
@@ -367,7 +367,7 @@ namespace eWarehouse.Master
                                     {
                                         foreach (DataRow row in ds.Tables[1].Rows)
                                         {
-                                            foreach (Model.Application.ShipmentLines shipmentLine in branchTransferIssueLinesRequest.SELRODEXShipment.ShipmentLines)
+                                            foreach (Model.Application.ShipmentLines shipmentLine in branchTransferIssueLinesRequest.BCIShipment.ShipmentLines)
                                             {
                                                 if (shipmentLine.Part.Trim().ToLower() == row["Part"].ToString().Trim().ToLower())
                                                 {
@@ -414,7 +414,7 @@ namespace eWarehouse.Master
                                     {
                                         foreach (DataRow row in ds.Tables[1].Rows)
                                         {
-                                            foreach (ReceiptLinesReq receiptLine in branchTransferReceiptLinesRequest.SELRODEXReceipt.ReceiptLines)
+                                            foreach (ReceiptLinesReq receiptLine in branchTransferReceiptLinesRequest.BCIReceipt.ReceiptLines)
                                             {
                                                 if (receiptLine.Part.Trim().ToLower() == row["Part"].ToString().Trim().ToLower())
                                                 {

@@ -214,7 +214,7 @@ namespace eWarehouse.Master
                                 if (lMobMstUser != null && lMobMstUser.Count > 0)
                                 {
                                     string UserImgPath = lMobMstUser.FirstOrDefault()?.UserImgPath;
-                                    string UserImgData = lMobMstUser.FirstOrDefault()?.UserImgData;
+                                    byte[] UserImgData = lMobMstUser.FirstOrDefault()?.UserImgData;
                                 }
                                 if (item.UserName != null)
                                 {
@@ -432,7 +432,7 @@ namespace eWarehouse.Master
                                         var com = repo1.GetCompanyByUser(Convert.ToInt32(usever.UserId), Convert.ToString(login.TenantCode));
 
                                         List<MstNotifFunctionalPoint> lCntVisibility = new List<MstNotifFunctionalPoint>();
-                                        List<MstNotifAction> notifAction = repo1.GetActions((Int16)AppEnums.Module.UserApprovalMail);
+                                        List<MstNotifFunctionalPoint> notifAction = repo1.GetActions((Int16)AppEnums.Module.UserApprovalMail);
 
                                         foreach (var entity in lMstApplicationConfiguration)
                                         {

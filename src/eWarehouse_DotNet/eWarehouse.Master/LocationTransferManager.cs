@@ -229,7 +229,7 @@ namespace eWarehouse.Master
             {
                 try
                 {
-                    DBHelper dbHelper = new DBHelper(new eWarehouse.Data.Common.TenantHelper().GetTenantData(tenantCode), DBHelper.DatabaseType.Application);
+                    DBHelper dbHelper = new DBHelper(new eWarehouse.Data.Common.TenantHelper().GetTenantData(tenantCode), DBHelper.DatabaseType.Local);
                     List<DbParameter> paramList = null;
                     if (transaction.TransactionId != 0)
                     {

@@ -1,3 +1,4 @@
+using System.Data.Common;
 using eWarehouse.Common;
 using eWarehouse.Data.Common;
 using eWarehouse.Data.ERP;

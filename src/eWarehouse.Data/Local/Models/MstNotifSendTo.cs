@@ -1,0 +1,8 @@
+namespace eWarehouse.Data.Local.Models
+{
+    public partial class MstNotifSendTo
+    {
+        public int SendToId { get; set; }
+        public string SendToName { get; set; }
+    }
+}

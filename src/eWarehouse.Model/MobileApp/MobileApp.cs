@@ -1,0 +1,3 @@
+namespace eWarehouse.Model.MobileApp
+{
+}
