@@ -308,7 +308,7 @@ namespace eWarehouse.Master
                     {
                         List<Localization> batchLocalization = LanguageData.GetRange(i, Math.Min(20, LanguageData.Count - i));
                         string resourceKeyList = string.Join('|', batchLocalization.Where(x => x.ResourceKey != null).Select(x => x.ResourceKey));
-                        string resourceValueList = string.Join('|', batchLocalization.Where(x => x.ResourceKey != null).Select(x => string.Join(',', x.ResourceValueList)));
+                        string resourceValueList = string.Join('|', batchLocalization.Where(x => x.ResourceKey != null).Select(x => string.Join(',', x.ResourceValueList.Select(y => string.IsNullOrEmpty(y) ? "" : y.Replace(",", "").Replace("|", "")))));
                         string isForMobileWebList = string.Join('|', batchLocalization.Where(x => x.ResourceKey != null).Select(x => x.IsForMobileWeb));
 
                         TenantData tenantData = new TenantHelper().GetTenantData(tenantCode);

@@ -15,7 +15,7 @@ namespace eWarehouse.Notification
     {
         private const string DefaultCulture = "en-US";
         private const string All = "All";
-        private static readonly string[] SmtpKeys = { "SMTPHost", "SMTPPort", "IsSSL", "FromEmail", "SMTPUserName", "SMTPPassword" };
+        private static readonly List<string> SmtpKeys = new List<string> { "SMTPHost", "SMTPPort", "IsSSL", "FromEmail", "SMTPUserName", "SMTPPassword" };
 
         public UserDetails SendUserNotification(int eventType, int moduleId, string company, string serviceCenter, string tenantCode, UserDetails user, string url, string comments = "", string expiryHours = "")
         {

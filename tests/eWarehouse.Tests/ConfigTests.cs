@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using eWarehouse.Data.Common;
 using eWarehouse.Data.Local.Models;
 using eWarehouse.Master;
 using eWarehouse.Model.Common;
 using eWarehouse.Model.Master;
+using eWarehouse.StandIns;
 using MySqlConnector;
 using Newtonsoft.Json;
 using Xunit;
@@ -158,6 +161,23 @@ namespace eWarehouse.Tests
 
             Assert.Contains(result, c => c.Key == "CfgTestKeep" && c.Value == "v");
             Assert.Equal(DBNull.Value, Sql("SELECT ModifiedOn FROM MstApplicationConfiguration WHERE Company = 'CFGD'"));
+        }
+
+        [Fact]
+        public void TestMail_IsTrueWhenTheServerTakesTheMailAndFalseWhenNoServerAnswers()
+        {
+            SmtpSink sink = TestHost.Smtp();
+            AppConfigManager manager = TestHost.AppConfigManager();
+
+            Assert.True(manager.TestMail(TestHost.Tenant, "false", "cfg-from@ewarehouse.local", "cfg", "pw", "cfg-to@ewarehouse.local", "127.0.0.1", sink.Port.ToString()));
+            lock (sink.Messages)
+                Assert.Equal("Requests from cfg-from@ewarehouse.local are now setup & ready to use", sink.Messages.Last(m => m.To.Contains("cfg-to@ewarehouse.local")).Subject);
+
+            TcpListener closed = new TcpListener(IPAddress.Loopback, 0);
+            closed.Start();
+            int closedPort = ((IPEndPoint)closed.LocalEndpoint).Port;
+            closed.Stop();
+            Assert.False(manager.TestMail(TestHost.Tenant, "false", "cfg-from@ewarehouse.local", "cfg", "pw", "cfg-to@ewarehouse.local", "127.0.0.1", closedPort.ToString()));
         }
 
         [Fact]

@@ -140,13 +140,14 @@ namespace eWarehouse.Tests
 
             List<Localization> again = new List<Localization>
             {
-                new Localization { ResourceKey = "loctest_save_a", ResourceValueList = new List<string> { "Rack", "Ställ" }, IsForMobileWeb = 1 }
+                new Localization { ResourceKey = "loctest_save_a", ResourceValueList = new List<string> { "Rack, tall", "Ställ" }, IsForMobileWeb = 1 }
             };
             string counts = new LocalizationManager().Save(new Dictionary<string, object> { ["InsertedBy"] = "loctest", ["TenantCode"] = TestHost.Tenant, ["LanguageData"] = JsonConvert.SerializeObject(again) });
 
             Assert.Equal("0|1|0", counts);
             Localization saved = Local("loctest_save_a");
-            Assert.Equal(new[] { "Rack", "Ställ" }, saved.ResourceValueList.Take(2));
+            // A comma in a value must not shift the values into the next language column.
+            Assert.Equal(new[] { "Rack tall", "Ställ" }, saved.ResourceValueList.Take(2));
             Assert.Equal(1, saved.IsForMobileWeb);
         }
 

@@ -95,7 +95,6 @@ namespace eWarehouse.Tests
             Assert.Equal(new[] { "All", "100", "200" }, rows[0].Companies.Select(c => c.Value));
 
             Assert.Equal("Order Assigned", NotifList(userId, 1, 12, "NT-LIST", "0").Single().ActionName);
-            Assert.Equal(new[] { "W03", "W01" }, NotifList(userId, 1, 0, "NT-LIST", "'W01','W03'").Select(r => r.ServiceCenter));
 
             List<NotificationSetUp> page = NotifList(userId, 1, 0, "NT-LIST", "0", "action", "asc", 2, 2);
             Assert.Equal("Work Started", page.Single().ActionName);
@@ -104,6 +103,10 @@ namespace eWarehouse.Tests
             // Module 0 lists the user mails (module 4), with the names of all actions.
             NotificationSetUp userMail = NotifList(userId, 0, 0, "NT-LIST", "0").Single();
             Assert.Equal(("User Mails", "Forgot Password"), (userMail.ModuleName, userMail.ActionName));
+
+            // A setup without a service centre does not match a service-centre filter (as in SQL) and does not break it.
+            Sql("INSERT INTO TrnNotifSetup (ModuleId, FunctionalPointId, Company, ServiceCenter, CreatedBy) VALUES (1, 14, 'NT-LIST', NULL, 'nstest')");
+            Assert.Equal(new[] { "W03", "W01" }, NotifList(userId, 1, 0, "NT-LIST", "'W01','W03'").Select(r => r.ServiceCenter));
         }
 
         [Fact]

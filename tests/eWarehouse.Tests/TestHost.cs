@@ -21,11 +21,16 @@ namespace eWarehouse.Tests
 
         public static readonly IOptions<DefaultSetting> Settings = Options.Create(new DefaultSetting { JwtKey = "test-jwt-key-of-the-ewarehouse-tests", JwtIssuer = "eWarehouse", JwtExpireHours = "8" });
 
-        public static UserManager UserManager()
+        public static UserManager UserManager(IDistributedCache cache = null)
         {
             return new UserManager(new GenericRepository<MstUser>(), new GenericRepository<MstRoleAuthorization>(), new GenericRepository<MstRoleMenu>(),
                 new GenericRepository<MstEmployeeImage>(), new GenericRepository<MstApplicationConfiguration>(), new GenericRepository<MstRole>(),
-                new GenericRepository<MstIntroduction>(), new GenericRepository<MstEnumData>(), Cache);
+                new GenericRepository<MstIntroduction>(), new GenericRepository<MstEnumData>(), cache ?? Cache);
+        }
+
+        public static EmployeeImageManager EmployeeImageManager()
+        {
+            return new EmployeeImageManager(new GenericRepository<MstEmployeeImage>(), new GenericRepository<MstUser>());
         }
 
         private static SmtpSink smtp;
