@@ -451,10 +451,10 @@ namespace eWarehouse.Master
 
                                     if (ds.Tables[1].Rows.Count > 0)
                                     {
-                                        int index = 0;
+                                        foreach (DataRow row in ds.Tables[1].Rows)
                                         foreach (LocationTransferLinesReq locationTransferLine in locationTransferLinesRequest.SELRODEXLocationTransfer.LocationTransferLines)
                                         {
-                                            if (locationTransferLine.Part.Trim().ToLower() == ds.Tables[1].Rows[index]["Part"].ToString().Trim().ToLower())
+                                            if (locationTransferLine.Part.Trim().ToLower() == row["Part"].ToString().Trim().ToLower())
                                             {
                                                 failedTransactionDetails.LocationTransferLines.Add(new LocationTransferLines
                                                 {
@@ -470,10 +470,9 @@ namespace eWarehouse.Master
                                                     InventoryUnit = locationTransferLine.InventoryUnit,
                                                     InventoryUnitDesc = locationTransferLine.InventoryUnitDesc,
                                                     TransferQty = locationTransferLine.TransferQty,
-                                                    ErrorMessage = ds.Tables[1].Rows[index]["ErrrorMessage"].ToString()
+                                                    ErrorMessage = row["ErrrorMessage"].ToString()
                                             });
                                             }
-                                            index++;
                                         }
                                     }
                                     failedTransactionDetails.FailedCount = ds.Tables[1].Rows.Count;

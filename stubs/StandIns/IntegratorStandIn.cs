@@ -160,11 +160,12 @@ namespace eWarehouse.StandIns
         // Records the outcome of one posted transaction (a repeated post replaces it) and gives the confirmation reply.
         private string Record(string transactionOrderNo, int transactionTypeId, int company, string warehouse, int lineCount, List<KeyValuePair<string, string>> failedLines)
         {
-            Execute("REPLACE INTO IntegratorTransaction (TransactionOrderNo, TransactionTypeId, Company, Warehouse, SuccessCount, FailureCount, ProcessedOn) VALUES (@o, @t, @c, @w, @s, @f, NOW())",
-                "@o", transactionOrderNo, "@t", transactionTypeId, "@c", company, "@w", warehouse, "@s", lineCount - failedLines.Count, "@f", failedLines.Count);
+            // The failed lines first: a reader that sees the transaction row sees its lines too.
             Execute("DELETE FROM IntegratorFailedLine WHERE TransactionOrderNo = @o", "@o", transactionOrderNo);
             foreach (KeyValuePair<string, string> line in failedLines)
                 Execute("INSERT INTO IntegratorFailedLine (TransactionOrderNo, Part, ErrrorMessage) VALUES (@o, @p, @e)", "@o", transactionOrderNo, "@p", line.Key, "@e", line.Value);
+            Execute("REPLACE INTO IntegratorTransaction (TransactionOrderNo, TransactionTypeId, Company, Warehouse, SuccessCount, FailureCount, ProcessedOn) VALUES (@o, @t, @c, @w, @s, @f, NOW())",
+                "@o", transactionOrderNo, "@t", transactionTypeId, "@c", company, "@w", warehouse, "@s", lineCount - failedLines.Count, "@f", failedLines.Count);
             return JsonConvert.SerializeObject(new { TransactionOrderNo = transactionOrderNo, SuccessCount = lineCount - failedLines.Count, FailureCount = failedLines.Count });
         }
 

@@ -1,6 +1,6 @@
--- Stand-in for the ERP database, organisation part: the companies, each company's warehouse (put-away, cycle-count,
--- shipping, transfer) parameters, its employees and shifts, and the procedures ComServCentrManager and EmployeeManager call.
--- Companies and warehouses (ErpCompany, ErpWarehouse) are in 01_base.sql.
+-- Stand-in for the ERP database, organisation part: each company's warehouse (put-away, cycle-count, shipping,
+-- transfer) parameters, its employees and shifts, and the procedures ComServCentrManager and EmployeeManager call.
+-- Companies 100 and 200 and their warehouses are in 01_base.sql; this file adds company 300 (W20-W22).
 DROP TABLE IF EXISTS ErpWarehouseParam;
 DROP TABLE IF EXISTS ErpEmployeeShift;
 DROP TABLE IF EXISTS ErpShift;

@@ -243,6 +243,7 @@ namespace eWarehouse.Tests
             Sql("INSERT INTO MstModule (ModuleId, ModuleName) VALUES (901, 'CfgTestModule')");
 
             Assert.Contains(TestHost.AppConfigManager().GetAllModules(TestHost.Tenant, "cfg"), m => m.Value == "901" && m.Text == "CfgTestModule");
+            Sql("DELETE FROM MstModule WHERE ModuleId = 901");
         }
 
         [Fact]

@@ -63,9 +63,12 @@ namespace eWarehouse.Tests
             return (orderNo, Sql(Db.AppDbConnection, $"SELECT TransactionId FROM TrnTransaction WHERE TransactionOrderNo = '{orderNo}'").Rows[0].Field<int>("TransactionId"));
         }
 
+        // Waits until the integrator has recorded the posted transaction with all its failed lines (the post is fire-and-forget).
         private static void WaitForOutcome(string transactionOrderNo)
         {
-            for (int i = 0; i < 50 && Sql(Db.ErpDbConnection, $"SELECT 1 FROM IntegratorTransaction WHERE TransactionOrderNo = '{transactionOrderNo}'").Rows.Count == 0; i++)
+            string sql = $@"SELECT 1 FROM IntegratorTransaction i WHERE i.TransactionOrderNo = '{transactionOrderNo}'
+                AND i.FailureCount = (SELECT COUNT(*) FROM IntegratorFailedLine f WHERE f.TransactionOrderNo = i.TransactionOrderNo)";
+            for (int i = 0; i < 50 && Sql(Db.ErpDbConnection, sql).Rows.Count == 0; i++)
                 Thread.Sleep(100);
         }
 

@@ -73,14 +73,16 @@ namespace eWarehouse.Tests
             return new ShipmentLines { Warehouse = "W01", OrderNo = orderNo, OrderSet = 1, OrderType = 1, LineNo = sequenceNo, SequenceNo = sequenceNo, Part = part, BinLocation = bin, AdviceQty = 1, ModifiedLocation = modifiedLocation };
         }
 
-        // The integrator's record of a posted transaction, waited for (the post is fire-and-forget): the transaction row and its failed lines.
+        // The integrator's record of a posted transaction, waited for (the post is fire-and-forget) with all its failed lines:
+        // the transaction row and its failed lines.
         private static (DataRow Outcome, DataTable Failed) WaitForOutcome(string transactionOrderNo)
         {
             for (int i = 0; i < 50; i++)
             {
                 DataTable outcome = Sql(Db.ErpDbConnection, $"SELECT * FROM IntegratorTransaction WHERE TransactionOrderNo = '{transactionOrderNo}'");
-                if (outcome.Rows.Count > 0)
-                    return (outcome.Rows[0], Sql(Db.ErpDbConnection, $"SELECT Part, ErrrorMessage FROM IntegratorFailedLine WHERE TransactionOrderNo = '{transactionOrderNo}'"));
+                DataTable failed = Sql(Db.ErpDbConnection, $"SELECT Part, ErrrorMessage FROM IntegratorFailedLine WHERE TransactionOrderNo = '{transactionOrderNo}' ORDER BY FailedLineId");
+                if (outcome.Rows.Count > 0 && outcome.Rows[0].Field<int>("FailureCount") == failed.Rows.Count)
+                    return (outcome.Rows[0], failed);
                 Thread.Sleep(100);
             }
             throw new TimeoutException("The integrator recorded nothing for " + transactionOrderNo);

@@ -177,6 +177,7 @@ namespace eWarehouse.Master
                                 List<WareHouseModel> objServiceCenters1 = localRepository.GetServiceCentersByUser(Convert.ToInt32(dictionary["LoggedInUserId"]), dictionary["Company"], dictionary["TenantCode"].ToString());
                                 var keys = objServiceCenters.Select(x => new { x.WareHouse });
                                 objServiceCenters1.RemoveAll(x => keys.Any(k => k.WareHouse == x.WareHouse));
+                                objServiceCenters1.ForEach(x => x.DefaultWareHouse = string.Empty);
                                 objServiceCenters.AddRange(objServiceCenters1);
                             }
                         }
