@@ -1,4 +1,4 @@
-// Base of the small HTTP stand-ins (TinyURL, LMS licence service): an HttpListener on a free loopback port that hands
+// Base of the HTTP stand-ins (TinyURL, LMS licence service, ERP integrator): an HttpListener on a free loopback port that hands
 // each request, with its body, to the stand-in's Handle on a background thread.
 using System;
 using System.IO;
@@ -41,11 +41,11 @@ namespace eWarehouse.StandIns
 
         protected abstract void Handle(HttpListenerContext context, string body);
 
-        protected static void Reply(HttpListenerContext context, int status, string json)
+        protected static void Reply(HttpListenerContext context, int status, string text, string contentType = "application/json")
         {
-            byte[] bytes = Encoding.UTF8.GetBytes(json);
+            byte[] bytes = Encoding.UTF8.GetBytes(text);
             context.Response.StatusCode = status;
-            context.Response.ContentType = "application/json";
+            context.Response.ContentType = contentType;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
             context.Response.Close();
         }

@@ -17,8 +17,8 @@ namespace eWarehouse.StandIns
         {
             handlers["SELRODEXShipment"] = body => ConfirmPicked(body, "SELRODEXShipment", "ErpShipmentLine", 3);
             handlers["BCIShipment"] = body => ConfirmPicked(body, "BCIShipment", "ErpTransferIssueLine", 4);
-            handlers["SELRODEXLocationTransfer"] = LocationTransfer;
-            handlers["BCICycleCount"] = CycleCount;
+            handlers["SELRODEXLocationTransfer"] = ConfirmOrRetrieve("SELRODEXLocationTransfer", "LocationTransferLines", ConfirmLocationTransfer, "Part", RetrieveLocationTransfer);
+            handlers["BCICycleCount"] = ConfirmOrRetrieve("BCICycleCount", "CycleCountOrderLines", ConfirmCycleCount, "OrderNo", RetrieveCycleCount);
         }
 
         #region Shipment (type 3) and branch-transfer issue (type 4)
@@ -47,14 +47,6 @@ namespace eWarehouse.StandIns
         #endregion
 
         #region Location transfer (type 6)
-
-        // A confirmation carries LocationTransferLines; a retrieve carries Warehouse and Part.
-        private string LocationTransfer(JObject body)
-        {
-            int company = body.Value<int>("CompanyNo");
-            JObject root = (JObject)body["SELRODEXLocationTransfer"];
-            return root["LocationTransferLines"] is JArray lines ? ConfirmLocationTransfer(company, root.Value<string>("TransactionOrderNo"), lines) : RetrieveLocationTransfer(company, root.Value<string>("Warehouse"), root.Value<string>("Part"));
-        }
 
         // The part's stock per bin and lot in the warehouse. A part the company does not know: Error.
         private string RetrieveLocationTransfer(int company, string warehouse, string part)
@@ -112,14 +104,6 @@ namespace eWarehouse.StandIns
         #endregion
 
         #region Cycle count (type 2)
-
-        // A confirmation carries CycleCountOrderLines; a retrieve carries Warehouse and OrderNo.
-        private string CycleCount(JObject body)
-        {
-            int company = body.Value<int>("CompanyNo");
-            JObject root = (JObject)body["BCICycleCount"];
-            return root["CycleCountOrderLines"] is JArray lines ? ConfirmCycleCount(company, root.Value<string>("TransactionOrderNo"), lines) : RetrieveCycleCount(company, root.Value<string>("Warehouse"), root.Value<string>("OrderNo"));
-        }
 
         // The uncounted lines of a cycle-count order. Unknown order: zero lines; an order of another warehouse: <error>; a closed one: Error.
         private string RetrieveCycleCount(int company, string warehouse, string orderNo)

@@ -1,5 +1,5 @@
 // Stands in for the ERP integrator web service (the "BDE" and "CYRANIA" URLs of MstIntegratorUrl, called through
-// eWarehouse.Common.RestClientAPI): an HTTP listener on a free loopback port. Every call is a POST of JSON whose root key
+// eWarehouse.Common.RestClientAPI): an HttpStandIn (a listener on a free loopback port). Every call is a POST of JSON whose root key
 // (BCIReceipt, ...) names the ERP object. Retrieve requests are answered from the ERP stand-in database's orders;
 // confirmations are booked against its parts and bins, and the outcome is recorded per TransactionOrderNo in
 // IntegratorTransaction / IntegratorFailedLine (stubs/erp/40_receiving.sql), which CheckGetInProgressTransactions reads.
@@ -11,110 +11,72 @@
 // To add a root key: write a handler `string Name(JObject body)` (it returns the reply body: JSON, or <error>text</error>)
 // in a partial file of this class, and register it with one line in that file's
 //   partial void AddTransferHandlers(Dictionary<string, Func<JObject, string>> handlers) { handlers["BCIShipment"] = Name; }
-// Handlers can use Query/Execute (ERP stand-in DB), CheckLine (part and bin exist) and Record (the outcome of a confirmation).
+// Handlers can use Query/Execute (ERP stand-in DB), CheckLine (part and bin exist) and Record (the outcome of a confirmation);
+// ConfirmOrRetrieve makes the handler of a root key that either confirms lines or retrieves an order or part.
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using MySqlConnector;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace eWarehouse.StandIns
 {
-    public partial class IntegratorStandIn : IDisposable
+    public partial class IntegratorStandIn : HttpStandIn
     {
         private readonly string erpConnectionString;
         private readonly Dictionary<string, Func<JObject, string>> handlers = new Dictionary<string, Func<JObject, string>>();
-        private HttpListener listener;
-        private Thread thread;
-
-        public string Url { get; private set; }
 
         public IntegratorStandIn(string erpConnectionString)
         {
             this.erpConnectionString = erpConnectionString;
-            handlers["BCIReceipt"] = Receipt;
+            handlers["BCIReceipt"] = ConfirmOrRetrieve("BCIReceipt", "ReceiptLines", ConfirmReceipt, "OrderNo", RetrieveReceipt);
             AddTransferHandlers(handlers);
         }
 
         partial void AddTransferHandlers(Dictionary<string, Func<JObject, string>> handlers);
 
-        public void Start()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            Url = "http://127.0.0.1:" + port + "/";
-            listener = new HttpListener();
-            listener.Prefixes.Add(Url);
-            listener.Start();
-            thread = new Thread(Serve) { IsBackground = true };
-            thread.Start();
-        }
-
         public void Stop()
         {
-            if (listener == null)
-                return;
-            listener.Close();
-            listener = null;
-            thread.Join();
+            Dispose();
         }
 
-        public void Dispose()
+        protected override void Handle(HttpListenerContext context, string body)
         {
-            Stop();
-        }
-
-        private void Serve()
-        {
-            HttpListener current = listener;
-            while (true)
+            int status = 200;
+            string reply;
+            try
             {
-                HttpListenerContext context;
-                try
+                JObject request = JObject.Parse(body);
+                JProperty root = request.Properties().FirstOrDefault(p => handlers.ContainsKey(p.Name));
+                if (root == null)
                 {
-                    context = current.GetContext();
+                    status = 400;
+                    reply = "No handler for the root keys " + string.Join(", ", request.Properties().Select(p => p.Name));
                 }
-                catch (Exception)
-                {
-                    return;
-                }
-                int status = 200;
-                string reply;
-                try
-                {
-                    string body;
-                    using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-                        body = reader.ReadToEnd();
-                    JObject request = JObject.Parse(body);
-                    JProperty root = request.Properties().FirstOrDefault(p => handlers.ContainsKey(p.Name));
-                    if (root == null)
-                    {
-                        status = 400;
-                        reply = "No handler for the root keys " + string.Join(", ", request.Properties().Select(p => p.Name));
-                    }
-                    else
-                        reply = handlers[root.Name](request);
-                }
-                catch (Exception ex)
-                {
-                    status = 500;
-                    reply = "Internal Server Error: " + ex.Message;
-                }
-                byte[] bytes = Encoding.UTF8.GetBytes(reply);
-                context.Response.StatusCode = status;
-                context.Response.ContentType = reply.StartsWith("{") ? "application/json" : "text/plain";
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
+                else
+                    reply = handlers[root.Name](request);
             }
+            catch (Exception ex)
+            {
+                status = 500;
+                reply = "Internal Server Error: " + ex.Message;
+            }
+            Reply(context, status, reply, reply.StartsWith("{") ? "application/json" : "text/plain");
+        }
+
+        // The handler of a root key whose confirmation carries the lines array (linesKey) and whose retrieve carries
+        // Warehouse and retrieveKey (OrderNo, Part).
+        private static Func<JObject, string> ConfirmOrRetrieve(string rootKey, string linesKey, Func<int, string, JArray, string> confirm, string retrieveKey, Func<int, string, string, string> retrieve)
+        {
+            return body =>
+            {
+                int company = body.Value<int>("CompanyNo");
+                JObject root = (JObject)body[rootKey];
+                return root[linesKey] is JArray lines ? confirm(company, root.Value<string>("TransactionOrderNo"), lines) : retrieve(company, root.Value<string>("Warehouse"), root.Value<string>(retrieveKey));
+            };
         }
 
         #region ERP stand-in data
@@ -172,14 +134,6 @@ namespace eWarehouse.StandIns
         #endregion
 
         #region Receipts (purchase receipt, type 1; branch-transfer receipt, type 5)
-
-        // BCIReceipt: a confirmation carries ReceiptLines; a retrieve carries Warehouse and OrderNo.
-        private string Receipt(JObject body)
-        {
-            int company = body.Value<int>("CompanyNo");
-            JObject root = (JObject)body["BCIReceipt"];
-            return root["ReceiptLines"] is JArray lines ? ConfirmReceipt(company, root.Value<string>("TransactionOrderNo"), lines) : RetrieveReceipt(company, root.Value<string>("Warehouse"), root.Value<string>("OrderNo"));
-        }
 
         // The open lines of a purchase order or an inbound branch transfer (both requests look alike; the order number tells
         // them apart). Unknown order: zero lines. An order of another warehouse: <error>.

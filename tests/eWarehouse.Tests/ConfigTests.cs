@@ -9,41 +9,24 @@ using eWarehouse.Master;
 using eWarehouse.Model.Common;
 using eWarehouse.Model.Master;
 using eWarehouse.StandIns;
-using MySqlConnector;
 using Newtonsoft.Json;
 using Xunit;
+using static eWarehouse.Tests.TestHost;
 
 namespace eWarehouse.Tests
 {
     public class ConfigTests
     {
-        private static object Sql(string sql)
-        {
-            using (MySqlConnection connection = new MySqlConnection(new TenantHelper().GetTenantData(TestHost.Tenant).AppDbConnection))
-            {
-                connection.Open();
-                return new MySqlCommand(sql, connection).ExecuteScalar();
-            }
-        }
-
         // Makes a configuration row afresh.
         private static void Config(string key, string value, string company, bool isDefault, bool visible = true, string group = "CfgTest")
         {
-            Sql($"DELETE FROM MstApplicationConfiguration WHERE `Key` = '{key}' AND Company = '{company}'");
-            Sql($"INSERT INTO MstApplicationConfiguration (`Key`, `Value`, GroupName, Company, OrderSequence, IsVisible, IsDefault) VALUES ('{key}', '{value}', '{group}', '{company}', 1, {visible}, {isDefault})");
+            AppDbScalar($"DELETE FROM MstApplicationConfiguration WHERE `Key` = '{key}' AND Company = '{company}'");
+            AppDbScalar($"INSERT INTO MstApplicationConfiguration (`Key`, `Value`, GroupName, Company, OrderSequence, IsVisible, IsDefault) VALUES ('{key}', '{value}', '{group}', '{company}', 1, {visible}, {isDefault})");
         }
 
         private static string Values(string where)
         {
-            return Convert.ToString(Sql($"SELECT GROUP_CONCAT(`Key`, '=', IFNULL(`Value`, '') ORDER BY `Key`) FROM MstApplicationConfiguration WHERE {where}"));
-        }
-
-        private static Dictionary<string, string> Request(params (string Key, string Value)[] items)
-        {
-            Dictionary<string, string> request = new Dictionary<string, string> { { "TenantCode", TestHost.Tenant } };
-            foreach ((string key, string value) in items)
-                request.Add(key, value);
-            return request;
+            return Convert.ToString(AppDbScalar($"SELECT GROUP_CONCAT(`Key`, '=', IFNULL(`Value`, '') ORDER BY `Key`) FROM MstApplicationConfiguration WHERE {where}"));
         }
 
         [Fact]
@@ -63,8 +46,8 @@ namespace eWarehouse.Tests
             Config("CfgTestPerComp", "company", "CFGA", false);
             Config("CfgTestGlobal", "g", "all", true);
             Config("CfgTestHidden", "h", "CFGA", false, visible: false);
-            Sql("DELETE FROM MstEnumData WHERE `Key` = 'CfgTestPerComp'");
-            Sql("INSERT INTO MstEnumData (`Key`, `Value`, DisplayValue, DisplayOrder, IsActive) VALUES ('CfgTestPerComp', 'b', 'B', 2, 1), ('CfgTestPerComp', 'a', 'A', 1, 1), ('CfgTestPerComp', 'x', 'X', 0, 0)");
+            AppDbScalar("DELETE FROM MstEnumData WHERE `Key` = 'CfgTestPerComp'");
+            AppDbScalar("INSERT INTO MstEnumData (`Key`, `Value`, DisplayValue, DisplayOrder, IsActive) VALUES ('CfgTestPerComp', 'b', 'B', 2, 1), ('CfgTestPerComp', 'a', 'A', 1, 1), ('CfgTestPerComp', 'x', 'X', 0, 0)");
             AppConfigManager manager = TestHost.AppConfigManager();
 
             List<ApplicationConfiguration> forCompany = manager.GetAllAppConfig(Request(("Company", "CFGA"))).ApplicationConfigurations;
@@ -91,7 +74,7 @@ namespace eWarehouse.Tests
         [Fact]
         public void GetAppConfigForComp_GivesOnlyTheCompanysVisibleSettings()
         {
-            Sql("DELETE FROM MstApplicationConfiguration WHERE Company = 'CFGB'");
+            AppDbScalar("DELETE FROM MstApplicationConfiguration WHERE Company = 'CFGB'");
             Config("CfgTestComp", "b", "CFGB", false);
             Config("CfgTestCompHidden", "h", "CFGB", false, visible: false);
 
@@ -103,8 +86,8 @@ namespace eWarehouse.Tests
         [Fact]
         public void UpdateAppSettings_SavesTheUsersDefaultCompanyAndServiceCentreIfTheyAreTheUsers()
         {
-            Sql("DELETE FROM MstCompanyAndServiceCenterDetail WHERE UserId = 990011");
-            Sql("INSERT INTO MstCompanyAndServiceCenterDetail (UserId, Company, ServiceCenter, DefaultCompany, DefaultServiceCenter) VALUES " +
+            AppDbScalar("DELETE FROM MstCompanyAndServiceCenterDetail WHERE UserId = 990011");
+            AppDbScalar("INSERT INTO MstCompanyAndServiceCenterDetail (UserId, Company, ServiceCenter, DefaultCompany, DefaultServiceCenter) VALUES " +
                 "(990011, '100', 'W01', '100', 'W01'), (990011, '100', 'W02', '100', 'W01'), (990011, '200', 'W10', '100', 'W01')");
             Dictionary<string, object> request = new Dictionary<string, object>
             {
@@ -115,17 +98,17 @@ namespace eWarehouse.Tests
 
             MstCompanyAndServiceCenterDetail row = manager.UpdateAppSettings(request);
             Assert.Equal("200/W10", row.Company + "/" + row.ServiceCenter);
-            Assert.Equal("200/W10", Sql(defaults));
+            Assert.Equal("200/W10", AppDbScalar(defaults));
 
             request["DefaultServiceCenter"] = "W11";
             Assert.Null(manager.UpdateAppSettings(request));
-            Assert.Equal("200/W10", Sql(defaults));
+            Assert.Equal("200/W10", AppDbScalar(defaults));
         }
 
         [Fact]
         public void Edit_SavesTheNormalisedValuesOnTheCompanysRows()
         {
-            Sql("DELETE FROM MstApplicationConfiguration WHERE Company = 'CFGC'");
+            AppDbScalar("DELETE FROM MstApplicationConfiguration WHERE Company = 'CFGC'");
             Config("IsSSL", "true", "CFGC", false);
             Config("NotifyBy", "email", "CFGC", false);
             Config("CfgTestEdit", "v1", "CFGC", false);
@@ -143,7 +126,7 @@ namespace eWarehouse.Tests
             });
 
             Assert.Equal("CfgTestEdit=,IsSSL=false,NotifyBy=email,sms", Values("Company = 'CFGC'"));
-            Assert.Equal("cfg", Sql("SELECT MIN(ModifiedBy) FROM MstApplicationConfiguration WHERE Company = 'CFGC'"));
+            Assert.Equal("cfg", AppDbScalar("SELECT MIN(ModifiedBy) FROM MstApplicationConfiguration WHERE Company = 'CFGC'"));
             Assert.Equal(globalBefore, Values("Company = 'all' AND `Key` IN ('IsSSL', 'NotifyBy')"));
             Assert.Contains(result, c => c.Key == "CfgTestEdit" && c.Value == "");
         }
@@ -151,7 +134,7 @@ namespace eWarehouse.Tests
         [Fact]
         public void Edit_WithNothingPostedChangesNothingAndGivesTheList()
         {
-            Sql("DELETE FROM MstApplicationConfiguration WHERE Company = 'CFGD'");
+            AppDbScalar("DELETE FROM MstApplicationConfiguration WHERE Company = 'CFGD'");
             Config("CfgTestKeep", "v", "CFGD", false);
 
             IList<ApplicationConfiguration> result = TestHost.AppConfigManager().Edit(new Dictionary<string, object>
@@ -160,7 +143,7 @@ namespace eWarehouse.Tests
             });
 
             Assert.Contains(result, c => c.Key == "CfgTestKeep" && c.Value == "v");
-            Assert.Equal(DBNull.Value, Sql("SELECT ModifiedOn FROM MstApplicationConfiguration WHERE Company = 'CFGD'"));
+            Assert.Equal(DBNull.Value, AppDbScalar("SELECT ModifiedOn FROM MstApplicationConfiguration WHERE Company = 'CFGD'"));
         }
 
         [Fact]
@@ -183,14 +166,14 @@ namespace eWarehouse.Tests
         [Fact]
         public void GetIntroductionScreens_GivesTheLocalisedTextAndThumbnailUrlOfEachScreenNotDeleted()
         {
-            Sql("DELETE FROM MstIntroduction WHERE `Key` = 'CfgTestIntro'");
-            Sql("INSERT INTO MstIntroduction (`Key`, ImageUrl, SortOrder, IsDelete) VALUES ('CfgTestIntro', 'x.png', 9, 1)");
+            AppDbScalar("DELETE FROM MstIntroduction WHERE `Key` = 'CfgTestIntro'");
+            AppDbScalar("INSERT INTO MstIntroduction (`Key`, ImageUrl, SortOrder, IsDelete) VALUES ('CfgTestIntro', 'x.png', 9, 1)");
 
             IntroductionList result = TestHost.AppConfigManager().GetIntroductionScreens(TestHost.Tenant, "sv-SE");
 
             Introduction first = result.Introductions.Single(i => i.Key == "IntroScreen1");
             Assert.Equal("Ta emot gods genom att skanna ordernumret.", first.IntroText);
-            Assert.Equal(Sql("SELECT `Value` FROM MstApplicationConfiguration WHERE `Key` = 'WebAPIBase' AND Company = 'all'") + "api/Common/GetThumbnailByLink?filePath=Images/Intro/intro1.png", first.ImageUrl);
+            Assert.Equal(AppDbScalar("SELECT `Value` FROM MstApplicationConfiguration WHERE `Key` = 'WebAPIBase' AND Company = 'all'") + "api/Common/GetThumbnailByLink?filePath=Images/Intro/intro1.png", first.ImageUrl);
             Assert.DoesNotContain(result.Introductions, i => i.Key == "CfgTestIntro");
             Assert.Equal(result.Introductions.Count, result.TotalCount);
         }
@@ -206,11 +189,11 @@ namespace eWarehouse.Tests
         [Fact]
         public void UpdateSOKeys_InsertsUpdatesAndDeletesTheJobCodes()
         {
-            Sql("DELETE FROM MstApplicationConfiguration WHERE `Key` LIKE 'CfgTestSO%'");
+            AppDbScalar("DELETE FROM MstApplicationConfiguration WHERE `Key` LIKE 'CfgTestSO%'");
             Config("CfgTestSOUpd", "INST", "all", true, group: "SOKeys");
             Config("CfgTestSODel", "REP", "all", true, group: "SOKeys");
-            int updateId = Convert.ToInt32(Sql("SELECT ConfigurationId FROM MstApplicationConfiguration WHERE `Key` = 'CfgTestSOUpd'"));
-            string deleteId = Convert.ToString(Sql("SELECT ConfigurationId FROM MstApplicationConfiguration WHERE `Key` = 'CfgTestSODel'"));
+            int updateId = Convert.ToInt32(AppDbScalar("SELECT ConfigurationId FROM MstApplicationConfiguration WHERE `Key` = 'CfgTestSOUpd'"));
+            string deleteId = Convert.ToString(AppDbScalar("SELECT ConfigurationId FROM MstApplicationConfiguration WHERE `Key` = 'CfgTestSODel'"));
             Dictionary<string, object> request = new Dictionary<string, object>
             {
                 { "UserName", "cfg" }, { "TenantCode", TestHost.Tenant }, { "soList", "[]" },
@@ -226,8 +209,8 @@ namespace eWarehouse.Tests
         [Fact]
         public void GetAppVersions_GivesThePlatformsActiveOrInactiveVersions()
         {
-            Sql("DELETE FROM MstAppVersions WHERE AppPlatform = 'CfgTestOS'");
-            Sql("INSERT INTO MstAppVersions (AppPlatform, VersionId, BuildNo, IsActive, UpdateDate) VALUES ('CfgTestOS', '2.0', '20', 1, NOW()), ('CfgTestOS', '1.0', '10', 0, NOW())");
+            AppDbScalar("DELETE FROM MstAppVersions WHERE AppPlatform = 'CfgTestOS'");
+            AppDbScalar("INSERT INTO MstAppVersions (AppPlatform, VersionId, BuildNo, IsActive, UpdateDate) VALUES ('CfgTestOS', '2.0', '20', 1, NOW()), ('CfgTestOS', '1.0', '10', 0, NOW())");
             AppConfigManager manager = TestHost.AppConfigManager();
 
             AppVersionsList active = manager.GetAppVersions(TestHost.Tenant, "true", "CfgTestOS");
@@ -239,17 +222,17 @@ namespace eWarehouse.Tests
         [Fact]
         public void GetAllModules_GivesEveryModule()
         {
-            Sql("DELETE FROM MstModule WHERE ModuleId = 901");
-            Sql("INSERT INTO MstModule (ModuleId, ModuleName) VALUES (901, 'CfgTestModule')");
+            AppDbScalar("DELETE FROM MstModule WHERE ModuleId = 901");
+            AppDbScalar("INSERT INTO MstModule (ModuleId, ModuleName) VALUES (901, 'CfgTestModule')");
 
             Assert.Contains(TestHost.AppConfigManager().GetAllModules(TestHost.Tenant, "cfg"), m => m.Value == "901" && m.Text == "CfgTestModule");
-            Sql("DELETE FROM MstModule WHERE ModuleId = 901");
+            AppDbScalar("DELETE FROM MstModule WHERE ModuleId = 901");
         }
 
         [Fact]
         public void UpdateConfigGroup_RenamesAndDeletesAGroup()
         {
-            Sql("DELETE FROM MstApplicationConfiguration WHERE GroupName IN ('CfgTestGroup', 'CfgTestGroup2')");
+            AppDbScalar("DELETE FROM MstApplicationConfiguration WHERE GroupName IN ('CfgTestGroup', 'CfgTestGroup2')");
             Config("CfgTestG1", "1", "all", true, group: "CfgTestGroup");
             Config("CfgTestG2", "2", "all", true, group: "CfgTestGroup");
             AppConfigManager manager = TestHost.AppConfigManager();
@@ -264,7 +247,7 @@ namespace eWarehouse.Tests
         [Fact]
         public void AddSettings_InsertsTheNewSettings()
         {
-            Sql("DELETE FROM MstApplicationConfiguration WHERE `Key` LIKE 'CfgTestAdded%'");
+            AppDbScalar("DELETE FROM MstApplicationConfiguration WHERE `Key` LIKE 'CfgTestAdded%'");
             AppConfigManager manager = TestHost.AppConfigManager();
 
             manager.AddSettings(new List<ApplicationConfiguration>
@@ -284,7 +267,7 @@ namespace eWarehouse.Tests
             KeyVaultConfigManager keyVault = new KeyVaultConfigManager();
             Assert.Equal("https://cfg-old.vault.test/", keyVault.GetKeyVaultConfig(TestHost.Tenant, "cfg").KeyVaultUrl);
             TenantData tenant = new TenantHelper().GetTenantData(TestHost.Tenant);
-            Sql("UPDATE MstKeyVaultConfiguration SET KeyVaultUrl = 'https://cfg-new.vault.test/'");
+            AppDbScalar("UPDATE MstKeyVaultConfiguration SET KeyVaultUrl = 'https://cfg-new.vault.test/'");
             Assert.Equal("https://cfg-old.vault.test/", keyVault.GetKeyVaultConfig(TestHost.Tenant, "cfg").KeyVaultUrl);
 
             TestHost.AppConfigManager().ClearDictionaries(TestHost.Tenant);
@@ -296,9 +279,9 @@ namespace eWarehouse.Tests
         // Makes the tenant's key-vault settings afresh (none for a null url).
         private static void KeyVault(bool enabled, string url)
         {
-            Sql("DELETE FROM MstKeyVaultConfiguration");
+            AppDbScalar("DELETE FROM MstKeyVaultConfiguration");
             if (url != null)
-                Sql($"INSERT INTO MstKeyVaultConfiguration (IsEnabled, KeyVaultUrl, TenantID, ClientID, ClientSecret) VALUES ({enabled}, '{url}', 'tid', 'cid', 'secret')");
+                AppDbScalar($"INSERT INTO MstKeyVaultConfiguration (IsEnabled, KeyVaultUrl, TenantID, ClientID, ClientSecret) VALUES ({enabled}, '{url}', 'tid', 'cid', 'secret')");
             TestHost.AppConfigManager().ClearDictionaries(TestHost.Tenant);
         }
 

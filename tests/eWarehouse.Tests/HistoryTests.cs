@@ -2,40 +2,22 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Threading;
-using eWarehouse.Data.Common;
 using eWarehouse.Master;
 using eWarehouse.Model.Application;
 using eWarehouse.Model.Common;
 using eWarehouse.Model.Transaction;
-using MySqlConnector;
 using Newtonsoft.Json;
 using Xunit;
+using static eWarehouse.Tests.TestHost;
 
 namespace eWarehouse.Tests
 {
     public class HistoryTests
     {
-        private static readonly TenantData Db = new TenantHelper().GetTenantData(TestHost.Tenant);
-
-        private static DataTable Sql(string connectionString, string sql)
-        {
-            using (MySqlConnection connection = new MySqlConnection(connectionString))
-            {
-                connection.Open();
-                using (MySqlDataReader reader = new MySqlCommand(sql, connection).ExecuteReader())
-                {
-                    DataTable table = new DataTable();
-                    table.Load(reader);
-                    return table;
-                }
-            }
-        }
-
         // Removes the user's transactions and their failed lines.
         private static void ClearUser(int userId)
         {
-            Sql(Db.AppDbConnection, $@"DELETE f FROM TrnFailedTransaction f JOIN TrnTransaction t ON t.TransactionId = f.TransactionId WHERE t.UserId = {userId};
+            AppDbScalar($@"DELETE f FROM TrnFailedTransaction f JOIN TrnTransaction t ON t.TransactionId = f.TransactionId WHERE t.UserId = {userId};
                 DELETE FROM TrnTransaction WHERE UserId = {userId};");
         }
 
@@ -60,16 +42,7 @@ namespace eWarehouse.Tests
             {
                 UserId = userId, TransactionTypeId = transactionTypeId, Company = 100, Warehouse = "W01", TransactionData = data, PartsCount = partsCount, CreatedBy = "histtest"
             });
-            return (orderNo, Sql(Db.AppDbConnection, $"SELECT TransactionId FROM TrnTransaction WHERE TransactionOrderNo = '{orderNo}'").Rows[0].Field<int>("TransactionId"));
-        }
-
-        // Waits until the integrator has recorded the posted transaction with all its failed lines (the post is fire-and-forget).
-        private static void WaitForOutcome(string transactionOrderNo)
-        {
-            string sql = $@"SELECT 1 FROM IntegratorTransaction i WHERE i.TransactionOrderNo = '{transactionOrderNo}'
-                AND i.FailureCount = (SELECT COUNT(*) FROM IntegratorFailedLine f WHERE f.TransactionOrderNo = i.TransactionOrderNo)";
-            for (int i = 0; i < 50 && Sql(Db.ErpDbConnection, sql).Rows.Count == 0; i++)
-                Thread.Sleep(100);
+            return (orderNo, TestHost.Query(Db.AppDbConnection, $"SELECT TransactionId FROM TrnTransaction WHERE TransactionOrderNo = '{orderNo}'").Rows[0].Field<int>("TransactionId"));
         }
 
         // The confirm request of a transaction type with one line per part, as its manager stores it.
@@ -113,7 +86,7 @@ namespace eWarehouse.Tests
             (string second, _) = Store(user, 3, "{}");
             (string third, _) = Store(user, 3, "{}", 5);
             Store(user, 2, "{}");
-            Sql(Db.AppDbConnection, $@"UPDATE TrnTransaction SET CreatedOn = '2024-05-01 10:00' WHERE TransactionOrderNo = '{first}';
+            AppDbScalar($@"UPDATE TrnTransaction SET CreatedOn = '2024-05-01 10:00' WHERE TransactionOrderNo = '{first}';
                 UPDATE TrnTransaction SET CreatedOn = '2024-05-02 23:30' WHERE TransactionOrderNo = '{second}';
                 UPDATE TrnTransaction SET CreatedOn = '2024-05-03 08:00' WHERE TransactionOrderNo = '{third}';
                 UPDATE TrnTransaction SET TransactionStatus = 'Failed', SuccessCount = 1, FailureCount = 1 WHERE TransactionId = {firstId};");
@@ -133,7 +106,7 @@ namespace eWarehouse.Tests
         {
             const int user = 8802;
             ClearUser(user);
-            Sql(Db.ErpDbConnection, @"DELETE FROM ErpPart WHERE Part LIKE 'HSRF-%'; DELETE FROM ErpBin WHERE Location LIKE 'HSRF-%';
+            TestHost.Query(Db.ErpDbConnection, @"DELETE FROM ErpPart WHERE Part LIKE 'HSRF-%'; DELETE FROM ErpBin WHERE Location LIKE 'HSRF-%';
                 INSERT INTO ErpPart VALUES (100, 'HSRF-P1', '', 'HSRF-P1', 'Test part one', 'PCS', 'Pieces', 1), (100, 'HSRF-P2', '', 'HSRF-P2', 'Test part two', 'PCS', 'Pieces', 1);
                 INSERT INTO ErpBin VALUES (100, 'W01', 'HSRF-B1');");
             TestHost.Integrator();
@@ -141,8 +114,7 @@ namespace eWarehouse.Tests
                 .Select((l, i) => new Model.Application.ShipmentLines { Warehouse = "W01", OrderNo = "HSRF-SO", OrderSet = 1, SequenceNo = 10 * (i + 1), Part = l.Item1, BinLocation = l.Item2, AdviceQty = 1 }).ToList();
             string orderNo = TestHost.ShipmentManager().ConfirmShipmentLines(new ConfirmShipmentLinesRequest
             {
-                ApplicationData = new ApplicationData { TenantCode = TestHost.Tenant, Culture = "en-US", UserId = user.ToString(), TransactionTypeId = "3" },
-                TransactionData = new TransactionData { Warehouse = "W01", PartsCount = 3 }, CompanyNo = 100, ApplicationUser = "histtest",
+                ApplicationData = AppData(user, 3), TransactionData = TxData(3), CompanyNo = 100, ApplicationUser = "histtest",
                 SELRODEXShipment = new ShipmentLinesRoot { ShipmentLines = lines }
             }).TransactionOrderNo;
             WaitForOutcome(orderNo);
@@ -162,7 +134,7 @@ namespace eWarehouse.Tests
             const int user = 8803;
             ClearUser(user);
             (_, int doneId) = Store(user, 4, "{}");
-            Sql(Db.AppDbConnection, $"UPDATE TrnTransaction SET TransactionStatus = 'Success', SuccessCount = 1, FailureCount = 0 WHERE TransactionId = {doneId}");
+            AppDbScalar($"UPDATE TrnTransaction SET TransactionStatus = 'Success', SuccessCount = 1, FailureCount = 0 WHERE TransactionId = {doneId}");
             TransactionsManager manager = TestHost.TransactionsManager();
             Assert.Empty(manager.RefreshInProgressTransactions(Today(user, 4)));
             (string pending, _) = Store(user, 4, "{}");
@@ -182,7 +154,7 @@ namespace eWarehouse.Tests
             const int user = 8804;
             string tag = "HSFD" + transactionTypeId;
             (string orderNo, int id) = Store(user, transactionTypeId, JsonConvert.SerializeObject(ConfirmRequest(transactionTypeId, new[] { tag + "-A", tag + "-B", tag + "-C" })), 3);
-            Sql(Db.AppDbConnection, $@"UPDATE TrnTransaction SET TransactionStatus = 'Failed', SuccessCount = 1, FailureCount = 2 WHERE TransactionId = {id};
+            AppDbScalar($@"UPDATE TrnTransaction SET TransactionStatus = 'Failed', SuccessCount = 1, FailureCount = 2 WHERE TransactionId = {id};
                 INSERT INTO TrnFailedTransaction (TransactionId, TransactionOrderNo, Part, ErrorMessage) VALUES ({id}, '{orderNo}', '{tag}-A', 'Error A'), ({id}, '{orderNo}', '{tag}-C', 'Error C');");
             FailedTransactionDetails details = FailedDetails(id);
             Assert.Equal((id, orderNo, 2), (details.TransactionId, details.TransactionOrderNo, details.FailedCount));
@@ -192,7 +164,7 @@ namespace eWarehouse.Tests
         [Fact]
         public void GetDashboardData_CountsTheOpenWorkOfTheWarehousePerTransactionType()
         {
-            Sql(Db.ErpDbConnection, @"DELETE FROM ErpPurchaseOrder WHERE OrderNo LIKE 'HSDB-%'; DELETE FROM ErpPurchaseOrderLine WHERE OrderNo LIKE 'HSDB-%';
+            TestHost.Query(Db.ErpDbConnection, @"DELETE FROM ErpPurchaseOrder WHERE OrderNo LIKE 'HSDB-%'; DELETE FROM ErpPurchaseOrderLine WHERE OrderNo LIKE 'HSDB-%';
                 DELETE FROM ErpInboundTransfer WHERE OrderNo LIKE 'HSDB-%'; DELETE FROM ErpInboundTransferLine WHERE OrderNo LIKE 'HSDB-%';
                 DELETE FROM ErpShipmentOrder WHERE OrderNo LIKE 'HSDB-%'; DELETE FROM ErpShipmentLine WHERE OrderNo LIKE 'HSDB-%';
                 DELETE FROM ErpTransferIssueOrder WHERE OrderNo LIKE 'HSDB-%'; DELETE FROM ErpTransferIssueLine WHERE OrderNo LIKE 'HSDB-%';
@@ -219,7 +191,7 @@ namespace eWarehouse.Tests
             ClearUser(user);
             (string parentNo, int parentId) = Store(user, 2, "{\"count\":1}");
             Assert.Matches("^WY[0-9]{8}$", parentNo);
-            Sql(Db.AppDbConnection, $"UPDATE TrnTransaction SET TransactionStatus = 'Failed', SuccessCount = 0, FailureCount = 1 WHERE TransactionId = {parentId}");
+            AppDbScalar($"UPDATE TrnTransaction SET TransactionStatus = 'Failed', SuccessCount = 0, FailureCount = 1 WHERE TransactionId = {parentId}");
             TransactionsManager manager = TestHost.TransactionsManager();
             Transaction resubmit = new Transaction { TransactionId = parentId, UserId = user, TransactionTypeId = 2, Company = 100, Warehouse = "W01", TransactionData = "{\"count\":2}", PartsCount = 1, CreatedBy = "histtest" };
             string childNo = manager.InsertUpdateTransaction(TestHost.Tenant, resubmit);

@@ -1,13 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
 using eWarehouse.Common;
-using eWarehouse.Data.Common;
 using eWarehouse.Master;
 using eWarehouse.Model.Common;
 using Microsoft.AspNetCore.Mvc.Rendering;
-using MySqlConnector;
 using Newtonsoft.Json;
 using Xunit;
+using static eWarehouse.Tests.TestHost;
 
 namespace eWarehouse.Tests
 {
@@ -15,19 +14,10 @@ namespace eWarehouse.Tests
     {
         private const string TestCulture = "xx-TS";
 
-        private static void Sql(string sql)
-        {
-            using (MySqlConnection connection = new MySqlConnection(new TenantHelper().GetTenantData(TestHost.Tenant).AppDbConnection))
-            {
-                connection.Open();
-                new MySqlCommand(sql, connection).ExecuteNonQuery();
-            }
-        }
-
         // Makes the keys (en-US, sv-SE values) afresh; returns "inserted|updated|deleted".
         private static string SaveKeys(params (string Key, string En, string Sv, int Mobile)[] keys)
         {
-            Sql("DELETE FROM MstLocalization WHERE ResourceKey IN ('" + string.Join("','", keys.Select(k => k.Key.Replace("'", "''"))) + "')");
+            AppDbScalar("DELETE FROM MstLocalization WHERE ResourceKey IN ('" + string.Join("','", keys.Select(k => k.Key.Replace("'", "''"))) + "')");
             List<Localization> data = keys.Select(k => new Localization { ResourceKey = k.Key, ResourceValueList = new List<string> { k.En, k.Sv }, IsForMobileWeb = k.Mobile }).ToList();
             return new LocalizationManager().Save(new Dictionary<string, object> { ["InsertedBy"] = "loctest", ["TenantCode"] = TestHost.Tenant, ["LanguageData"] = JsonConvert.SerializeObject(data) });
         }
@@ -43,7 +33,7 @@ namespace eWarehouse.Tests
 
         private static Localization Local(string key)
         {
-            return new LocalizationManager().GetLocals(new TenantHelper().GetTenantData(TestHost.Tenant)).SingleOrDefault(l => l.ResourceKey == key);
+            return new LocalizationManager().GetLocals(Db).SingleOrDefault(l => l.ResourceKey == key);
         }
 
         [Fact]
@@ -66,8 +56,8 @@ namespace eWarehouse.Tests
         public void GetLocalizationData_GivesTheKeysChangedSinceTheLastSync()
         {
             SaveKeys(("loctest_sync_old", "Old", "Gammal", 1), ("loctest_sync_new", "New", "Ny", 1));
-            Sql("UPDATE MstLocalization SET CreatedOn = '2020-01-01' WHERE ResourceKey LIKE 'loctest\\_sync\\_%'");
-            Sql("UPDATE MstLocalization SET ModifiedOn = '2020-06-01' WHERE ResourceKey = 'loctest_sync_new'");
+            AppDbScalar("UPDATE MstLocalization SET CreatedOn = '2020-01-01' WHERE ResourceKey LIKE 'loctest\\_sync\\_%'");
+            AppDbScalar("UPDATE MstLocalization SET ModifiedOn = '2020-06-01' WHERE ResourceKey = 'loctest_sync_new'");
 
             List<Localization> data = new LocalizationManager().GetLocalizationData(new Dictionary<string, string>
             {
@@ -92,7 +82,7 @@ namespace eWarehouse.Tests
         public void GetColumns_GivesTheColumnsTheValuesOfGetLocalsFollow()
         {
             SaveKeys(("loctest_cols", "Box", "Låda", 0));
-            List<SelectListItem> columns = new LocalizationManager().GetColumns(new TenantHelper().GetTenantData(TestHost.Tenant));
+            List<SelectListItem> columns = new LocalizationManager().GetColumns(Db);
             List<string> values = Local("loctest_cols").ResourceValueList;
             Assert.Equal(columns.Count, values.Count);
             Assert.Equal("Låda", values[columns.FindIndex(c => c.Value == "sv-SE")]);
@@ -102,7 +92,7 @@ namespace eWarehouse.Tests
         public void UpdateLangaugeKeys_InsertsAndUpdatesKeys_KeepingTheMobileFlag()
         {
             SaveKeys(("loctest_upd_old", "Cart", "Vagn", 1));
-            Sql("DELETE FROM MstLocalization WHERE ResourceKey = 'loctest_upd_it''s'");
+            AppDbScalar("DELETE FROM MstLocalization WHERE ResourceKey = 'loctest_upd_it''s'");
 
             string counts = UpdateKeys(
                 new List<Localization> { new Localization { ResourceKey = "loctest_upd_it's", ResourceValueList = new List<string> { "It's", "Det är" } } },
@@ -121,7 +111,7 @@ namespace eWarehouse.Tests
         public void UpdateLangaugeKeys_DeletesTheListedKeys()
         {
             SaveKeys(("loctest_del_a", "A", "A", 0), ("loctest_del_b", "B", "B", 0));
-            Sql("DELETE FROM MstLocalization WHERE ResourceKey = 'loctest_del_new'");
+            AppDbScalar("DELETE FROM MstLocalization WHERE ResourceKey = 'loctest_del_new'");
 
             string counts = UpdateKeys(
                 new List<Localization> { new Localization { ResourceKey = "loctest_del_new", ResourceValueList = new List<string> { "N", "N" } } },
@@ -179,7 +169,7 @@ namespace eWarehouse.Tests
         [Fact]
         public void AddNewLangauge_AddsTheCultureAndItsColumn_AndRefusesItTwice()
         {
-            Sql("ALTER TABLE MstLocalization DROP COLUMN IF EXISTS `" + TestCulture + "`; DELETE FROM MstCulture WHERE CultureCode = '" + TestCulture + "'");
+            AppDbScalar("ALTER TABLE MstLocalization DROP COLUMN IF EXISTS `" + TestCulture + "`; DELETE FROM MstCulture WHERE CultureCode = '" + TestCulture + "'");
             try
             {
                 SaveKeys(("loctest_lang", "Gate", "Grind", 0));
@@ -188,7 +178,7 @@ namespace eWarehouse.Tests
                 Assert.Equal(1, manager.AddNewLangauge("TS", "ts", TestCulture, "Test language", "loctest", TestHost.Tenant));
                 Assert.Equal(2, manager.AddNewLangauge("TS", "ts", TestCulture, "Test language", "loctest", TestHost.Tenant));
 
-                List<SelectListItem> columns = manager.GetColumns(new TenantHelper().GetTenantData(TestHost.Tenant));
+                List<SelectListItem> columns = manager.GetColumns(Db);
                 Assert.Equal(columns.FindIndex(c => c.Value == "sv-SE") + 1, columns.FindIndex(c => c.Value == TestCulture));
                 Assert.Equal("Gate", manager.GetLocalization(TestCulture, TestHost.Tenant).Single(l => l.ResourceKey == "loctest_lang").ResourceValue);
 
@@ -199,7 +189,7 @@ namespace eWarehouse.Tests
             }
             finally
             {
-                Sql("ALTER TABLE MstLocalization DROP COLUMN IF EXISTS `" + TestCulture + "`; DELETE FROM MstCulture WHERE CultureCode = '" + TestCulture + "'");
+                AppDbScalar("ALTER TABLE MstLocalization DROP COLUMN IF EXISTS `" + TestCulture + "`; DELETE FROM MstCulture WHERE CultureCode = '" + TestCulture + "'");
             }
         }
     }

@@ -1,43 +1,32 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using eWarehouse.Data.Common;
 using eWarehouse.Data.Local.Models;
 using eWarehouse.Master;
 using eWarehouse.Model.Common;
 using eWarehouse.Model.Master;
 using Microsoft.AspNetCore.Mvc.Rendering;
-using MySqlConnector;
 using Newtonsoft.Json;
 using Xunit;
+using static eWarehouse.Tests.TestHost;
 
 namespace eWarehouse.Tests
 {
     // Notification setups and templates. Each test works on its own company names (NT-*, TT-*) and service-centre codes.
     public class NotificationSetupTests
     {
-        private static object Sql(string sql)
-        {
-            using (MySqlConnection connection = new MySqlConnection(new TenantHelper().GetTenantData(TestHost.Tenant).AppDbConnection))
-            {
-                connection.Open();
-                return new MySqlCommand(sql, connection).ExecuteScalar();
-            }
-        }
-
         // A user of companies 100 (W01, W02) and 200 (W10); default company 100, default service centre W01.
         private static int User(string name)
         {
-            Sql("DELETE c FROM MstCompanyAndServiceCenterDetail c JOIN MstUser u ON u.UserId = c.UserId WHERE u.UserName = '" + name + "'; DELETE FROM MstUser WHERE UserName = '" + name + "'");
-            int userId = Convert.ToInt32(Sql("INSERT INTO MstUser (UserName, RoleId, EditionID, Culture, TimeZone) VALUES ('" + name + "', 0, 1, 'en-US', 'UTC'); SELECT LAST_INSERT_ID()"));
-            Sql($"INSERT INTO MstCompanyAndServiceCenterDetail (UserId, Company, ServiceCenter, DefaultCompany, DefaultServiceCenter) VALUES ({userId}, '100', 'W01', '100', 'W01'), ({userId}, '100', 'W02', '100', 'W01'), ({userId}, '200', 'W10', '100', 'W01')");
+            int userId = NewUser(name);
+            AppDbScalar($"INSERT INTO MstCompanyAndServiceCenterDetail (UserId, Company, ServiceCenter, DefaultCompany, DefaultServiceCenter) VALUES ({userId}, '100', 'W01', '100', 'W01'), ({userId}, '100', 'W02', '100', 'W01'), ({userId}, '200', 'W10', '100', 'W01')");
             return userId;
         }
 
         private static void Clear(params string[] companies)
         {
             string list = "'" + string.Join("','", companies) + "'";
-            Sql($"DELETE a FROM TrnNotifSetupAdvanced a JOIN TrnNotifSetup s ON s.NotifSetupId = a.NotifSetupId WHERE s.Company IN ({list}); DELETE FROM TrnNotifSetup WHERE Company IN ({list}); DELETE FROM TrnNotifTemplateSetup WHERE Company IN ({list})");
+            AppDbScalar($"DELETE a FROM TrnNotifSetupAdvanced a JOIN TrnNotifSetup s ON s.NotifSetupId = a.NotifSetupId WHERE s.Company IN ({list}); DELETE FROM TrnNotifSetup WHERE Company IN ({list}); DELETE FROM TrnNotifTemplateSetup WHERE Company IN ({list})");
         }
 
         #region Notification setup
@@ -59,7 +48,7 @@ namespace eWarehouse.Tests
 
         private static int SetupId(string company)
         {
-            return Convert.ToInt32(Sql($"SELECT MAX(NotifSetupId) FROM TrnNotifSetup WHERE Company = '{company}'"));
+            return Convert.ToInt32(AppDbScalar($"SELECT MAX(NotifSetupId) FROM TrnNotifSetup WHERE Company = '{company}'"));
         }
 
         private static List<NotificationSetUp> NotifList(int userId, short moduleId, int actionId, string company, string serviceCenter, string sorting = null, string sortOrder = null, int pageIndex = 1, int pageSize = 100)
@@ -105,7 +94,7 @@ namespace eWarehouse.Tests
             Assert.Equal(("User Mails", "Forgot Password"), (userMail.ModuleName, userMail.ActionName));
 
             // A setup without a service centre does not match a service-centre filter (as in SQL) and does not break it.
-            Sql("INSERT INTO TrnNotifSetup (ModuleId, FunctionalPointId, Company, ServiceCenter, CreatedBy) VALUES (1, 14, 'NT-LIST', NULL, 'nstest')");
+            AppDbScalar("INSERT INTO TrnNotifSetup (ModuleId, FunctionalPointId, Company, ServiceCenter, CreatedBy) VALUES (1, 14, 'NT-LIST', NULL, 'nstest')");
             Assert.Equal(new[] { "W03", "W01" }, NotifList(userId, 1, 0, "NT-LIST", "'W01','W03'").Select(r => r.ServiceCenter));
         }
 
@@ -118,7 +107,7 @@ namespace eWarehouse.Tests
             manager.Save(Setup("NT-SORT-B", "NSSORTA", 1, 13));
             manager.Save(Setup("NT-SORT-C", "NSSORTC", 1, 11));
             manager.Save(Setup("NT-SORT-A", "NSSORTB", 1, 12));
-            Sql("UPDATE TrnNotifSetup SET ModifiedOn = '2024-03-01' WHERE Company = 'NT-SORT-B'; UPDATE TrnNotifSetup SET ModifiedOn = '2024-02-01' WHERE Company = 'NT-SORT-A'");
+            AppDbScalar("UPDATE TrnNotifSetup SET ModifiedOn = '2024-03-01' WHERE Company = 'NT-SORT-B'; UPDATE TrnNotifSetup SET ModifiedOn = '2024-02-01' WHERE Company = 'NT-SORT-A'");
 
             Dictionary<string, Func<NotificationSetUp, object>> keys = new Dictionary<string, Func<NotificationSetUp, object>>
             {
@@ -174,18 +163,18 @@ namespace eWarehouse.Tests
         public void Save_StoresTheSetupWithItsAdvancedRows_DefaultOnesAsAllAll()
         {
             Clear("NT-SAVE");
-            Sql("DELETE a FROM TrnNotifSetupAdvanced a JOIN TrnNotifSetup s ON s.NotifSetupId = a.NotifSetupId WHERE s.FunctionalPointId = 14 AND s.IsDefault = 1 AND s.CreatedBy = 'nstest'; DELETE FROM TrnNotifSetup WHERE FunctionalPointId = 14 AND IsDefault = 1 AND CreatedBy = 'nstest'");
+            AppDbScalar("DELETE a FROM TrnNotifSetupAdvanced a JOIN TrnNotifSetup s ON s.NotifSetupId = a.NotifSetupId WHERE s.FunctionalPointId = 14 AND s.IsDefault = 1 AND s.CreatedBy = 'nstest'; DELETE FROM TrnNotifSetup WHERE FunctionalPointId = 14 AND IsDefault = 1 AND CreatedBy = 'nstest'");
             NotificationSetUpManager manager = TestHost.NotificationSetUpManager();
 
             NotificationSetUp saved = manager.Save(Setup("NT-SAVE", "W02", 1, 12));
             Assert.False(saved.ChkDuplicateRecord);
             Assert.NotNull(saved.FunctionalPointSendToMapping);
             int id = SetupId("NT-SAVE");
-            Assert.Equal("W02|12|ops@example.com|0", Sql($"SELECT CONCAT(ServiceCenter, '|', FunctionalPointId, '|', EmailGenTo, '|', IsDelete) FROM TrnNotifSetup WHERE NotifSetupId = {id}"));
-            Assert.Equal("2:1:0,3:0:1", Sql($"SELECT GROUP_CONCAT(SendToId, ':', Email, ':', Sms ORDER BY SendToId) FROM TrnNotifSetupAdvanced WHERE NotifSetupId = {id}"));
+            Assert.Equal("W02|12|ops@example.com|0", AppDbScalar($"SELECT CONCAT(ServiceCenter, '|', FunctionalPointId, '|', EmailGenTo, '|', IsDelete) FROM TrnNotifSetup WHERE NotifSetupId = {id}"));
+            Assert.Equal("2:1:0,3:0:1", AppDbScalar($"SELECT GROUP_CONCAT(SendToId, ':', Email, ':', Sms ORDER BY SendToId) FROM TrnNotifSetupAdvanced WHERE NotifSetupId = {id}"));
 
             manager.Save(Setup("NT-SAVE", "W01", 1, 14, isDefault: true));
-            Assert.Equal("All|All", Sql("SELECT CONCAT(Company, '|', ServiceCenter) FROM TrnNotifSetup WHERE FunctionalPointId = 14 AND IsDefault = 1 AND CreatedBy = 'nstest' AND IsDelete = 0"));
+            Assert.Equal("All|All", AppDbScalar("SELECT CONCAT(Company, '|', ServiceCenter) FROM TrnNotifSetup WHERE FunctionalPointId = 14 AND IsDefault = 1 AND CreatedBy = 'nstest' AND IsDelete = 0"));
         }
 
         [Fact]
@@ -193,7 +182,7 @@ namespace eWarehouse.Tests
         {
             int userId = User("nstest_dup");
             Clear("NT-DUP");
-            Sql("DELETE a FROM TrnNotifSetupAdvanced a JOIN TrnNotifSetup s ON s.NotifSetupId = a.NotifSetupId WHERE s.FunctionalPointId = 13 AND s.IsDefault = 1 AND s.CreatedBy = 'nstest'; DELETE FROM TrnNotifSetup WHERE FunctionalPointId = 13 AND IsDefault = 1 AND CreatedBy = 'nstest'");
+            AppDbScalar("DELETE a FROM TrnNotifSetupAdvanced a JOIN TrnNotifSetup s ON s.NotifSetupId = a.NotifSetupId WHERE s.FunctionalPointId = 13 AND s.IsDefault = 1 AND s.CreatedBy = 'nstest'; DELETE FROM TrnNotifSetup WHERE FunctionalPointId = 13 AND IsDefault = 1 AND CreatedBy = 'nstest'");
             NotificationSetUpManager manager = TestHost.NotificationSetUpManager();
             manager.Save(Setup("NT-DUP", "W01", 1, 12));
 
@@ -204,9 +193,9 @@ namespace eWarehouse.Tests
             Assert.Equal("12", duplicate.Actions.Single(a => a.Selected).Value);
             Assert.Equal(new[] { "100", "200" }, duplicate.Companies.Select(c => c.Value));
             Assert.True(duplicate.SendToList.Single(s => s.Value == "5").Disabled);
-            Assert.Equal(1L, Sql("SELECT COUNT(*) FROM TrnNotifSetup WHERE Company = 'NT-DUP' AND IsDelete = 0"));
+            Assert.Equal(1L, AppDbScalar("SELECT COUNT(*) FROM TrnNotifSetup WHERE Company = 'NT-DUP' AND IsDelete = 0"));
 
-            Assert.Null(Sql("SELECT NotifSetupId FROM TrnNotifSetup WHERE FunctionalPointId = 13 AND IsDefault = 1 AND IsDelete = 0"));
+            Assert.Null(AppDbScalar("SELECT NotifSetupId FROM TrnNotifSetup WHERE FunctionalPointId = 13 AND IsDefault = 1 AND IsDelete = 0"));
             Assert.False(manager.Save(Setup("NT-DUP", "W01", 1, 13, isDefault: true)).ChkDuplicateRecord);
             Assert.True(manager.Save(Setup("NT-DUP-OTHER", "W10", 1, 13, isDefault: true)).ChkDuplicateRecord);
         }
@@ -251,7 +240,7 @@ namespace eWarehouse.Tests
             NotificationSetUp stored = EditSetup(userId, model.NotifSetUpId);
             Assert.Equal(("lead@example.com", "4", "NT-UPD"), (stored.EmailGenTo, stored.CountryCodes.Single(c => c.Selected).Value, stored.Company));
             Assert.Equal(new[] { (2, false, true, false, (string)null), (3, false, false, true, "10:30") }, stored.ListNotifAdv.Select(a => (a.SendToId, a.Email, a.Push, a.SMS, a.SMSTime)));
-            Assert.Equal("nstest2", Sql($"SELECT MAX(ModifiedBy) FROM TrnNotifSetupAdvanced WHERE NotifSetupId = {model.NotifSetUpId}"));
+            Assert.Equal("nstest2", AppDbScalar($"SELECT MAX(ModifiedBy) FROM TrnNotifSetupAdvanced WHERE NotifSetupId = {model.NotifSetUpId}"));
 
             model.NotifSetUpId = -1;
             Assert.Null(manager.Update(model));
@@ -291,8 +280,8 @@ namespace eWarehouse.Tests
             manager.Delete(new Dictionary<string, string> { ["TenantCode"] = TestHost.Tenant, ["NotifSetUpId"] = id.ToString(), ["DeleteDate"] = "2024-06-01 12:00:00" });
 
             Assert.Equal(0, NotifList(userId, 1, 0, "NT-DEL", "0").Single().TotalCount);
-            Assert.Equal("1|2024-06-01 12:00:00", Sql($"SELECT CONCAT(IsDelete, '|', ModifiedOn) FROM TrnNotifSetup WHERE NotifSetupId = {id}"));
-            Assert.Equal("1,1", Sql($"SELECT GROUP_CONCAT(IsDelete) FROM TrnNotifSetupAdvanced WHERE NotifSetupId = {id}"));
+            Assert.Equal("1|2024-06-01 12:00:00", AppDbScalar($"SELECT CONCAT(IsDelete, '|', ModifiedOn) FROM TrnNotifSetup WHERE NotifSetupId = {id}"));
+            Assert.Equal("1,1", AppDbScalar($"SELECT GROUP_CONCAT(IsDelete) FROM TrnNotifSetupAdvanced WHERE NotifSetupId = {id}"));
             Assert.False(manager.Save(Setup("NT-DEL", "W01", 1, 11)).ChkDuplicateRecord);
         }
 
@@ -311,7 +300,7 @@ namespace eWarehouse.Tests
 
         private static int TemplateId(string company)
         {
-            return Convert.ToInt32(Sql($"SELECT MAX(TemplateSetupId) FROM TrnNotifTemplateSetup WHERE Company = '{company}'"));
+            return Convert.ToInt32(AppDbScalar($"SELECT MAX(TemplateSetupId) FROM TrnNotifTemplateSetup WHERE Company = '{company}'"));
         }
 
         private static List<TemplateSetUp> TemplateList(int userId, short moduleId, int actionId, string type, string company, string serviceCenter, string sorting = null, string sortOrder = null, int pageIndex = 1, int pageSize = 100)
@@ -389,7 +378,7 @@ namespace eWarehouse.Tests
             Assert.False(manager.Save(Template("TT-SAVE", "W01", 1, 12, "email", deviceId: 2)).ChkDuplicateRecord);
             Assert.False(manager.Save(Template("TT-SAVE", "W01", 1, 12, "Push", deviceId: 2)).ChkDuplicateRecord);
 
-            Assert.Equal("email:0,Push:2", Sql("SELECT GROUP_CONCAT(Type, ':', DeviceId ORDER BY TemplateSetupId) FROM TrnNotifTemplateSetup WHERE Company = 'TT-SAVE'"));
+            Assert.Equal("email:0,Push:2", AppDbScalar("SELECT GROUP_CONCAT(Type, ':', DeviceId ORDER BY TemplateSetupId) FROM TrnNotifTemplateSetup WHERE Company = 'TT-SAVE'"));
         }
 
         [Fact]
@@ -409,7 +398,7 @@ namespace eWarehouse.Tests
             Assert.NotNull(duplicate.FunctionalPointSendToMapping);
 
             Assert.False(manager.Save(Template("TT-DUP", "W01", 1, 11, "email", "sv-SE")).ChkDuplicateRecord);
-            Assert.Equal(2L, Sql("SELECT COUNT(*) FROM TrnNotifTemplateSetup WHERE Company = 'TT-DUP'"));
+            Assert.Equal(2L, AppDbScalar("SELECT COUNT(*) FROM TrnNotifTemplateSetup WHERE Company = 'TT-DUP'"));
         }
 
         [Fact]
@@ -491,7 +480,7 @@ namespace eWarehouse.Tests
             manager.Delete(new Dictionary<string, string> { ["TenantCode"] = TestHost.Tenant, ["TemplateSetUpId"] = id.ToString(), ["DeleteDate"] = "2024-06-01 12:00:00" });
 
             Assert.Equal(0, TemplateList(userId, 1, 0, "", "TT-DEL", "0").Single().TotalCount);
-            Assert.Equal("1|2024-06-01 12:00:00", Sql($"SELECT CONCAT(IsDelete, '|', ModifiedOn) FROM TrnNotifTemplateSetup WHERE TemplateSetupId = {id}"));
+            Assert.Equal("1|2024-06-01 12:00:00", AppDbScalar($"SELECT CONCAT(IsDelete, '|', ModifiedOn) FROM TrnNotifTemplateSetup WHERE TemplateSetupId = {id}"));
         }
 
         #endregion

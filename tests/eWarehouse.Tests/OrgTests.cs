@@ -1,29 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using eWarehouse.Data.Common;
 using eWarehouse.Master;
 using eWarehouse.Model.Common;
 using eWarehouse.Model.Master;
 using eWarehouse.Model.User;
-using MySqlConnector;
 using Newtonsoft.Json;
 using Xunit;
+using static eWarehouse.Tests.TestHost;
 
 namespace eWarehouse.Tests
 {
     // Roles, companies, service centres and employees. ERP company 300 (W20 Helsinki, W21 Tampere, W22 Oulu) is these tests' own.
     public class OrgTests
     {
-        private static object Sql(string sql)
-        {
-            using (MySqlConnection connection = new MySqlConnection(new TenantHelper().GetTenantData(TestHost.Tenant).AppDbConnection))
-            {
-                connection.Open();
-                return new MySqlCommand(sql, connection).ExecuteScalar();
-            }
-        }
-
         // A request with the tenant and the given name/value pairs.
         private static Dictionary<string, string> Req(params object[] pairs)
         {
@@ -33,21 +23,15 @@ namespace eWarehouse.Tests
             return request;
         }
 
-        private static int User(string name, int roleId = 0)
-        {
-            Sql($"DELETE c FROM MstCompanyAndServiceCenterDetail c JOIN MstUser u ON u.UserId = c.UserId WHERE u.UserName = '{name}'; DELETE FROM MstUser WHERE UserName = '{name}'");
-            return Convert.ToInt32(Sql($"INSERT INTO MstUser (UserName, RoleId, EditionID, Culture, TimeZone) VALUES ('{name}', {roleId}, 1, 'en-US', 'UTC'); SELECT LAST_INSERT_ID()"));
-        }
-
         private static void Map(int userId, string company, string serviceCenter, string defaultServiceCenter)
         {
-            Sql($"INSERT INTO MstCompanyAndServiceCenterDetail (UserId, Company, ServiceCenter, DefaultCompany, DefaultServiceCenter) VALUES ({userId}, '{company}', '{serviceCenter}', '{company}', '{defaultServiceCenter}')");
+            AppDbScalar($"INSERT INTO MstCompanyAndServiceCenterDetail (UserId, Company, ServiceCenter, DefaultCompany, DefaultServiceCenter) VALUES ({userId}, '{company}', '{serviceCenter}', '{company}', '{defaultServiceCenter}')");
         }
 
         // Menus 9901 > 9902 > 9903 (parent > child).
         private static void Menus()
         {
-            Sql("DELETE FROM MstRoleMenu WHERE RoleMenuId IN (9901, 9902, 9903); INSERT INTO MstRoleMenu (RoleMenuId, RoleMenuCode, RoleMenuDescription, ParentId) VALUES " +
+            AppDbScalar("DELETE FROM MstRoleMenu WHERE RoleMenuId IN (9901, 9902, 9903); INSERT INTO MstRoleMenu (RoleMenuId, RoleMenuCode, RoleMenuDescription, ParentId) VALUES " +
                 "(9901, 'orgtest-stock', 'Stock', NULL), (9902, 'orgtest-receiving', 'Receiving', 9901), (9903, 'orgtest-putaway', 'Put away', 9902)");
         }
 
@@ -58,7 +42,7 @@ namespace eWarehouse.Tests
 
         private static int SaveRole(string name, params RoleAuthorization[] authorizations)
         {
-            Sql($"DELETE a FROM MstRoleAuthorization a JOIN MstRole r ON r.RoleId = a.RoleId WHERE r.RoleName LIKE '{name}%'; DELETE FROM MstRole WHERE RoleName LIKE '{name}%'");
+            AppDbScalar($"DELETE a FROM MstRoleAuthorization a JOIN MstRole r ON r.RoleId = a.RoleId WHERE r.RoleName LIKE '{name}%'; DELETE FROM MstRole WHERE RoleName LIKE '{name}%'");
             return TestHost.RoleManager().Save(RoleData(new Role { RoleName = name, RoleDescription = "Receiving clerks", CreatedBy = "orgtest" }, authorizations));
         }
 
@@ -91,14 +75,14 @@ namespace eWarehouse.Tests
 
             Assert.True(manager.Delete(roleId, TestHost.Tenant));
             Assert.Empty(manager.GetAllRole(TestHost.Tenant, 1, 10, "orgtest-life", null, null, false));
-            Assert.Equal(1, Convert.ToInt32(Sql("SELECT IsDelete FROM MstRole WHERE RoleId = " + roleId)));
+            Assert.Equal(1, Convert.ToInt32(AppDbScalar("SELECT IsDelete FROM MstRole WHERE RoleId = " + roleId)));
         }
 
         [Fact]
         public void GetAllRole_SearchesSortsByEveryKeyPages_AndShowsSystemRolesToSuperAdminsOnly()
         {
-            Sql("DELETE FROM MstRole WHERE RoleName LIKE 'orgtest-list%'; INSERT INTO MstRole (RoleId, RoleName, RoleDescription, IsSysRole, CreatedOn) VALUES (-901, 'orgtest-list-sys', 'System', 1, '2020-01-04')");
-            Sql("INSERT INTO MstRole (RoleName, RoleDescription, CreatedOn, ModifiedOn) VALUES ('orgtest-list-b', 'Alpha orgtest-marker', '2020-01-02', '2021-01-01'), " +
+            AppDbScalar("DELETE FROM MstRole WHERE RoleName LIKE 'orgtest-list%'; INSERT INTO MstRole (RoleId, RoleName, RoleDescription, IsSysRole, CreatedOn) VALUES (-901, 'orgtest-list-sys', 'System', 1, '2020-01-04')");
+            AppDbScalar("INSERT INTO MstRole (RoleName, RoleDescription, CreatedOn, ModifiedOn) VALUES ('orgtest-list-b', 'Alpha orgtest-marker', '2020-01-02', '2021-01-01'), " +
                 "('orgtest-list-a', 'Charlie', '2020-01-03', '2021-01-03'), ('orgtest-list-c', 'Bravo', '2020-01-01', '2021-01-02')");
             RoleManager manager = TestHost.RoleManager();
             Func<string, string, string> names = (sortBy, order) => string.Join(",", manager.GetAllRole(TestHost.Tenant, 0, 0, "orgtest-list", sortBy, order, false).Select(r => r.RoleName.Substring(13)));
@@ -123,14 +107,14 @@ namespace eWarehouse.Tests
         public void Delete_IsRefusedWhileALiveUserHoldsTheRole_AndCheckDuplicateRoleSeesLiveNamesOnly()
         {
             int roleId = SaveRole("orgtest-inuse");
-            int userId = User("orgtest-inuse-user", roleId);
+            int userId = NewUser("orgtest-inuse-user", roleId);
             Func<string, bool> taken = name => TestHost.RoleManager().CheckDuplicateRole(Req("Role", name));
             Assert.True(taken("orgtest-inuse"));
             Assert.False(taken("orgtest-inuse-other"));
 
             Assert.False(TestHost.RoleManager().Delete(roleId, TestHost.Tenant));
             Assert.Single(TestHost.RoleManager().GetAllRole(TestHost.Tenant, 1, 10, "orgtest-inuse", null, null, false));
-            Sql("UPDATE MstUser SET IsDelete = 1 WHERE UserId = " + userId);
+            AppDbScalar("UPDATE MstUser SET IsDelete = 1 WHERE UserId = " + userId);
             Assert.True(TestHost.RoleManager().Delete(roleId, TestHost.Tenant));
             Assert.False(taken("orgtest-inuse"));
         }
@@ -161,14 +145,14 @@ namespace eWarehouse.Tests
             Assert.Equal("orgtest-auth", authorizations[0].RoleName);
             Assert.True(authorizations[1].Authorize && authorizations[1].ParentId == 9902);
 
-            Sql("UPDATE MstRole SET IsActive = 0 WHERE RoleId = " + roleId);
+            AppDbScalar("UPDATE MstRole SET IsActive = 0 WHERE RoleId = " + roleId);
             Assert.Empty(TestHost.RoleAuthorizationManager().GetRoleAuthorizations(Req("RoleId", roleId)));
         }
 
         [Fact]
         public void GetCompanyByUser_AddsTheLoggedInUsersCompanies_OrAllForAnAdmin_WhenEditingAUser()
         {
-            int userId = User("orgtest-comp-user"), loggedIn = User("orgtest-comp-editor");
+            int userId = NewUser("orgtest-comp-user"), loggedIn = NewUser("orgtest-comp-editor");
             Map(userId, "300", "W20", "W20");
             Map(userId, "300", "W21", "W20");
             Map(loggedIn, "200", "W10", "W10");
@@ -185,7 +169,7 @@ namespace eWarehouse.Tests
         [Fact]
         public void GetServiceCenterList_GivesErpNamesAndTheDefault_AndEveryMappedCentreToAnAdminInAppSettings()
         {
-            int userId = User("orgtest-sc-user"), other = User("orgtest-sc-other");
+            int userId = NewUser("orgtest-sc-user"), other = NewUser("orgtest-sc-other");
             Map(userId, "300", "W21", "W21");
             Map(userId, "300", "W20", "W21");
             Map(other, "300", "W22", "W22");
@@ -200,7 +184,7 @@ namespace eWarehouse.Tests
         [Fact]
         public void GetServiceCentersByUser_GivesTheCompanyCentres_PlusTheLoggedInUsersWhenEditingAUser()
         {
-            int userId = User("orgtest-scu-user"), loggedIn = User("orgtest-scu-editor");
+            int userId = NewUser("orgtest-scu-user"), loggedIn = NewUser("orgtest-scu-editor");
             Map(userId, "300", "W20", "W20");
             Map(userId, "100", "W01", "W20");
             Map(loggedIn, "300", "W22", "W22");
@@ -218,8 +202,8 @@ namespace eWarehouse.Tests
         [Fact]
         public void GetDefaultCompSerCenterUser_GivesMappingsErpCompaniesAndVendors_AndBringsAValueThatDiffersFromTheErpInLine()
         {
-            Sql("DELETE FROM MstApplicationConfiguration WHERE Company = '300'");
-            int userId = User("orgtest-def-user");
+            AppDbScalar("DELETE FROM MstApplicationConfiguration WHERE Company = '300'");
+            int userId = NewUser("orgtest-def-user");
             Map(userId, "300", "W20", "W20");
             ComServCentrManager manager = TestHost.ComServCentrManager();
 
@@ -231,24 +215,24 @@ namespace eWarehouse.Tests
             Assert.Equal("2", model.listAppConfig.Single(c => c.Key == "eWarehouseBranchTransferReceiptParam").Value);
 
             const string keys = "('eWarehousePutAwayParam', 'AllowOrderReceivingProcess', 'eWarehouseCycleCountParam', 'eWarehouseLocationTransferParam')";
-            Sql("UPDATE MstApplicationConfiguration SET Value = CASE `Key` WHEN 'eWarehousePutAwayParam' THEN '4' WHEN 'eWarehouseCycleCountParam' THEN '1' ELSE 'false' END WHERE Company = '300' AND `Key` IN " + keys);
+            AppDbScalar("UPDATE MstApplicationConfiguration SET Value = CASE `Key` WHEN 'eWarehousePutAwayParam' THEN '4' WHEN 'eWarehouseCycleCountParam' THEN '1' ELSE 'false' END WHERE Company = '300' AND `Key` IN " + keys);
             model = manager.GetDefaultCompSerCenterUser(Req("UserId", userId, "Company", "300"));
             Assert.True(model.IsPutAwayUpdated && model.IsCycleCountUpdated && model.IsLocationTransferUpdated);
             Assert.False(model.IsPutAwayShippingUpdated || model.IsBranchTransferIssueUpdated || model.IsBranchTransferReceiptUpdated);
             Assert.Equal("2,true,3,true", string.Join(",", new[] { "eWarehousePutAwayParam", "AllowOrderReceivingProcess", "eWarehouseCycleCountParam", "eWarehouseLocationTransferParam" }
                 .Select(k => model.listAppConfig.Single(c => c.Key == k).Value)));
-            Assert.Equal("2,3,true,true", Sql("SELECT GROUP_CONCAT(Value ORDER BY Value) FROM MstApplicationConfiguration WHERE Company = '300' AND `Key` IN " + keys));
+            Assert.Equal("2,3,true,true", AppDbScalar("SELECT GROUP_CONCAT(Value ORDER BY Value) FROM MstApplicationConfiguration WHERE Company = '300' AND `Key` IN " + keys));
             Assert.False(manager.GetDefaultCompSerCenterUser(Req("UserId", userId, "Company", "300")).IsPutAwayUpdated);
         }
 
         [Fact]
         public void GetSCByUser_FiltersByPrefixAndPagesByScRecordCount()
         {
-            int userId = User("orgtest-page-user");
+            int userId = NewUser("orgtest-page-user");
             foreach (string sc in new[] { "W20", "W21", "W22" })
                 Map(userId, "300", sc, "W21");
             Func<string, string, ServiceCenterList> page = (prefix, pageNo) => TestHost.ComServCentrManager().GetSCByUser(Req("UserId", userId, "Company", "300", "Prefix", prefix, "PageNo", pageNo));
-            Sql("UPDATE MstApplicationConfiguration SET Value = '2' WHERE Company = 'all' AND `Key` = 'ScRecordCount'");
+            AppDbScalar("UPDATE MstApplicationConfiguration SET Value = '2' WHERE Company = 'all' AND `Key` = 'ScRecordCount'");
             try
             {
                 ServiceCenterList second = page("", "2");
@@ -259,15 +243,15 @@ namespace eWarehouse.Tests
             }
             finally
             {
-                Sql("UPDATE MstApplicationConfiguration SET Value = '10' WHERE Company = 'all' AND `Key` = 'ScRecordCount'");
+                AppDbScalar("UPDATE MstApplicationConfiguration SET Value = '10' WHERE Company = 'all' AND `Key` = 'ScRecordCount'");
             }
         }
 
         // Company 300: users b (default W20) at W21 and W20, a (default W21) at W21, c at W22.
         private static void MappedUsers()
         {
-            Sql("DELETE FROM MstCompanyAndServiceCenterDetail WHERE Company = '300'");
-            int b = User("orgtest-map-b"), a = User("orgtest-map-a"), c = User("orgtest-map-c");
+            AppDbScalar("DELETE FROM MstCompanyAndServiceCenterDetail WHERE Company = '300'");
+            int b = NewUser("orgtest-map-b"), a = NewUser("orgtest-map-a"), c = NewUser("orgtest-map-c");
             Map(b, "300", "W21", "W20");
             Map(b, "300", "W20", "W20");
             Map(a, "300", "W21", "W21");
@@ -294,22 +278,22 @@ namespace eWarehouse.Tests
         public void DeactivateServiceCenter_DeactivatesMappingsImagesNotificationAndTemplateSetupsOfThatCentreOnly()
         {
             MappedUsers();
-            object setupAtW21 = Sql("DELETE FROM MstEmployeeImage WHERE Company = '300'; DELETE FROM TrnNotifSetup WHERE Company = '300'; DELETE FROM TrnNotifTemplateSetup WHERE Company = '300'; " +
+            object setupAtW21 = AppDbScalar("DELETE FROM MstEmployeeImage WHERE Company = '300'; DELETE FROM TrnNotifSetup WHERE Company = '300'; DELETE FROM TrnNotifTemplateSetup WHERE Company = '300'; " +
                 "INSERT INTO MstEmployeeImage (EmployeeCode, Company, ServiceCenter) VALUES ('orgtest1', '300', 'W21'), ('orgtest2', '300', 'W20'); " +
                 "INSERT INTO TrnNotifTemplateSetup (ModuleId, FunctionalPointNo, Company, ServiceCenter, SendToId, DeviceId) VALUES (1, 1, '300', 'W21', 1, 1), (1, 1, '300', 'W20', 1, 1); " +
                 "INSERT INTO TrnNotifSetup (ModuleId, FunctionalPointId, Company, ServiceCenter) VALUES (1, 1, '300', 'W20'), (1, 1, '300', 'W21'); SELECT LAST_INSERT_ID() + 1");
-            Sql("INSERT INTO TrnNotifSetupAdvanced (NotifSetupId, SendToId) VALUES (" + setupAtW21 + ", 1)");
+            AppDbScalar("INSERT INTO TrnNotifSetupAdvanced (NotifSetupId, SendToId) VALUES (" + setupAtW21 + ", 1)");
 
             Assert.Equal(4, TestHost.DeactivateServiceCenterManager().DeactivateServiceCenter(new Dictionary<string, object>
             {
                 ["TenantCode"] = TestHost.Tenant, ["Company"] = "300", ["ServiceCenter"] = "W21", ["FailedServiceCenters"] = "", ["SuccessServiceCenters"] = ""
             }));
-            Func<string, string, string> states = (table, flag) => Convert.ToString(Sql($"SELECT GROUP_CONCAT(ServiceCenter, ':', {flag} ORDER BY ServiceCenter) FROM {table} WHERE Company = '300'"));
+            Func<string, string, string> states = (table, flag) => Convert.ToString(AppDbScalar($"SELECT GROUP_CONCAT(ServiceCenter, ':', {flag} ORDER BY ServiceCenter) FROM {table} WHERE Company = '300'"));
             Assert.Equal("W20:0,W21:1,W21:1,W22:0", states("MstCompanyAndServiceCenterDetail", "IsDelete"));
             Assert.Equal("W20:1,W21:0", states("MstEmployeeImage", "IsActive"));
             Assert.Equal("W20:0,W21:1", states("TrnNotifSetup", "IsDelete"));
             Assert.Equal("W20:0,W21:1", states("TrnNotifTemplateSetup", "IsDelete"));
-            Assert.Equal(1, Convert.ToInt32(Sql("SELECT IsDelete FROM TrnNotifSetupAdvanced WHERE NotifSetupId = " + setupAtW21)));
+            Assert.Equal(1, Convert.ToInt32(AppDbScalar("SELECT IsDelete FROM TrnNotifSetupAdvanced WHERE NotifSetupId = " + setupAtW21)));
         }
 
         [Fact]

@@ -2,43 +2,26 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Threading;
-using eWarehouse.Data.Common;
 using eWarehouse.Master;
 using eWarehouse.Model.Application;
 using eWarehouse.Model.Common;
 using eWarehouse.Model.Master;
 using eWarehouse.Model.Transaction;
-using MySqlConnector;
 using Xunit;
+using static eWarehouse.Tests.TestHost;
 
 namespace eWarehouse.Tests
 {
     public class ReceivingTests
     {
         private const int UserId = 6006;
-        private static readonly TenantData Db = new TenantHelper().GetTenantData(TestHost.Tenant);
-
-        private static DataTable Sql(string connectionString, string sql)
-        {
-            using (MySqlConnection connection = new MySqlConnection(connectionString))
-            {
-                connection.Open();
-                using (MySqlDataReader reader = new MySqlCommand(sql, connection).ExecuteReader())
-                {
-                    DataTable table = new DataTable();
-                    table.Load(reader);
-                    return table;
-                }
-            }
-        }
 
         // ERP rows named after the tag (company 100): parts P1, P2 (warehouse W01), P3 (W02); bins B1, B10 (W01), B2 (W02);
         // purchase order PO to W01 from vendor V (line 10: 8 of P1 open, line 20: P2 fully received), vendor part VP1 = P1;
         // inbound branch transfer BT from W02 to W01 (3 of P2).
         private static void Seed(string tag)
         {
-            Sql(Db.ErpDbConnection, $@"DELETE FROM ErpPart WHERE Part LIKE '{tag}-%'; DELETE FROM ErpBin WHERE Location LIKE '{tag}-%';
+            Query(Db.ErpDbConnection, $@"DELETE FROM ErpPart WHERE Part LIKE '{tag}-%'; DELETE FROM ErpBin WHERE Location LIKE '{tag}-%';
                 DELETE FROM ErpItemWarehouse WHERE Part LIKE '{tag}-%'; DELETE FROM ErpVendorPartMapping WHERE Vendor LIKE '{tag}-%';
                 DELETE FROM ErpPurchaseOrder WHERE OrderNo LIKE '{tag}-%'; DELETE FROM ErpPurchaseOrderLine WHERE OrderNo LIKE '{tag}-%';
                 DELETE FROM ErpInboundTransfer WHERE OrderNo LIKE '{tag}-%'; DELETE FROM ErpInboundTransferLine WHERE OrderNo LIKE '{tag}-%';
@@ -53,11 +36,6 @@ namespace eWarehouse.Tests
                 INSERT INTO ErpInboundTransferLine VALUES (100, '{tag}-BT', 10, '{tag}-P2', 3, 0);");
         }
 
-        private static ApplicationData AppData(int transactionTypeId)
-        {
-            return new ApplicationData { TenantCode = TestHost.Tenant, Culture = "en-US", UserId = UserId.ToString(), TransactionTypeId = transactionTypeId.ToString() };
-        }
-
         private static Transaction NewTransaction(string data)
         {
             return new Transaction { UserId = UserId, TransactionTypeId = 1, Company = 100, Warehouse = "W01", TransactionData = data, PartsCount = 1, CreatedBy = "rcvtest" };
@@ -66,24 +44,6 @@ namespace eWarehouse.Tests
         private static List<ReceiptLinesReq> Lines(string orderNo, string fromWarehouse, params (string Part, string Bin)[] lines)
         {
             return lines.Select(l => new ReceiptLinesReq { OrderNo = orderNo, Part = l.Part, BinLocation = l.Bin, ReceiptQty = 1, FinalReceipt = "false", FromWarehouse = fromWarehouse }).ToList();
-        }
-
-        // The integrator's record of a posted transaction, waited for (the post is fire-and-forget): the transaction row and its failed lines.
-        private static (DataRow Outcome, DataTable Failed) WaitForOutcome(string transactionOrderNo)
-        {
-            for (int i = 0; i < 50; i++)
-            {
-                DataTable outcome = Sql(Db.ErpDbConnection, $"SELECT * FROM IntegratorTransaction WHERE TransactionOrderNo = '{transactionOrderNo}'");
-                if (outcome.Rows.Count > 0)
-                    return (outcome.Rows[0], Sql(Db.ErpDbConnection, $"SELECT Part, ErrrorMessage FROM IntegratorFailedLine WHERE TransactionOrderNo = '{transactionOrderNo}'"));
-                Thread.Sleep(100);
-            }
-            throw new TimeoutException("The integrator recorded nothing for " + transactionOrderNo);
-        }
-
-        private static DataRow TransactionRow(string transactionOrderNo)
-        {
-            return Sql(Db.AppDbConnection, $"SELECT * FROM TrnTransaction WHERE TransactionOrderNo = '{transactionOrderNo}'").Rows[0];
         }
 
         #region Purchase receiving
@@ -134,7 +94,7 @@ namespace eWarehouse.Tests
             TestHost.Integrator();
             RetrieveReceiptLinesResponse response = TestHost.PurchaseReceivingManager().GetReceiptLines(new RetrieveReceiptLinesRequest
             {
-                ApplicationData = AppData(1), CompanyNo = 100, BCIReceipt = new RetrieveReceiptLinesRoot { Warehouse = "W01", OrderNo = "RCRL-PO" }
+                ApplicationData = AppData(UserId, 1), CompanyNo = 100, BCIReceipt = new RetrieveReceiptLinesRoot { Warehouse = "W01", OrderNo = "RCRL-PO" }
             });
             ReceiptLinesResult receipt = response.SubmitRetrieveReceiptLinesResponse.BCIReceipt;
             Assert.Empty(response.Message);
@@ -149,7 +109,7 @@ namespace eWarehouse.Tests
             Seed("RCRE");
             TestHost.Integrator();
             PurchaseReceivingManager manager = TestHost.PurchaseReceivingManager();
-            RetrieveReceiptLinesRequest request = new RetrieveReceiptLinesRequest { ApplicationData = AppData(1), CompanyNo = 100, BCIReceipt = new RetrieveReceiptLinesRoot { Warehouse = "W01", OrderNo = "RCRE-NONE" } };
+            RetrieveReceiptLinesRequest request = new RetrieveReceiptLinesRequest { ApplicationData = AppData(UserId, 1), CompanyNo = 100, BCIReceipt = new RetrieveReceiptLinesRoot { Warehouse = "W01", OrderNo = "RCRE-NONE" } };
             Assert.Equal(new[] { "NoData" }, manager.GetReceiptLines(request).Message);
             request.BCIReceipt = new RetrieveReceiptLinesRoot { Warehouse = "W02", OrderNo = "RCRE-PO" };
             RetrieveReceiptLinesResponse response = manager.GetReceiptLines(request);
@@ -164,7 +124,7 @@ namespace eWarehouse.Tests
             TestHost.Integrator();
             ConfirmReceiptLinesRespons response = TestHost.PurchaseReceivingManager().ConfirmReceiptLines(new ConfirmReceiptLinesRequest
             {
-                ApplicationData = AppData(1), TransactionData = new TransactionData { Warehouse = "W01", PartsCount = 2 }, CompanyNo = 100, ApplicationUser = "rcvtest",
+                ApplicationData = AppData(UserId, 1), TransactionData = TxData(2), CompanyNo = 100, ApplicationUser = "rcvtest",
                 BCIReceipt = new ReceiptLinesRoot { ReceiptLines = Lines("RCCF-PO", null, ("RCCF-P1", "RCCF-B1"), ("RCCF-P1", "RCCF-NOBIN")) }
             });
             Assert.StartsWith("WY", response.TransactionOrderNo);
@@ -195,7 +155,7 @@ namespace eWarehouse.Tests
             Transaction resubmit = NewTransaction("{\"retry\":1}");
             resubmit.TransactionId = manager.GetTransactionDetail(TestHost.Tenant, parentNo).TransactionId;
             Assert.Equal("", manager.InsertUpdateTransaction(TestHost.Tenant, resubmit));
-            Sql(Db.AppDbConnection, $"UPDATE TrnTransaction SET TransactionStatus = 'Failed', SuccessCount = 0, FailureCount = 1 WHERE TransactionId = {resubmit.TransactionId}");
+            AppDbScalar($"UPDATE TrnTransaction SET TransactionStatus = 'Failed', SuccessCount = 0, FailureCount = 1 WHERE TransactionId = {resubmit.TransactionId}");
             string childNo = manager.InsertUpdateTransaction(TestHost.Tenant, resubmit);
             Assert.StartsWith("WY", childNo);
             DataRow child = TransactionRow(childNo);
@@ -282,7 +242,7 @@ namespace eWarehouse.Tests
             TestHost.Integrator();
             RetrieveBranchTransferReceiptLinesResponse response = TestHost.BranchTransferReceiptManager().GetBranchTransferReceiptLines(new RetrieveBranchTransferReceiptLinesRequest
             {
-                ApplicationData = AppData(5), CompanyNo = 100, BCIReceipt = new RetrieveReceiptLinesRoot { Warehouse = "W01", OrderNo = "RCBR-BT" }
+                ApplicationData = AppData(UserId, 5), CompanyNo = 100, BCIReceipt = new RetrieveReceiptLinesRoot { Warehouse = "W01", OrderNo = "RCBR-BT" }
             });
             Assert.Empty(response.Message);
             Assert.Equal(1, response.SubmitRetrieveReceiptLinesResponse.BCIReceipt.TotalOrderLines);
@@ -297,12 +257,12 @@ namespace eWarehouse.Tests
             TestHost.Integrator();
             ConfirmBranchTransferReceiptLinesRespons response = TestHost.BranchTransferReceiptManager().ConfirmBranchTransferReceiptLines(new ConfirmBranchTransferReceiptLinesRequest
             {
-                ApplicationData = AppData(5), TransactionData = new TransactionData { Warehouse = "W01", PartsCount = 2 }, CompanyNo = 100, ApplicationUser = "rcvtest",
+                ApplicationData = AppData(UserId, 5), TransactionData = TxData(2), CompanyNo = 100, ApplicationUser = "rcvtest",
                 BCIReceipt = new ReceiptLinesRoot { ReceiptLines = Lines("RCBC-BT", "W02", ("RCBC-P2", "RCBC-B1"), ("RCBC-NOPART", "RCBC-B1")) }
             });
             Assert.Equal(5, TransactionRow(response.TransactionOrderNo).Field<int>("TransactionTypeId"));
             (DataRow outcome, DataTable failed) = WaitForOutcome(response.TransactionOrderNo);
-            Assert.Equal((5, "W01", 1, 1), (outcome.Field<int>("TransactionTypeId"), outcome.Field<string>("Warehouse"), outcome.Field<int>("SuccessCount"), outcome.Field<int>("FailureCount")));
+            Assert.Equal((5, "W01", 1, 1), Summary(outcome));
             Assert.Equal("RCBC-NOPART", failed.Rows.Cast<DataRow>().Single().Field<string>("Part"));
         }
 

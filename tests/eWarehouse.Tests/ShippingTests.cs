@@ -2,36 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Threading;
-using eWarehouse.Data.Common;
 using eWarehouse.Master;
 using eWarehouse.Model.Application;
 using eWarehouse.Model.Common;
 using eWarehouse.Model.Master;
 using eWarehouse.Model.Shipping;
-using MySqlConnector;
 using Xunit;
+using static eWarehouse.Tests.TestHost;
 
 namespace eWarehouse.Tests
 {
     public class ShippingTests
     {
         private const int UserId = 7007;
-        private static readonly TenantData Db = new TenantHelper().GetTenantData(TestHost.Tenant);
-
-        private static DataTable Sql(string connectionString, string sql)
-        {
-            using (MySqlConnection connection = new MySqlConnection(connectionString))
-            {
-                connection.Open();
-                using (MySqlDataReader reader = new MySqlCommand(sql, connection).ExecuteReader())
-                {
-                    DataTable table = new DataTable();
-                    table.Load(reader);
-                    return table;
-                }
-            }
-        }
 
         // ERP rows named after the tag (company 100): parts P1, P2 carried by W01; bins B1, B2 (W01), B3 (W02); stock of P1 in
         // W01: 10 in B1, 4 of lot L1 in B2. Shipment order SO set 1 from W01: picked lines 10 (3 of P1 from B1) and 20 (5 of P1 lot
@@ -39,7 +22,7 @@ namespace eWarehouse.Tests
         // (P2, not picked). Cycle-count orders in W01: CC open (line 10: P1 in B1, 10 held; line 20: P2 in B2), CCX closed.
         private static void Seed(string tag)
         {
-            Sql(Db.ErpDbConnection, $@"DELETE FROM ErpPart WHERE Part LIKE '{tag}-%'; DELETE FROM ErpBin WHERE Location LIKE '{tag}-%';
+            Query(Db.ErpDbConnection, $@"DELETE FROM ErpPart WHERE Part LIKE '{tag}-%'; DELETE FROM ErpBin WHERE Location LIKE '{tag}-%';
                 DELETE FROM ErpItemWarehouse WHERE Part LIKE '{tag}-%'; DELETE FROM ErpStock WHERE Part LIKE '{tag}-%';
                 DELETE FROM ErpShipmentOrder WHERE OrderNo LIKE '{tag}-%'; DELETE FROM ErpShipmentLine WHERE OrderNo LIKE '{tag}-%';
                 DELETE FROM ErpTransferIssueOrder WHERE OrderNo LIKE '{tag}-%'; DELETE FROM ErpTransferIssueLine WHERE OrderNo LIKE '{tag}-%';
@@ -58,51 +41,16 @@ namespace eWarehouse.Tests
                     (100, '{tag}-CCX', 10, '{tag}-P1', '{tag}-B1', '', 10, 10);");
         }
 
-        private static ApplicationData AppData(int transactionTypeId)
-        {
-            return new ApplicationData { TenantCode = TestHost.Tenant, Culture = "en-US", UserId = UserId.ToString(), TransactionTypeId = transactionTypeId.ToString() };
-        }
-
-        private static TransactionData TxData(int partsCount)
-        {
-            return new TransactionData { Warehouse = "W01", PartsCount = partsCount };
-        }
-
         private static ShipmentLines PickedLine(string orderNo, int sequenceNo, string part, string bin, string modifiedLocation = null)
         {
             return new ShipmentLines { Warehouse = "W01", OrderNo = orderNo, OrderSet = 1, OrderType = 1, LineNo = sequenceNo, SequenceNo = sequenceNo, Part = part, BinLocation = bin, AdviceQty = 1, ModifiedLocation = modifiedLocation };
-        }
-
-        // The integrator's record of a posted transaction, waited for (the post is fire-and-forget) with all its failed lines:
-        // the transaction row and its failed lines.
-        private static (DataRow Outcome, DataTable Failed) WaitForOutcome(string transactionOrderNo)
-        {
-            for (int i = 0; i < 50; i++)
-            {
-                DataTable outcome = Sql(Db.ErpDbConnection, $"SELECT * FROM IntegratorTransaction WHERE TransactionOrderNo = '{transactionOrderNo}'");
-                DataTable failed = Sql(Db.ErpDbConnection, $"SELECT Part, ErrrorMessage FROM IntegratorFailedLine WHERE TransactionOrderNo = '{transactionOrderNo}' ORDER BY FailedLineId");
-                if (outcome.Rows.Count > 0 && outcome.Rows[0].Field<int>("FailureCount") == failed.Rows.Count)
-                    return (outcome.Rows[0], failed);
-                Thread.Sleep(100);
-            }
-            throw new TimeoutException("The integrator recorded nothing for " + transactionOrderNo);
-        }
-
-        private static (int, string, int, int) Summary(DataRow outcome)
-        {
-            return (outcome.Field<int>("TransactionTypeId"), outcome.Field<string>("Warehouse"), outcome.Field<int>("SuccessCount"), outcome.Field<int>("FailureCount"));
-        }
-
-        private static DataRow TransactionRow(string transactionOrderNo)
-        {
-            return Sql(Db.AppDbConnection, $"SELECT * FROM TrnTransaction WHERE TransactionOrderNo = '{transactionOrderNo}'").Rows[0];
         }
 
         private static RetrieveLocationTransferLinesResponse RetrieveStock(string part)
         {
             return TestHost.LocationTransferManager().RetrieveLocationTransferDetails(new RetrieveLocationTransferLinesRequest
             {
-                ApplicationData = AppData(6), CompanyNo = 100, SELRODEXLocationTransfer = new RetrieveLocationTransferLinesRoot { Warehouse = "W01", Part = part }
+                ApplicationData = AppData(UserId, 6), CompanyNo = 100, SELRODEXLocationTransfer = new RetrieveLocationTransferLinesRoot { Warehouse = "W01", Part = part }
             });
         }
 
@@ -110,7 +58,7 @@ namespace eWarehouse.Tests
         {
             return TestHost.CycleCountManager().RetrieveCycleCountOrderDetails(new RetrieveCycleCountOrderDetailsRequest
             {
-                ApplicationData = AppData(2), CompanyNo = 100, BCICycleCount = new RetrieveCycleCountOrderDetailsRoot { Warehouse = "W01", OrderNo = orderNo }
+                ApplicationData = AppData(UserId, 2), CompanyNo = 100, BCICycleCount = new RetrieveCycleCountOrderDetailsRoot { Warehouse = "W01", OrderNo = orderNo }
             });
         }
 
@@ -168,7 +116,7 @@ namespace eWarehouse.Tests
             TestHost.Integrator();
             ConfirmShipmentLinesResponse response = TestHost.ShipmentManager().ConfirmShipmentLines(new ConfirmShipmentLinesRequest
             {
-                ApplicationData = AppData(3), TransactionData = TxData(2), CompanyNo = 100, ApplicationUser = "shiptest",
+                ApplicationData = AppData(UserId, 3), TransactionData = TxData(2), CompanyNo = 100, ApplicationUser = "shiptest",
                 SELRODEXShipment = new ShipmentLinesRoot { ShipmentLines = new List<ShipmentLines> { PickedLine("SHCF-SO", 10, "SHCF-P1", "SHCF-B1"), PickedLine("SHCF-SO", 20, "SHCF-P1", "SHCF-B2", "SHCF-NOBIN") } }
             });
             Assert.Matches("^WY[0-9]{8}$", response.TransactionOrderNo);
@@ -228,7 +176,7 @@ namespace eWarehouse.Tests
             LocationTransferLinesReq lost = new LocationTransferLinesReq { Warehouse = "W01", Part = "SHLC-P1", ShipFromLocation = "SHLC-B1", ShipToLocation = "SHLC-NOBIN", LotID = "", TransferQty = 1 };
             ConfirmLocationTransferLinesResponse response = TestHost.LocationTransferManager().ConfirmProcessLocationTransfer(new ConfirmLocationTransferLinesRequest
             {
-                ApplicationData = AppData(6), TransactionData = TxData(2), CompanyNo = 100, ApplicationUser = "shiptest",
+                ApplicationData = AppData(UserId, 6), TransactionData = TxData(2), CompanyNo = 100, ApplicationUser = "shiptest",
                 SELRODEXLocationTransfer = new LocationTransferLinesRoot { LocationTransferLines = new List<LocationTransferLinesReq> { move, lost } }
             });
             Assert.Equal(6, TransactionRow(response.TransactionOrderNo).Field<int>("TransactionTypeId"));
@@ -300,7 +248,7 @@ namespace eWarehouse.Tests
             TestHost.Integrator();
             ConfirmBranchTransferIssueLinesResponse response = TestHost.BranchTransferIssueManager().ConfirmBranchTransferIssueLines(new ConfirmBranchTransferIssueLinesRequest
             {
-                ApplicationData = AppData(4), TransactionData = TxData(2), CompanyNo = 100, ApplicationUser = "shiptest",
+                ApplicationData = AppData(UserId, 4), TransactionData = TxData(2), CompanyNo = 100, ApplicationUser = "shiptest",
                 BCIShipment = new ShipmentLinesRoot { ShipmentLines = new List<ShipmentLines> { PickedLine("SHBC-TI", 10, "SHBC-P1", "SHBC-B1"), PickedLine("SHBC-TI", 30, "SHBC-NOPART", "SHBC-B1") } }
             });
             Assert.Equal(4, TransactionRow(response.TransactionOrderNo).Field<int>("TransactionTypeId"));
@@ -345,7 +293,7 @@ namespace eWarehouse.Tests
             TestHost.Integrator();
             ProcessCycleCountOrderLinesResponse response = TestHost.CycleCountManager().ProcessCycleCountOrderLines(new ProcessCycleCountOrderLinesRequest
             {
-                ApplicationData = AppData(2), TransactionData = TxData(2), CompanyNo = 100, ApplicationUser = "shiptest",
+                ApplicationData = AppData(UserId, 2), TransactionData = TxData(2), CompanyNo = 100, ApplicationUser = "shiptest",
                 BCICycleCount = new CycleCountOrderLinesRoot { CycleCountOrderLines = new List<CycleCountOrderLinesRequest>
                 {
                     new CycleCountOrderLinesRequest { OrderNo = "SHCC-CC", LineNo = 10, Part = "SHCC-P1", BinLocation = "SHCC-B1", LotNo = "", StorageQuantity = 10, QuantityConfirmed = 9, Variance = -1 },

@@ -6,15 +6,14 @@ using System.Linq;
 using System.Security.Claims;
 using System.Text;
 using eWarehouse.Common;
-using eWarehouse.Data.Common;
 using eWarehouse.Master;
 using eWarehouse.Model.Master;
 using Microsoft.Extensions.Caching.Distributed;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.Options;
 using Microsoft.IdentityModel.Tokens;
-using MySqlConnector;
 using Xunit;
+using static eWarehouse.Tests.TestHost;
 
 namespace eWarehouse.Tests
 {
@@ -24,58 +23,36 @@ namespace eWarehouse.Tests
     {
         private const string T = TestHost.Tenant;
 
-        private static object Sql(string sql, params object[] values)
-        {
-            return Run(new TenantHelper().GetTenantData(T).AppDbConnection, sql, values);
-        }
-
-        private static object Erp(string sql)
-        {
-            return Run(new TenantHelper().GetTenantData(T).ErpDbConnection, sql);
-        }
-
-        private static object Run(string connectionString, string sql, params object[] values)
-        {
-            using (MySqlConnection connection = new MySqlConnection(connectionString))
-            {
-                connection.Open();
-                MySqlCommand command = new MySqlCommand(sql, connection);
-                for (int i = 0; i < values.Length; i++)
-                    command.Parameters.AddWithValue("@p" + i, values[i]);
-                return command.ExecuteScalar();
-            }
-        }
-
         // A role that may view the given role menus (see 10_users.sql: 21 PurchaseReceiving, 22 CycleCount, 23 Shipment ...).
         private static int Role(string name, params int[] viewMenus)
         {
-            Sql("DELETE a FROM MstRoleAuthorization a JOIN MstRole r ON r.RoleId = a.RoleId WHERE r.RoleName = @p0; DELETE FROM MstRole WHERE RoleName = @p0", name);
-            int roleId = Convert.ToInt32(Sql("INSERT INTO MstRole (RoleName, CreatedOn) VALUES (@p0, '2020-01-01'); SELECT LAST_INSERT_ID()", name));
+            AppDbScalar("DELETE a FROM MstRoleAuthorization a JOIN MstRole r ON r.RoleId = a.RoleId WHERE r.RoleName = @p0; DELETE FROM MstRole WHERE RoleName = @p0", name);
+            int roleId = Convert.ToInt32(AppDbScalar("INSERT INTO MstRole (RoleName, CreatedOn) VALUES (@p0, '2020-01-01'); SELECT LAST_INSERT_ID()", name));
             foreach (int menu in viewMenus)
-                Sql("INSERT INTO MstRoleAuthorization (RoleId, RoleMenuId, `View`, CreatedOn) VALUES (@p0, @p1, 1, '2020-01-01')", roleId, menu);
+                AppDbScalar("INSERT INTO MstRoleAuthorization (RoleId, RoleMenuId, `View`, CreatedOn) VALUES (@p0, @p1, 1, '2020-01-01')", roleId, menu);
             return roleId;
         }
 
         // A user with a local (encrypted) password, mapped to the company and service centre when given.
         private static int User(string name, string password, int roleId, string company = null, string serviceCenter = null, bool deleted = false)
         {
-            Sql("DELETE c FROM MstCompanyAndServiceCenterDetail c JOIN MstUser u ON u.UserId = c.UserId WHERE u.UserName = @p0; DELETE FROM MstUser WHERE UserName = @p0", name);
-            int userId = Convert.ToInt32(Sql("INSERT INTO MstUser (UserName, Password, EmployeeCode, EmployeeName, RoleId, EditionID, Culture, TimeZone, Email, IsDelete, CreatedOn)"
+            AppDbScalar("DELETE c FROM MstCompanyAndServiceCenterDetail c JOIN MstUser u ON u.UserId = c.UserId WHERE u.UserName = @p0; DELETE FROM MstUser WHERE UserName = @p0", name);
+            int userId = Convert.ToInt32(AppDbScalar("INSERT INTO MstUser (UserName, Password, EmployeeCode, EmployeeName, RoleId, EditionID, Culture, TimeZone, Email, IsDelete, CreatedOn)"
                 + " VALUES (@p0, @p1, UPPER(@p0), 'Employee', @p2, 1, 'en-US', 'W. Europe Standard Time', 'signin@example.test', @p3, '2020-01-01'); SELECT LAST_INSERT_ID()",
                 name, new GeneratePassword().Encrypt(password), roleId, deleted));
             if (company != null)
-                Sql("INSERT INTO MstCompanyAndServiceCenterDetail (UserId, Company, ServiceCenter, DefaultCompany, DefaultServiceCenter) VALUES (@p0, @p1, @p2, @p1, @p2)", userId, company, serviceCenter);
+                AppDbScalar("INSERT INTO MstCompanyAndServiceCenterDetail (UserId, Company, ServiceCenter, DefaultCompany, DefaultServiceCenter) VALUES (@p0, @p1, @p2, @p1, @p2)", userId, company, serviceCenter);
             return userId;
         }
 
         // The company's own copy of every global configuration row, with the given values.
         private static void CompanyConfig(string company, params (string Key, string Value)[] values)
         {
-            Sql("DELETE FROM MstApplicationConfiguration WHERE Company = @p0; INSERT INTO MstApplicationConfiguration (`Key`, `Value`, Description, GroupName, Company,"
+            AppDbScalar("DELETE FROM MstApplicationConfiguration WHERE Company = @p0; INSERT INTO MstApplicationConfiguration (`Key`, `Value`, Description, GroupName, Company,"
                 + " ValueType, DefaultValue, IsEETSettings, OrderSequence, IsVisible, IsDefault, CreatedBy) SELECT c.`Key`, c.`Value`, c.Description, c.GroupName, @p0,"
                 + " c.ValueType, c.DefaultValue, c.IsEETSettings, c.OrderSequence, c.IsVisible, 0, 'signin' FROM MstApplicationConfiguration c WHERE c.Company = 'all'", company);
             foreach ((string key, string value) in values)
-                Sql("UPDATE MstApplicationConfiguration SET `Value` = @p2 WHERE Company = @p0 AND `Key` = @p1", company, key, value);
+                AppDbScalar("UPDATE MstApplicationConfiguration SET `Value` = @p2 WHERE Company = @p0 AND `Key` = @p1", company, key, value);
         }
 
         private static Login Login(string name, string password, DateTime? syncDate = null)
@@ -88,7 +65,9 @@ namespace eWarehouse.Tests
         {
             int roleId = Role("signin-role-web", 21);
             int userId = User("signin-web", "Secret#1", roleId, "100", "W02");
-            Sql("DELETE FROM TrnSessionLog WHERE UserName = 'signin-web'; INSERT INTO TrnSessionLog (UserName, CookieHash, LoginStartTime) VALUES ('signin-web', 'elsewhere', UTC_TIMESTAMP())");
+            AppDbScalar("DELETE FROM TrnSessionLog WHERE UserName = 'signin-web'; INSERT INTO TrnSessionLog (UserName, CookieHash, LoginStartTime) VALUES ('signin-web', 'elsewhere', UTC_TIMESTAMP())");
+            // A configuration row of the user's company changed after the app's last sync.
+            AppDbScalar("UPDATE MstApplicationConfiguration SET ModifiedOn = UTC_TIMESTAMP() WHERE `Key` = 'WebAPIBase' AND Company IN ('100', 'all')");
 
             User user = TestHost.UserManager().ValidateUser(Login("signin-web", "Secret#1", new DateTime(2000, 1, 1)), TestHost.Settings);
 
@@ -99,10 +78,10 @@ namespace eWarehouse.Tests
             Assert.True(user.CheckLoginExist);
             Assert.True(user.SyncRoleAuthorization);
             Assert.True(user.SyncConfigSettings);
-            Assert.Equal(1L, Sql("SELECT COUNT(*) FROM TrnUserToken WHERE UserId = @p0 AND JwtToken = @p1", userId, user.JwtToken));
+            Assert.Equal(1L, AppDbScalar("SELECT COUNT(*) FROM TrnUserToken WHERE UserId = @p0 AND JwtToken = @p1", userId, user.JwtToken));
             Assert.Contains("api/Common/GetThumbnailByLink?filePath=", user.ProfileImage);
             Assert.EndsWith("\\employeeImages\\default.png", user.ProfileImage);
-            Assert.NotEqual(DBNull.Value, Sql("SELECT LastActivityDate FROM MstUser WHERE UserId = @p0", userId));
+            Assert.NotEqual(DBNull.Value, AppDbScalar("SELECT LastActivityDate FROM MstUser WHERE UserId = @p0", userId));
         }
 
         [Fact]
@@ -125,7 +104,7 @@ namespace eWarehouse.Tests
         [Fact]
         public void ValidateAppUser_GivesTheRoleMenusTheCompanyFlagsAllowWithErpParamsTypesFiltersAuthorizationsAndConfig()
         {
-            Erp("DELETE FROM ErpWarehouse WHERE Company = 9301; INSERT INTO ErpWarehouse (Company, WareHouse, WareHouseDesc) VALUES (9301, 'S93', 'Sign-in Depot')");
+            Query(Db.ErpDbConnection, "DELETE FROM ErpWarehouse WHERE Company = 9301; INSERT INTO ErpWarehouse (Company, WareHouse, WareHouseDesc) VALUES (9301, 'S93', 'Sign-in Depot')");
             try
             {
                 CompanyConfig("9301", ("IsRFIDAvailable", "true"), ("EnableCycleCount", "false"), ("EnableAddEquipment", "false"), ("IsOfflineFeatureEnabled", "true"),
@@ -148,8 +127,8 @@ namespace eWarehouse.Tests
             }
             finally
             {
-                Erp("DELETE FROM ErpWarehouse WHERE Company = 9301");
-                Sql("DELETE FROM MstApplicationConfiguration WHERE Company = '9301'");
+                Query(Db.ErpDbConnection, "DELETE FROM ErpWarehouse WHERE Company = 9301");
+                AppDbScalar("DELETE FROM MstApplicationConfiguration WHERE Company = '9301'");
             }
         }
 
@@ -158,7 +137,7 @@ namespace eWarehouse.Tests
         {
             int roleId = Role("signin-role-api");
             User("signin-api", "Api#Pass1", roleId, "200", "W10");
-            Sql("DELETE FROM MstApiClient WHERE ClientId = 'signin-client'; INSERT INTO MstApiClient (ClientId, ClientSecretKey, UserName, Password, IsActive)"
+            AppDbScalar("DELETE FROM MstApiClient WHERE ClientId = 'signin-client'; INSERT INTO MstApiClient (ClientId, ClientSecretKey, UserName, Password, IsActive)"
                 + " VALUES ('signin-client', 'signin-secret', 'signin-api', @p0, 1)", new GeneratePassword().Encrypt("Api#Pass1"));
 
             User user = TestHost.UserManager().Authenticate(new Dictionary<string, string> { ["ClientId"] = "signin-client", ["ClientSecretKey"] = "signin-secret", ["TenantCode"] = T }, TestHost.Settings);
@@ -182,13 +161,13 @@ namespace eWarehouse.Tests
             }, out SecurityToken validated);
             Assert.Equal("signin-jwt", principal.FindFirst(ClaimTypes.NameIdentifier).Value);
             Assert.Equal(SecurityAlgorithms.HmacSha256, ((JwtSecurityToken)validated).Header.Alg);
-            Assert.Equal(1L, Sql("SELECT COUNT(*) FROM TrnUserToken WHERE UserId = @p0 AND JwtToken = @p1", userId, token));
+            Assert.Equal(1L, AppDbScalar("SELECT COUNT(*) FROM TrnUserToken WHERE UserId = @p0 AND JwtToken = @p1", userId, token));
         }
 
         [Fact]
         public void Sessions_ReportASessionOpenUnderAnotherCookie_UntilItIsKilledOrLoggedOut()
         {
-            Sql("DELETE FROM TrnSessionLog WHERE UserName = 'signin-session'");
+            AppDbScalar("DELETE FROM TrnSessionLog WHERE UserName = 'signin-session'");
             UserManager manager = TestHost.UserManager();
             Func<string, int> openElsewhere = cookie => manager.CheckLoginExist(new Dictionary<string, string> { ["UserName"] = "signin-session", ["TenantCode"] = T, ["CookieHash"] = cookie });
             Func<string, string, int> record = (reason, cookie) => manager.InsertSessionData(new UserSessionDetails
@@ -204,7 +183,7 @@ namespace eWarehouse.Tests
 
             record("logout", "cookie-b");
             Assert.Equal(0, openElsewhere("cookie-a"));
-            Assert.Equal("sessionkilled|logout", Sql("SELECT GROUP_CONCAT(Reason ORDER BY SessionLogId SEPARATOR '|') FROM TrnSessionLog WHERE UserName = 'signin-session' AND LoginEndTime IS NOT NULL"));
+            Assert.Equal("sessionkilled|logout", AppDbScalar("SELECT GROUP_CONCAT(Reason ORDER BY SessionLogId SEPARATOR '|') FROM TrnSessionLog WHERE UserName = 'signin-session' AND LoginEndTime IS NOT NULL"));
         }
 
         [Fact]
@@ -214,9 +193,9 @@ namespace eWarehouse.Tests
             UserManager manager = TestHost.UserManager();
 
             Assert.True(manager.SkipIntro(1, "signin-intro", T));
-            Assert.Equal(true, Sql("SELECT ShowIntro FROM MstUser WHERE UserId = @p0", userId));
+            Assert.Equal(true, AppDbScalar("SELECT ShowIntro FROM MstUser WHERE UserId = @p0", userId));
             manager.SkipIntro(0, "signin-intro", T);
-            Assert.Equal(false, Sql("SELECT ShowIntro FROM MstUser WHERE UserId = @p0", userId));
+            Assert.Equal(false, AppDbScalar("SELECT ShowIntro FROM MstUser WHERE UserId = @p0", userId));
         }
 
         [Fact]
@@ -226,7 +205,7 @@ namespace eWarehouse.Tests
             UserManager manager = TestHost.UserManager();
 
             Assert.True(manager.SetDeviceToken(userId, "device-token-1", "Android", T));
-            Assert.Equal("device-token-1|Android", Sql("SELECT CONCAT(MobileDeviceToken, '|', MobileDeviceType) FROM MstUser WHERE UserId = @p0", userId));
+            Assert.Equal("device-token-1|Android", AppDbScalar("SELECT CONCAT(MobileDeviceToken, '|', MobileDeviceType) FROM MstUser WHERE UserId = @p0", userId));
             Assert.False(manager.SetDeviceToken(-1, "device-token-1", "Android", T));
         }
 
@@ -246,28 +225,28 @@ namespace eWarehouse.Tests
         [Fact]
         public void GetADEnvironment_WithAzureOn_ReadsTheAzureSetupOnceAndKeepsItInTheCache()
         {
-            object azureSetting = Sql("SELECT `Value` FROM MstApplicationConfiguration WHERE `Key` = 'EnableAzureADAuthentication' AND Company = 'all'");
+            object azureSetting = AppDbScalar("SELECT `Value` FROM MstApplicationConfiguration WHERE `Key` = 'EnableAzureADAuthentication' AND Company = 'all'");
             // Other tests' setups are switched off for the duration.
-            object others = Sql("SELECT GROUP_CONCAT(AzureServiceSetupId) FROM MstAzureServiceSetup WHERE IsActive = 1 AND TenantID <> 'signin-tenant'");
-            Sql("UPDATE MstAzureServiceSetup SET IsActive = 0 WHERE FIND_IN_SET(AzureServiceSetupId, @p0)", others);
-            Sql("DELETE FROM MstAzureServiceSetup WHERE TenantID = 'signin-tenant'; INSERT INTO MstAzureServiceSetup (ServiceName, TenantID, ClientID, ClientSecretValue, IsActive)"
+            object others = AppDbScalar("SELECT GROUP_CONCAT(AzureServiceSetupId) FROM MstAzureServiceSetup WHERE IsActive = 1 AND TenantID <> 'signin-tenant'");
+            AppDbScalar("UPDATE MstAzureServiceSetup SET IsActive = 0 WHERE FIND_IN_SET(AzureServiceSetupId, @p0)", others);
+            AppDbScalar("DELETE FROM MstAzureServiceSetup WHERE TenantID = 'signin-tenant'; INSERT INTO MstAzureServiceSetup (ServiceName, TenantID, ClientID, ClientSecretValue, IsActive)"
                 + " VALUES (@p0, 'signin-tenant', 'signin-app', 'signin-secret', 1)", AppEnums.DefaultADService);
             try
             {
-                Sql("UPDATE MstApplicationConfiguration SET `Value` = 'true' WHERE `Key` = 'EnableAzureADAuthentication' AND Company = 'all'");
+                AppDbScalar("UPDATE MstApplicationConfiguration SET `Value` = 'true' WHERE `Key` = 'EnableAzureADAuthentication' AND Company = 'all'");
                 UserManager manager = TestHost.UserManager(new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions())));
 
                 Login login = manager.GetADEnvironment(T);
                 Assert.True(login.IsAzureAD);
                 Assert.Equal(("signin-tenant", "signin-app", "signin-secret"), (login.azureConfiguration.TenantID, login.azureConfiguration.ClientID, login.azureConfiguration.ClientSecretValue));
 
-                Sql("DELETE FROM MstAzureServiceSetup WHERE TenantID = 'signin-tenant'");
+                AppDbScalar("DELETE FROM MstAzureServiceSetup WHERE TenantID = 'signin-tenant'");
                 Assert.Equal("signin-tenant", manager.GetADEnvironment(T).azureConfiguration.TenantID);
             }
             finally
             {
-                Sql("UPDATE MstApplicationConfiguration SET `Value` = @p0 WHERE `Key` = 'EnableAzureADAuthentication' AND Company = 'all'", azureSetting);
-                Sql("DELETE FROM MstAzureServiceSetup WHERE TenantID = 'signin-tenant'; UPDATE MstAzureServiceSetup SET IsActive = 1 WHERE FIND_IN_SET(AzureServiceSetupId, @p0)", others);
+                AppDbScalar("UPDATE MstApplicationConfiguration SET `Value` = @p0 WHERE `Key` = 'EnableAzureADAuthentication' AND Company = 'all'", azureSetting);
+                AppDbScalar("DELETE FROM MstAzureServiceSetup WHERE TenantID = 'signin-tenant'; UPDATE MstAzureServiceSetup SET IsActive = 1 WHERE FIND_IN_SET(AzureServiceSetupId, @p0)", others);
             }
         }
 
@@ -289,14 +268,14 @@ namespace eWarehouse.Tests
             }
             finally
             {
-                Sql("DELETE FROM MstApplicationConfiguration WHERE Company = '9302'");
+                AppDbScalar("DELETE FROM MstApplicationConfiguration WHERE Company = '9302'");
             }
         }
 
         [Fact]
         public void GetAppCode_GivesTheModuleApplicationCodes_EveryModuleForZero()
         {
-            Sql("DELETE FROM MstModule WHERE ModuleId = 931; INSERT INTO MstModule (ModuleId, ModuleName, AppCode) VALUES (931, 'signin-module', 'SIN')");
+            AppDbScalar("DELETE FROM MstModule WHERE ModuleId = 931; INSERT INTO MstModule (ModuleId, ModuleName, AppCode) VALUES (931, 'signin-module', 'SIN')");
             try
             {
                 UserManager manager = TestHost.UserManager();
@@ -306,7 +285,7 @@ namespace eWarehouse.Tests
             }
             finally
             {
-                Sql("DELETE FROM MstModule WHERE ModuleId = 931");
+                AppDbScalar("DELETE FROM MstModule WHERE ModuleId = 931");
             }
         }
 
@@ -316,7 +295,7 @@ namespace eWarehouse.Tests
             string root = Path.Combine(Path.GetTempPath(), "signin-root-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(root, "employeeImages"));
             File.WriteAllBytes(Path.Combine(root, "employeeImages", "SIGNIN-E1.png"), new byte[] { 1 });
-            Sql("DELETE FROM MstEmployeeImage WHERE EmployeeCode IN ('SIGNIN-E1', 'SIGNIN-E2'); INSERT INTO MstEmployeeImage (EmployeeCode, ImagePath, IsActive) VALUES"
+            AppDbScalar("DELETE FROM MstEmployeeImage WHERE EmployeeCode IN ('SIGNIN-E1', 'SIGNIN-E2'); INSERT INTO MstEmployeeImage (EmployeeCode, ImagePath, IsActive) VALUES"
                 + " ('SIGNIN-E1', '/employeeImages/SIGNIN-E1.png', 1), ('SIGNIN-E2', '/employeeImages/SIGNIN-E2.png', 1)");
             UserManager manager = TestHost.UserManager();
 
@@ -328,7 +307,7 @@ namespace eWarehouse.Tests
         [Fact]
         public void EmployeeImage_UploadInsertsThenUpdates_AndGetGivesTheImage()
         {
-            Sql("DELETE FROM MstEmployeeImage WHERE EmployeeCode = 'SIGNIN-E3'");
+            AppDbScalar("DELETE FROM MstEmployeeImage WHERE EmployeeCode = 'SIGNIN-E3'");
             EmployeeImageManager manager = TestHost.EmployeeImageManager();
             Func<string, byte[], int> upload = (path, image) => manager.UploadImage(new List<EmployeeImageView>
             {
@@ -341,7 +320,7 @@ namespace eWarehouse.Tests
             EmployeeImageView view = manager.GetEmployeeImage("1", T, "SIGNIN-E3");
             Assert.Equal(("/employeeImages/b.png", "100"), (view.ImagePath, view.Company));
             Assert.Equal(new byte[] { 3 }, view.Image);
-            Assert.Equal(1L, Sql("SELECT COUNT(*) FROM MstEmployeeImage WHERE EmployeeCode = 'SIGNIN-E3'"));
+            Assert.Equal(1L, AppDbScalar("SELECT COUNT(*) FROM MstEmployeeImage WHERE EmployeeCode = 'SIGNIN-E3'"));
             Assert.Null(manager.GetEmployeeImage("1", T, "SIGNIN-NONE").ImagePath);
         }
     }

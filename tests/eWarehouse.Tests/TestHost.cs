@@ -1,7 +1,12 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Threading;
 using eWarehouse.Data.Common;
 using eWarehouse.Data.Local;
 using eWarehouse.Data.Local.Models;
 using eWarehouse.Master;
+using eWarehouse.Model.Application;
 using eWarehouse.Model.Common;
 using eWarehouse.Model.Master;
 using eWarehouse.StandIns;
@@ -20,6 +25,93 @@ namespace eWarehouse.Tests
         public static readonly IDistributedCache Cache = new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions()));
 
         public static readonly IOptions<DefaultSetting> Settings = Options.Create(new DefaultSetting { JwtKey = "test-jwt-key-of-the-ewarehouse-tests", JwtIssuer = "eWarehouse", JwtExpireHours = "8" });
+
+        public static readonly TenantData Db = new TenantHelper().GetTenantData(Tenant);
+
+        // Runs the SQL (values bound as @p0, @p1, ...) and gives its first result set.
+        public static DataTable Query(string connectionString, string sql, params object[] values)
+        {
+            using (MySqlConnection connection = new MySqlConnection(connectionString))
+            {
+                connection.Open();
+                using (MySqlDataReader reader = Command(connection, sql, values).ExecuteReader())
+                {
+                    DataTable table = new DataTable();
+                    table.Load(reader);
+                    return table;
+                }
+            }
+        }
+
+        // Runs the SQL on the app DB (values bound as @p0, @p1, ...) and gives the first value it reads.
+        public static object AppDbScalar(string sql, params object[] values)
+        {
+            using (MySqlConnection connection = new MySqlConnection(Db.AppDbConnection))
+            {
+                connection.Open();
+                return Command(connection, sql, values).ExecuteScalar();
+            }
+        }
+
+        private static MySqlCommand Command(MySqlConnection connection, string sql, object[] values)
+        {
+            MySqlCommand command = new MySqlCommand(sql, connection);
+            for (int i = 0; i < values.Length; i++)
+                command.Parameters.AddWithValue("@p" + i, values[i]);
+            return command;
+        }
+
+        // A user made afresh (without service centres); gives its id.
+        public static int NewUser(string name, int roleId = 0)
+        {
+            AppDbScalar("DELETE c FROM MstCompanyAndServiceCenterDetail c JOIN MstUser u ON u.UserId = c.UserId WHERE u.UserName = @p0; DELETE FROM MstUser WHERE UserName = @p0", name);
+            return Convert.ToInt32(AppDbScalar("INSERT INTO MstUser (UserName, RoleId, EditionID, Culture, TimeZone) VALUES (@p0, @p1, 1, 'en-US', 'UTC'); SELECT LAST_INSERT_ID()", name, roleId));
+        }
+
+        // A request with the tenant and the given name/value pairs.
+        public static Dictionary<string, string> Request(params (string Key, string Value)[] items)
+        {
+            Dictionary<string, string> request = new Dictionary<string, string> { ["TenantCode"] = Tenant };
+            foreach ((string key, string value) in items)
+                request[key] = value;
+            return request;
+        }
+
+        public static ApplicationData AppData(int userId, int transactionTypeId)
+        {
+            return new ApplicationData { TenantCode = Tenant, Culture = "en-US", UserId = userId.ToString(), TransactionTypeId = transactionTypeId.ToString() };
+        }
+
+        public static TransactionData TxData(int partsCount)
+        {
+            return new TransactionData { Warehouse = "W01", PartsCount = partsCount };
+        }
+
+        public static DataRow TransactionRow(string transactionOrderNo)
+        {
+            return Query(Db.AppDbConnection, "SELECT * FROM TrnTransaction WHERE TransactionOrderNo = @p0", transactionOrderNo).Rows[0];
+        }
+
+        // The integrator's record of a posted transaction, waited for (the post is fire-and-forget) with all its failed lines:
+        // the transaction row and its failed lines.
+        public static (DataRow Outcome, DataTable Failed) WaitForOutcome(string transactionOrderNo)
+        {
+            for (int i = 0; i < 50; i++)
+            {
+                DataTable outcome = Query(Db.ErpDbConnection, "SELECT * FROM IntegratorTransaction WHERE TransactionOrderNo = @p0", transactionOrderNo);
+                DataTable failed = Query(Db.ErpDbConnection, "SELECT Part, ErrrorMessage FROM IntegratorFailedLine WHERE TransactionOrderNo = @p0 ORDER BY FailedLineId", transactionOrderNo);
+                if (outcome.Rows.Count > 0 && outcome.Rows[0].Field<int>("FailureCount") == failed.Rows.Count)
+                    return (outcome.Rows[0], failed);
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException("The integrator recorded nothing for " + transactionOrderNo);
+        }
+
+        // Transaction type, warehouse, success and failure count of the integrator's record.
+        public static (int, string, int, int) Summary(DataRow outcome)
+        {
+            return (outcome.Field<int>("TransactionTypeId"), outcome.Field<string>("Warehouse"), outcome.Field<int>("SuccessCount"), outcome.Field<int>("FailureCount"));
+        }
 
         public static UserManager UserManager(IDistributedCache cache = null)
         {
@@ -42,14 +134,8 @@ namespace eWarehouse.Tests
             {
                 smtp = new SmtpSink();
                 smtp.Start();
-                using (MySqlConnection connection = new MySqlConnection(new TenantHelper().GetTenantData(Tenant).AppDbConnection))
-                {
-                    connection.Open();
-                    MySqlCommand command = new MySqlCommand("UPDATE MstApplicationConfiguration SET Value = CASE `Key` WHEN 'SMTPHost' THEN '127.0.0.1' WHEN 'SMTPPort' THEN @p"
-                        + " WHEN 'IsSSL' THEN 'false' ELSE '' END WHERE `Key` IN ('SMTPHost', 'SMTPPort', 'IsSSL', 'SMTPUserName', 'SMTPPassword')", connection);
-                    command.Parameters.AddWithValue("@p", smtp.Port.ToString());
-                    command.ExecuteNonQuery();
-                }
+                AppDbScalar("UPDATE MstApplicationConfiguration SET Value = CASE `Key` WHEN 'SMTPHost' THEN '127.0.0.1' WHEN 'SMTPPort' THEN @p0"
+                    + " WHEN 'IsSSL' THEN 'false' ELSE '' END WHERE `Key` IN ('SMTPHost', 'SMTPPort', 'IsSSL', 'SMTPUserName', 'SMTPPassword')", smtp.Port.ToString());
             }
             return smtp;
         }
@@ -117,18 +203,11 @@ namespace eWarehouse.Tests
         {
             if (integrator == null)
             {
-                TenantData tenant = new TenantHelper().GetTenantData(Tenant);
-                integrator = new IntegratorStandIn(tenant.ErpDbConnection);
+                integrator = new IntegratorStandIn(Db.ErpDbConnection);
                 integrator.Start();
-                using (MySqlConnection connection = new MySqlConnection(tenant.AppDbConnection))
-                {
-                    connection.Open();
-                    MySqlCommand command = new MySqlCommand("DELETE FROM MstIntegratorUrl WHERE Company IN ('100', '200') AND ServiceName = 'Common';"
-                        + " INSERT INTO MstIntegratorUrl (Company, ServiceName, IntegratorType, URL) VALUES ('100', 'Common', 'BDE', @u), ('100', 'Common', 'CYRANIA', @u),"
-                        + " ('200', 'Common', 'BDE', @u), ('200', 'Common', 'CYRANIA', @u)", connection);
-                    command.Parameters.AddWithValue("@u", integrator.Url);
-                    command.ExecuteNonQuery();
-                }
+                AppDbScalar("DELETE FROM MstIntegratorUrl WHERE Company IN ('100', '200') AND ServiceName = 'Common';"
+                    + " INSERT INTO MstIntegratorUrl (Company, ServiceName, IntegratorType, URL) VALUES ('100', 'Common', 'BDE', @p0), ('100', 'Common', 'CYRANIA', @p0),"
+                    + " ('200', 'Common', 'BDE', @p0), ('200', 'Common', 'CYRANIA', @p0)", integrator.Url);
             }
             return integrator;
         }

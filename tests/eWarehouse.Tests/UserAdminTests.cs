@@ -6,14 +6,13 @@ using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Web;
 using eWarehouse.Common;
-using eWarehouse.Data.Common;
 using eWarehouse.Model.Master;
 using eWarehouse.Model.Request;
 using eWarehouse.StandIns;
-using MySqlConnector;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static eWarehouse.Tests.TestHost;
 
 namespace eWarehouse.Tests
 {
@@ -29,29 +28,17 @@ namespace eWarehouse.Tests
             return standIn;
         }
 
-        private static object Sql(string sql, params object[] values)
-        {
-            using (MySqlConnection connection = new MySqlConnection(new TenantHelper().GetTenantData(TestHost.Tenant).AppDbConnection))
-            {
-                connection.Open();
-                MySqlCommand command = new MySqlCommand(sql, connection);
-                for (int i = 0; i < values.Length; i++)
-                    command.Parameters.AddWithValue("@p" + i, values[i]);
-                return command.ExecuteScalar();
-            }
-        }
-
         // Sets the key on the global row and on every company's copy of it.
         private static void Config(string key, string value)
         {
-            Sql("UPDATE MstApplicationConfiguration SET Value = @p1 WHERE `Key` = @p0", key, value);
+            AppDbScalar("UPDATE MstApplicationConfiguration SET Value = @p1 WHERE `Key` = @p0", key, value);
         }
 
         private static UserDetails Add(string name, string company = null, bool active = true, bool mobile = false, params string[] serviceCenters)
         {
             TestHost.Smtp();
-            Sql("DELETE c FROM MstCompanyAndServiceCenterDetail c JOIN MstUser u ON u.UserId = c.UserId WHERE u.UserName = @p0; DELETE FROM MstUser WHERE UserName = @p0", name);
-            int roleId = Convert.ToInt32(Sql("INSERT INTO MstRole (RoleName) SELECT 'ua-role' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM MstRole WHERE RoleName = 'ua-role');"
+            AppDbScalar("DELETE c FROM MstCompanyAndServiceCenterDetail c JOIN MstUser u ON u.UserId = c.UserId WHERE u.UserName = @p0; DELETE FROM MstUser WHERE UserName = @p0", name);
+            int roleId = Convert.ToInt32(AppDbScalar("INSERT INTO MstRole (RoleName) SELECT 'ua-role' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM MstRole WHERE RoleName = 'ua-role');"
                 + " SELECT RoleId FROM MstRole WHERE RoleName = 'ua-role'"));
             UserDetails user = new UserDetails
             {
@@ -83,14 +70,6 @@ namespace eWarehouse.Tests
             return HttpUtility.UrlEncode(new GeneratePassword().Encrypt(text));
         }
 
-        private static Dictionary<string, string> Request(params (string Key, string Value)[] items)
-        {
-            Dictionary<string, string> request = new Dictionary<string, string> { ["TenantCode"] = TestHost.Tenant };
-            foreach ((string key, string value) in items)
-                request[key] = value;
-            return request;
-        }
-
         private static User SignIn(string name, string password)
         {
             return TestHost.UserManager().ValidateUser(new Login { UserName = name, Password = password, TenantCode = TestHost.Tenant }, TestHost.Settings);
@@ -99,7 +78,7 @@ namespace eWarehouse.Tests
         [Fact]
         public void Add_InsertsTheUserWithItsServiceCentresCopiesTheConfigurationAndMailsTheLink()
         {
-            Sql("DELETE FROM MstApplicationConfiguration WHERE Company = 'UACOMP'");
+            AppDbScalar("DELETE FROM MstApplicationConfiguration WHERE Company = 'UACOMP'");
             Config("UseTinyURL", "false");
             int id = Add("ua-add", "UACOMP", true, false, "UA-SC1", "UA-SC2").UserId;
 
@@ -107,8 +86,8 @@ namespace eWarehouse.Tests
             Assert.Equal(("ua-add", "Employee ua-add", 1), (read.UserName, read.EmployeeName, read.EditionId));
             Assert.Equal(new[] { "UACOMP/UA-SC1/UA-SC1", "UACOMP/UA-SC2/UA-SC1" }, read.listComServCentr.Select(c => c.Company + "/" + c.ServiceCenter + "/" + c.DefaultServiceCenter));
             Assert.Contains(read.ListCulture, c => c.CultureCode == "en-US");
-            Assert.Equal(Sql("SELECT COUNT(*) FROM MstApplicationConfiguration WHERE Company = 'all'"),
-                Sql("SELECT COUNT(*) FROM MstApplicationConfiguration WHERE Company = 'UACOMP' AND IsDefault = 0"));
+            Assert.Equal(AppDbScalar("SELECT COUNT(*) FROM MstApplicationConfiguration WHERE Company = 'all'"),
+                AppDbScalar("SELECT COUNT(*) FROM MstApplicationConfiguration WHERE Company = 'UACOMP' AND IsDefault = 0"));
 
             SmtpMessage mail = LastMailTo("ua-add@example.test");
             Assert.Equal("Your eWarehouse account ua-add", mail.Subject);
@@ -120,7 +99,7 @@ namespace eWarehouse.Tests
         public void Edit_UpdatesTheUserAndReplacesItsServiceCentresButKeepsThePassword()
         {
             UserDetails user = Add("ua-edit", "UACOMP", true, false, "UA-SC1");
-            Sql("UPDATE MstUser SET Password = 'kept', IsADUser = 0 WHERE UserId = @p0", user.UserId);
+            AppDbScalar("UPDATE MstUser SET Password = 'kept', IsADUser = 0 WHERE UserId = @p0", user.UserId);
             user.EmployeeName = "Edited Name";
             user.Email = "ua-edit2@example.test";
             user.IsActive = false;
@@ -138,9 +117,9 @@ namespace eWarehouse.Tests
             UserDetails read = TestHost.UserManager().GetUserById(user.UserId, TestHost.Tenant);
             Assert.Equal(("Edited Name", "ua-edit2@example.test", false, 2, "B"), (read.EmployeeName, read.Email, read.IsActive, read.EditionId, read.Shift));
             Assert.Equal(new[] { "UACOMP2/UA-SC9/UA-SC9" }, read.listComServCentr.Select(c => c.Company + "/" + c.ServiceCenter + "/" + c.DefaultServiceCenter));
-            Assert.Equal("kept", Sql("SELECT Password FROM MstUser WHERE UserId = @p0", user.UserId));
+            Assert.Equal("kept", AppDbScalar("SELECT Password FROM MstUser WHERE UserId = @p0", user.UserId));
             Assert.False(read.IsADUser);
-            Assert.NotNull(Sql("SELECT InActiveDate FROM MstUser WHERE UserId = @p0", user.UserId));
+            Assert.NotNull(AppDbScalar("SELECT InActiveDate FROM MstUser WHERE UserId = @p0", user.UserId));
         }
 
         [Fact]
@@ -151,8 +130,8 @@ namespace eWarehouse.Tests
 
             TestHost.UserManager().DeleteUser(id, TestHost.Tenant, "2026-01-02 03:04:05");
 
-            Assert.Equal(true, Sql("SELECT IsDelete FROM MstUser WHERE UserId = @p0", id));
-            Assert.Equal(new DateTime(2026, 1, 2, 3, 4, 5), Sql("SELECT ModifiedOn FROM MstUser WHERE UserId = @p0", id));
+            Assert.Equal(true, AppDbScalar("SELECT IsDelete FROM MstUser WHERE UserId = @p0", id));
+            Assert.Equal(new DateTime(2026, 1, 2, 3, 4, 5), AppDbScalar("SELECT ModifiedOn FROM MstUser WHERE UserId = @p0", id));
             Assert.False(TestHost.UserManager().CheckDuplicateUser(Request(("UserName", "ua-delete"))));
         }
 
@@ -262,7 +241,7 @@ namespace eWarehouse.Tests
             Config("ForgotLinkExpHrs", "24");
             Assert.False(TestHost.UserManager().GetCultureForUser(id, TestHost.Tenant).ValidateLnk);
 
-            Sql("UPDATE MstUser SET ForgotPwdLinkDate = UTC_TIMESTAMP() - INTERVAL 23 HOUR WHERE UserId = @p0", id);
+            AppDbScalar("UPDATE MstUser SET ForgotPwdLinkDate = UTC_TIMESTAMP() - INTERVAL 23 HOUR WHERE UserId = @p0", id);
             UserDetails user = TestHost.UserManager().GetCultureForUser(id, TestHost.Tenant);
             Assert.Equal((id, "ua-culture", "en-US", "UA-CULTURE", true), (user.UserId, user.UserName, user.Culture, user.EmployeeCode, user.ValidateLnk));
         }
@@ -272,7 +251,7 @@ namespace eWarehouse.Tests
         {
             int id = Add("ua-expired").UserId;
             Config("ForgotLinkExpHrs", "24");
-            Sql("UPDATE MstUser SET ForgotPwdLinkDate = UTC_TIMESTAMP() - INTERVAL 25 HOUR WHERE UserId = @p0", id);
+            AppDbScalar("UPDATE MstUser SET ForgotPwdLinkDate = UTC_TIMESTAMP() - INTERVAL 25 HOUR WHERE UserId = @p0", id);
             Assert.False(TestHost.UserManager().GetCultureForUser(id, TestHost.Tenant).ValidateLnk);
         }
 
@@ -323,7 +302,7 @@ namespace eWarehouse.Tests
         [Fact]
         public void GetAzureAdGroupsAndUsers_SearchTheDirectoryByNameAndByGroup()
         {
-            Sql("INSERT INTO MstAzureServiceSetup (ServiceName, TenantID, ClientID, ClientSecretValue, IsActive) SELECT 'AzureAD', '0f0e0d0c-1111-2222-3333-444455556666', 'ua-client', 'ua-secret', 1"
+            AppDbScalar("INSERT INTO MstAzureServiceSetup (ServiceName, TenantID, ClientID, ClientSecretValue, IsActive) SELECT 'AzureAD', '0f0e0d0c-1111-2222-3333-444455556666', 'ua-client', 'ua-secret', 1"
                 + " FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM MstAzureServiceSetup WHERE ServiceName = 'AzureAD' AND IsActive = 1)");
             Microsoft.Graph.GraphDirectory.Users.RemoveAll(u => u.Id.StartsWith("ua-"));
             Microsoft.Graph.GraphDirectory.Groups.RemoveAll(g => g.Id.StartsWith("ua-"));
