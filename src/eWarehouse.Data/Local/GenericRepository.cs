@@ -33,13 +33,13 @@ namespace eWarehouse.Data.Local
         public IEnumerable<T> Get(string tenantCode, SortExpression<T> sortBy, out int totalCount, Expression<Func<T, bool>> filter, int pageNumber, int pageSize)
         {
             using (eWarehouseContext context = connectionSetting.SetContext(tenantCode))
-                return Page(Filter(context, filter), sortBy, out totalCount, pageNumber, pageSize);
+                return SortExpression<T>.Page(Filter(context, filter), sortBy, out totalCount, pageNumber, pageSize);
         }
 
         public IEnumerable<T> GetDistinct(string tenantCode, SortExpression<T> sortBy, out int totalCount, Expression<Func<T, bool>> filter, int pageNumber, int pageSize)
         {
             using (eWarehouseContext context = connectionSetting.SetContext(tenantCode))
-                return Page(Filter(context, filter).Distinct(), sortBy, out totalCount, pageNumber, pageSize);
+                return SortExpression<T>.Page(Filter(context, filter).Distinct(), sortBy, out totalCount, pageNumber, pageSize);
         }
 
         public T GetbyId(int id, string tenantCode)
@@ -90,16 +90,6 @@ namespace eWarehouse.Data.Local
         {
             IQueryable<T> query = context.Set<T>().AsNoTracking();
             return filter == null ? query : query.Where(filter);
-        }
-
-        private static List<T> Page(IQueryable<T> query, SortExpression<T> sortBy, out int totalCount, int pageNumber, int pageSize)
-        {
-            totalCount = query.Count();
-            if (sortBy != null)
-                query = sortBy.Apply(query);
-            if (pageNumber > 0 && pageSize > 0)
-                query = query.Skip((pageNumber - 1) * pageSize).Take(pageSize);
-            return query.ToList();
         }
     }
 }

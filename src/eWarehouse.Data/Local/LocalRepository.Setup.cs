@@ -239,16 +239,7 @@ namespace eWarehouse.Data.Local
                     return false;
                 }
             }).ToList().AsQueryable();
-            totalCount = query.Count();
-            if (sortBy != null)
-            {
-                query = sortBy.Apply(query);
-            }
-            if (pageIndex > 0 && pageSize > 0)
-            {
-                query = query.Skip((pageIndex - 1) * pageSize).Take(pageSize);
-            }
-            return query.ToList();
+            return SortExpression<T>.Page(query, sortBy, out totalCount, pageIndex, pageSize);
         }
     }
 }

@@ -86,16 +86,7 @@ namespace eWarehouse.Data.Local
             {
                 query = query.Where(filter);
             }
-            totalCount = query.Count();
-            if (sortBy != null)
-            {
-                query = sortBy.Apply(query);
-            }
-            if (pageNumber > 0 && pageSize > 0)
-            {
-                query = query.Skip((pageNumber - 1) * pageSize).Take(pageSize);
-            }
-            return query.ToList();
+            return SortExpression<UserDetails>.Page(query, sortBy, out totalCount, pageNumber, pageSize);
         }
 
         public IEnumerable<MstEdition> GetEdition()

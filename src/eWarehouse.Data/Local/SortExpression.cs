@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Linq.Expressions;
@@ -23,6 +24,17 @@ namespace eWarehouse.Data.Local
             LambdaExpression keySelector = Expression.Lambda(body, SortBy.Parameters);
             string method = Direction == ListSortDirection.Ascending ? nameof(Queryable.OrderBy) : nameof(Queryable.OrderByDescending);
             return (IOrderedQueryable<T>)query.Provider.CreateQuery<T>(Expression.Call(typeof(Queryable), method, new[] { typeof(T), body.Type }, query.Expression, Expression.Quote(keySelector)));
+        }
+
+        // Counts the rows, sorts them and gives one page (pages count from 1; no paging when either number is 0).
+        public static List<T> Page(IQueryable<T> query, SortExpression<T> sortBy, out int totalCount, int pageNumber, int pageSize)
+        {
+            totalCount = query.Count();
+            if (sortBy != null)
+                query = sortBy.Apply(query);
+            if (pageNumber > 0 && pageSize > 0)
+                query = query.Skip((pageNumber - 1) * pageSize).Take(pageSize);
+            return query.ToList();
         }
     }
 }
