@@ -23,7 +23,8 @@ namespace eWarehouse.StandIns
 
         #region Shipment (type 3) and branch-transfer issue (type 4)
 
-        // Ships each picked line (from its modified bin and item when the user changed them) and marks it shipped.
+        // Ships each picked line (from its modified bin and item, and its modified quantity, when the user changed them): marks
+        // it shipped and takes the quantity out of the bin's stock. A line that is not a picked, unshipped line of the order set fails.
         private string ConfirmPicked(JObject body, string rootKey, string lineTable, int transactionTypeId)
         {
             int company = body.Value<int>("CompanyNo");
@@ -34,12 +35,18 @@ namespace eWarehouse.StandIns
             {
                 string part = string.IsNullOrEmpty(line.Value<string>("ModifiedItem")) ? line.Value<string>("Part") : line.Value<string>("ModifiedItem");
                 string bin = string.IsNullOrEmpty(line.Value<string>("ModifiedLocation")) ? line.Value<string>("BinLocation") : line.Value<string>("ModifiedLocation");
-                string error = CheckLine(company, line.Value<string>("Warehouse"), part, bin);
+                string orderNo = line.Value<string>("OrderNo"), warehouse = line.Value<string>("Warehouse");
+                int orderSet = line.Value<int>("OrderSet"), sequenceNo = line.Value<int>("SequenceNo");
+                double qty = line.Value<double>("ModifiedQty") > 0 ? line.Value<double>("ModifiedQty") : line.Value<double>("AdviceQty");
+                string error = CheckLine(company, warehouse, part, bin);
+                if (error == null && Execute("UPDATE " + lineTable + " l SET l.Shipped = 1 WHERE l.Company = @c AND l.OrderNo = @o AND l.OrderSet = @s AND l.SequenceNo = @q AND l.PickedQty > 0 AND l.Shipped = 0",
+                        "@c", company, "@o", orderNo, "@s", orderSet, "@q", sequenceNo) == 0)
+                    error = "Line " + sequenceNo + " of order " + orderNo + " set " + orderSet + " is not a picked line waiting to be shipped";
                 if (error != null)
                     failed.Add(new KeyValuePair<string, string>(line.Value<string>("Part"), error));
                 else
-                    Execute("UPDATE " + lineTable + " l SET l.Shipped = 1 WHERE l.Company = @c AND l.OrderNo = @o AND l.OrderSet = @s AND l.SequenceNo = @q",
-                        "@c", company, "@o", line.Value<string>("OrderNo"), "@s", line.Value<int>("OrderSet"), "@q", line.Value<int>("SequenceNo"));
+                    Execute("UPDATE ErpStock s SET s.Qty = s.Qty - @q WHERE s.Company = @c AND s.Warehouse = @w AND s.Location = @l AND s.Part = @p AND s.LotNo = @n",
+                        "@c", company, "@w", warehouse, "@l", bin, "@p", part, "@n", line.Value<string>("Lot") ?? "", "@q", qty);
             }
             return Record(root.Value<string>("TransactionOrderNo"), transactionTypeId, company, lines.Select(l => l.Value<string>("Warehouse")).FirstOrDefault(), lines.Count, failed);
         }

@@ -93,11 +93,12 @@ namespace eWarehouse.StandIns
             }
         }
 
-        private void Execute(string sql, params object[] nameValues)
+        // Gives the number of rows the statement matched.
+        private int Execute(string sql, params object[] nameValues)
         {
             using (MySqlConnection connection = new MySqlConnection(erpConnectionString))
             using (MySqlCommand command = Command(connection, sql, nameValues))
-                command.ExecuteNonQuery();
+                return command.ExecuteNonQuery();
         }
 
         private static MySqlCommand Command(MySqlConnection connection, string sql, object[] nameValues)
@@ -190,21 +191,30 @@ namespace eWarehouse.StandIns
         }
 
         // Books each line into the warehouse of its order: lines with FromWarehouse are branch-transfer receipts (type 5),
-        // the others purchase receipts (type 1).
+        // the others purchase receipts (type 1). ReceiptQty is added to the first open order line of the part and to the bin's stock.
         private string ConfirmReceipt(int company, string transactionOrderNo, JArray lines)
         {
             bool transfer = lines.Any(l => !string.IsNullOrEmpty(l.Value<string>("FromWarehouse")));
             string orderSql = transfer ? "SELECT t.ToWarehouse FROM ErpInboundTransfer t WHERE t.Company = @c AND t.OrderNo = @o" : "SELECT po.Warehouse FROM ErpPurchaseOrder po WHERE po.Company = @c AND po.OrderNo = @o";
+            string lineTable = transfer ? "ErpInboundTransferLine" : "ErpPurchaseOrderLine", lineQty = transfer ? "ShippedQty" : "OrderedQty";
             string transactionWarehouse = null;
             List<KeyValuePair<string, string>> failed = new List<KeyValuePair<string, string>>();
             foreach (JToken line in lines)
             {
-                DataTable order = Query(orderSql, "@c", company, "@o", line.Value<string>("OrderNo"));
+                string orderNo = line.Value<string>("OrderNo"), part = line.Value<string>("Part"), bin = line.Value<string>("BinLocation");
+                double qty = line.Value<double>("ReceiptQty");
+                DataTable order = Query(orderSql, "@c", company, "@o", orderNo);
                 string warehouse = order.Rows.Count > 0 ? (string)order.Rows[0][0] : null;
                 transactionWarehouse = transactionWarehouse ?? warehouse;
-                string error = warehouse == null ? "Order " + line.Value<string>("OrderNo") + " does not exist in company " + company : CheckLine(company, warehouse, line.Value<string>("Part"), line.Value<string>("BinLocation"));
+                string error = warehouse == null ? "Order " + orderNo + " does not exist in company " + company : CheckLine(company, warehouse, part, bin);
+                if (error == null && Execute("UPDATE " + lineTable + " l SET l.ReceivedQty = l.ReceivedQty + @q WHERE l.Company = @c AND l.OrderNo = @o AND l.Part = @p"
+                        + " ORDER BY l.ReceivedQty >= l." + lineQty + ", l.LineNo LIMIT 1", "@c", company, "@o", orderNo, "@p", part, "@q", qty) == 0)
+                    error = "Part " + part + " is not on order " + orderNo;
                 if (error != null)
-                    failed.Add(new KeyValuePair<string, string>(line.Value<string>("Part"), error));
+                    failed.Add(new KeyValuePair<string, string>(part, error));
+                else
+                    Execute("INSERT INTO ErpStock (Company, Warehouse, Location, Part, LotNo, Qty) VALUES (@c, @w, @l, @p, '', @q) ON DUPLICATE KEY UPDATE Qty = Qty + @q",
+                        "@c", company, "@w", warehouse, "@l", bin, "@p", part, "@q", qty);
             }
             return Record(transactionOrderNo, transfer ? 5 : 1, company, transactionWarehouse, lines.Count, failed);
         }

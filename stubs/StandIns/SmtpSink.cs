@@ -129,7 +129,7 @@ namespace eWarehouse.StandIns
             foreach (string header in data.Take(blank))
             {
                 if (char.IsWhiteSpace(header[0]) && name != null)
-                    headers[name] += header.TrimStart();
+                    headers[name] += header;
                 else if (header.Contains(':'))
                 {
                     name = header.Substring(0, header.IndexOf(':'));

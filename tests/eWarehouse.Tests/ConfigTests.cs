@@ -152,9 +152,9 @@ namespace eWarehouse.Tests
             SmtpSink sink = TestHost.Smtp();
             AppConfigManager manager = TestHost.AppConfigManager();
 
-            Assert.True(manager.TestMail(TestHost.Tenant, "false", "cfg-from@ewarehouse.local", "cfg", "pw", "cfg-to@ewarehouse.local", "127.0.0.1", sink.Port.ToString()));
+            Assert.True(manager.TestMail(TestHost.Tenant, "false", "cfg-from-a-long-mailbox@ewarehouse.local", "cfg", "pw", "cfg-to@ewarehouse.local", "127.0.0.1", sink.Port.ToString()));
             lock (sink.Messages)
-                Assert.Equal("Requests from cfg-from@ewarehouse.local are now setup & ready to use", sink.Messages.Last(m => m.To.Contains("cfg-to@ewarehouse.local")).Subject);
+                Assert.Equal("Requests from cfg-from-a-long-mailbox@ewarehouse.local are now setup & ready to use", sink.Messages.Last(m => m.To.Contains("cfg-to@ewarehouse.local")).Subject);
 
             TcpListener closed = new TcpListener(IPAddress.Loopback, 0);
             closed.Start();

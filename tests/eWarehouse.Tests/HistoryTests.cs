@@ -108,7 +108,8 @@ namespace eWarehouse.Tests
             ClearUser(user);
             TestHost.Query(Db.ErpDbConnection, @"DELETE FROM ErpPart WHERE Part LIKE 'HSRF-%'; DELETE FROM ErpBin WHERE Location LIKE 'HSRF-%';
                 INSERT INTO ErpPart VALUES (100, 'HSRF-P1', '', 'HSRF-P1', 'Test part one', 'PCS', 'Pieces', 1), (100, 'HSRF-P2', '', 'HSRF-P2', 'Test part two', 'PCS', 'Pieces', 1);
-                INSERT INTO ErpBin VALUES (100, 'W01', 'HSRF-B1');");
+                INSERT INTO ErpBin VALUES (100, 'W01', 'HSRF-B1'); DELETE FROM ErpShipmentLine WHERE OrderNo = 'HSRF-SO';
+                INSERT INTO ErpShipmentLine VALUES (100, 'HSRF-SO', 1, 10, 1, 1, 'HSRF-P1', 'HSRF-B1', '', 1, 0);");
             TestHost.Integrator();
             List<Model.Application.ShipmentLines> lines = new[] { ("HSRF-P1", "HSRF-B1"), ("HSRF-P2", "HSRF-NOBIN"), ("HSRF-NOPART", "HSRF-B1") }
                 .Select((l, i) => new Model.Application.ShipmentLines { Warehouse = "W01", OrderNo = "HSRF-SO", OrderSet = 1, SequenceNo = 10 * (i + 1), Part = l.Item1, BinLocation = l.Item2, AdviceQty = 1 }).ToList();

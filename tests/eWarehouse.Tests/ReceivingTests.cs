@@ -25,6 +25,7 @@ namespace eWarehouse.Tests
                 DELETE FROM ErpItemWarehouse WHERE Part LIKE '{tag}-%'; DELETE FROM ErpVendorPartMapping WHERE Vendor LIKE '{tag}-%';
                 DELETE FROM ErpPurchaseOrder WHERE OrderNo LIKE '{tag}-%'; DELETE FROM ErpPurchaseOrderLine WHERE OrderNo LIKE '{tag}-%';
                 DELETE FROM ErpInboundTransfer WHERE OrderNo LIKE '{tag}-%'; DELETE FROM ErpInboundTransferLine WHERE OrderNo LIKE '{tag}-%';
+                DELETE FROM ErpStock WHERE Part LIKE '{tag}-%';
                 INSERT INTO ErpPart VALUES (100, '{tag}-P1', 'A', '{tag}-P1-A', 'Test part one', 'PCS', 'Pieces', 1),
                     (100, '{tag}-P2', '', '{tag}-P2', 'Test part two', 'PCS', 'Pieces', 1), (100, '{tag}-P3', '', '{tag}-P3', 'Test part three', 'M', 'Metre', 0.5);
                 INSERT INTO ErpBin VALUES (100, 'W01', '{tag}-B1'), (100, 'W01', '{tag}-B10'), (100, 'W02', '{tag}-B2');
@@ -118,21 +119,32 @@ namespace eWarehouse.Tests
         }
 
         [Fact]
-        public void ConfirmReceiptLines_StoresTheTransaction_AndTheIntegratorRecordsTheLineWithAnUnknownBinAsFailed()
+        public void ConfirmReceiptLines_StoresTheTransaction_TheIntegratorBooksTheReceipt_AndRecordsTheLinesWithAnUnknownBinOrAPartNotOnTheOrderAsFailed()
         {
             Seed("RCCF");
             TestHost.Integrator();
+            Func<int> openOrders = () => TestHost.TransactionsManager().GetDashboardData(Request(("Company", "100"), ("Warehouse", "W01"))).Single(c => c.TransactionType == "PurchaseReceipt").Count;
+            int openBefore = openOrders();
+            List<ReceiptLinesReq> lines = Lines("RCCF-PO", null, ("RCCF-P1", "RCCF-B1"), ("RCCF-P1", "RCCF-NOBIN"), ("RCCF-P3", "RCCF-B1"));
+            lines[0].ReceiptQty = 8;
             ConfirmReceiptLinesRespons response = TestHost.PurchaseReceivingManager().ConfirmReceiptLines(new ConfirmReceiptLinesRequest
             {
                 ApplicationData = AppData(UserId, 1), TransactionData = TxData(2), CompanyNo = 100, ApplicationUser = "rcvtest",
-                BCIReceipt = new ReceiptLinesRoot { ReceiptLines = Lines("RCCF-PO", null, ("RCCF-P1", "RCCF-B1"), ("RCCF-P1", "RCCF-NOBIN")) }
+                BCIReceipt = new ReceiptLinesRoot { ReceiptLines = lines }
             });
             Assert.StartsWith("WY", response.TransactionOrderNo);
             DataRow row = TransactionRow(response.TransactionOrderNo);
             Assert.Equal(("InProgress", 1, "rcvtest"), (row.Field<string>("TransactionStatus"), row.Field<int>("TransactionTypeId"), row.Field<string>("CreatedBy")));
             (DataRow outcome, DataTable failed) = WaitForOutcome(response.TransactionOrderNo);
-            Assert.Equal((1, 100, "W01", 1, 1), (outcome.Field<int>("TransactionTypeId"), outcome.Field<int>("Company"), outcome.Field<string>("Warehouse"), outcome.Field<int>("SuccessCount"), outcome.Field<int>("FailureCount")));
-            Assert.Equal("Bin location RCCF-NOBIN does not exist in warehouse W01", failed.Rows.Cast<DataRow>().Single().Field<string>("ErrrorMessage"));
+            Assert.Equal((1, 100, "W01", 1, 2), (outcome.Field<int>("TransactionTypeId"), outcome.Field<int>("Company"), outcome.Field<string>("Warehouse"), outcome.Field<int>("SuccessCount"), outcome.Field<int>("FailureCount")));
+            Assert.Equal(new[] { "Bin location RCCF-NOBIN does not exist in warehouse W01", "Part RCCF-P3 is not on order RCCF-PO" }, failed.Rows.Cast<DataRow>().Select(r => r.Field<string>("ErrrorMessage")));
+            Assert.Equal(8.0, Query(Db.ErpDbConnection, "SELECT ReceivedQty FROM ErpPurchaseOrderLine WHERE OrderNo = 'RCCF-PO' AND LineNo = 10").Rows[0].Field<double>(0));
+            Assert.Equal(8.0, Query(Db.ErpDbConnection, "SELECT Qty FROM ErpStock WHERE Warehouse = 'W01' AND Location = 'RCCF-B1' AND Part = 'RCCF-P1'").Rows[0].Field<double>(0));
+            Assert.Empty(TestHost.PurchaseReceivingManager().GetReceiptLines(new RetrieveReceiptLinesRequest
+            {
+                ApplicationData = AppData(UserId, 1), CompanyNo = 100, BCIReceipt = new RetrieveReceiptLinesRoot { Warehouse = "W01", OrderNo = "RCCF-PO" }
+            }).SubmitRetrieveReceiptLinesResponse.BCIReceipt.ReceiptLines);
+            Assert.Equal(openBefore - 1, openOrders());
         }
 
         [Fact]
@@ -264,6 +276,8 @@ namespace eWarehouse.Tests
             (DataRow outcome, DataTable failed) = WaitForOutcome(response.TransactionOrderNo);
             Assert.Equal((5, "W01", 1, 1), Summary(outcome));
             Assert.Equal("RCBC-NOPART", failed.Rows.Cast<DataRow>().Single().Field<string>("Part"));
+            Assert.Equal((1.0, 1.0), (Query(Db.ErpDbConnection, "SELECT ReceivedQty FROM ErpInboundTransferLine WHERE OrderNo = 'RCBC-BT'").Rows[0].Field<double>(0),
+                Query(Db.ErpDbConnection, "SELECT Qty FROM ErpStock WHERE Warehouse = 'W01' AND Location = 'RCBC-B1' AND Part = 'RCBC-P2'").Rows[0].Field<double>(0)));
         }
 
         [Fact]

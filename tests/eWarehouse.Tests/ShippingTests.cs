@@ -110,22 +110,26 @@ namespace eWarehouse.Tests
         }
 
         [Fact]
-        public void Shipment_ConfirmShipmentLines_StoresTheTransaction_AndTheIntegratorShipsTheLinesItCanBook()
+        public void Shipment_ConfirmShipmentLines_StoresTheTransaction_AndTheIntegratorShipsTheLinesItCanBook_AndFailsALineAlreadyShipped()
         {
             Seed("SHCF");
             TestHost.Integrator();
+            ShipmentLines modified = PickedLine("SHCF-SO", 10, "SHCF-P1", "SHCF-B1");
+            modified.ModifiedQty = 3;
             ConfirmShipmentLinesResponse response = TestHost.ShipmentManager().ConfirmShipmentLines(new ConfirmShipmentLinesRequest
             {
                 ApplicationData = AppData(UserId, 3), TransactionData = TxData(2), CompanyNo = 100, ApplicationUser = "shiptest",
-                SELRODEXShipment = new ShipmentLinesRoot { ShipmentLines = new List<ShipmentLines> { PickedLine("SHCF-SO", 10, "SHCF-P1", "SHCF-B1"), PickedLine("SHCF-SO", 20, "SHCF-P1", "SHCF-B2", "SHCF-NOBIN") } }
+                SELRODEXShipment = new ShipmentLinesRoot { ShipmentLines = new List<ShipmentLines> { modified, PickedLine("SHCF-SO", 20, "SHCF-P1", "SHCF-B2", "SHCF-NOBIN"), PickedLine("SHCF-SO", 30, "SHCF-P2", "SHCF-B2") } }
             });
             Assert.Matches("^WY[0-9]{8}$", response.TransactionOrderNo);
             DataRow row = TransactionRow(response.TransactionOrderNo);
             Assert.Equal((3, "InProgress", "shiptest", 2), (row.Field<int>("TransactionTypeId"), row.Field<string>("TransactionStatus"), row.Field<string>("CreatedBy"), row.Field<int>("PartsCount")));
             (DataRow outcome, DataTable failed) = WaitForOutcome(response.TransactionOrderNo);
-            Assert.Equal((3, "W01", 1, 1), Summary(outcome));
-            Assert.Equal("Bin location SHCF-NOBIN does not exist in warehouse W01", failed.Rows[0].Field<string>("ErrrorMessage"));
+            Assert.Equal((3, "W01", 1, 2), Summary(outcome));
+            Assert.Equal(new[] { "Bin location SHCF-NOBIN does not exist in warehouse W01", "Line 30 of order SHCF-SO set 1 is not a picked line waiting to be shipped" },
+                failed.Rows.Cast<DataRow>().Select(r => r.Field<string>("ErrrorMessage")));
             Assert.Equal(20, TestHost.ShipmentManager().getShipmentOrderDetails("100", "W01", "SHCF-SO", "1", TestHost.Tenant).Single().SequenceNo);
+            Assert.Equal(7.0, RetrieveStock("SHCF-P1").submitRetrieveLocationTransferLinesResponse.SELRODEXLocationTransfer.LocationTransferLines[0].AvailableTrfQty);
         }
 
         #endregion
@@ -256,6 +260,7 @@ namespace eWarehouse.Tests
             Assert.Equal((4, "W01", 1, 1), Summary(outcome));
             Assert.Equal("Part SHBC-NOPART does not exist in company 100", failed.Rows[0].Field<string>("ErrrorMessage"));
             Assert.Empty(TestHost.BranchTransferIssueManager().getBranchTransferIssueOrderDetails("100", "W01", "SHBC-TI", "1", TestHost.Tenant));
+            Assert.Equal(9.0, RetrieveStock("SHBC-P1").submitRetrieveLocationTransferLinesResponse.SELRODEXLocationTransfer.LocationTransferLines[0].AvailableTrfQty);
         }
 
         #endregion
