@@ -19,8 +19,11 @@ namespace eWarehouse.Common
             this.repoAppConfig = repoAppConfig;
         }
 
+        // An empty URL has nothing to shorten and is given back as it is.
         public string MakeRequestPost(string url, string tenantCode)
         {
+            if (string.IsNullOrEmpty(url))
+                return url;
             string api = repoAppConfig.GetWithFilter(tenantCode, x => x.Key == "TinyURLApi").First().Value;
             StringContent content = new StringContent(JsonConvert.SerializeObject(new { url }), Encoding.UTF8, "application/json");
             using (HttpResponseMessage response = client.PostAsync(api, content).Result)

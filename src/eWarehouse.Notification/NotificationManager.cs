@@ -25,7 +25,9 @@ namespace eWarehouse.Notification
                 {
                     using (eWarehouseContext context = new ConnectionSetting().SetContext(tenantCode))
                     {
-                        string culture = string.IsNullOrEmpty(user.Culture) ? DefaultCulture : user.Culture;
+                        // A user given without a culture: the stored user's.
+                        string culture = string.IsNullOrEmpty(user.Culture) ? context.MstUser.AsNoTracking().Where(u => u.UserName == user.UserName && u.IsDelete == false).Select(u => u.Culture).FirstOrDefault() : user.Culture;
+                        culture = string.IsNullOrEmpty(culture) ? DefaultCulture : culture;
                         // The most specific template: own company, own service centre, user's culture; else "All" and en-US.
                         TrnNotifTemplateSetup template = context.TrnNotifTemplateSetup.AsNoTracking()
                             .Where(t => t.ModuleId == moduleId && t.FunctionalPointNo == eventType && t.Type == "email" && t.IsDelete == false && t.IsActive

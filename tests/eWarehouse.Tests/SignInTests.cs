@@ -133,17 +133,18 @@ namespace eWarehouse.Tests
         }
 
         [Fact]
-        public void Authenticate_SignsTheApiClientInAsItsUser()
+        public void Authenticate_SignsTheApiClientInAsItsUser_OnlyWithItsExactSecret()
         {
             int roleId = Role("signin-role-api");
             User("signin-api", "Api#Pass1", roleId, "200", "W10");
             AppDbScalar("DELETE FROM MstApiClient WHERE ClientId = 'signin-client'; INSERT INTO MstApiClient (ClientId, ClientSecretKey, UserName, Password, IsActive)"
-                + " VALUES ('signin-client', 'signin-secret', 'signin-api', @p0, 1)", new GeneratePassword().Encrypt("Api#Pass1"));
+                + " VALUES ('signin-client', 'signin-Secret', 'signin-api', @p0, 1)", new GeneratePassword().Encrypt("Api#Pass1"));
 
-            User user = TestHost.UserManager().Authenticate(new Dictionary<string, string> { ["ClientId"] = "signin-client", ["ClientSecretKey"] = "signin-secret", ["TenantCode"] = T }, TestHost.Settings);
+            User user = TestHost.UserManager().Authenticate(new Dictionary<string, string> { ["ClientId"] = "signin-client", ["ClientSecretKey"] = "signin-Secret", ["TenantCode"] = T }, TestHost.Settings);
 
             Assert.Equal(("signin-api", "signin-role-api", "200", "W10"), (user.UserName, user.RoleName, user.DefaultCompany, user.DefaultServCenter));
             Assert.False(string.IsNullOrEmpty(user.JwtToken));
+            Assert.Throws<NullReferenceException>(() => TestHost.UserManager().Authenticate(new Dictionary<string, string> { ["ClientId"] = "signin-client", ["ClientSecretKey"] = "SIGNIN-SECRET", ["TenantCode"] = T }, TestHost.Settings));
         }
 
         [Fact]

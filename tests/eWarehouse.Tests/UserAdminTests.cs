@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Web;
 using eWarehouse.Common;
+using eWarehouse.Model.Common;
 using eWarehouse.Model.Master;
 using eWarehouse.Model.Request;
 using eWarehouse.StandIns;
@@ -36,6 +37,11 @@ namespace eWarehouse.Tests
 
         private static UserDetails Add(string name, string company = null, bool active = true, bool mobile = false, params string[] serviceCenters)
         {
+            return Add(false, name, company, active, mobile, serviceCenters);
+        }
+
+        private static UserDetails Add(bool isAd, string name, string company, bool active, bool mobile, string[] serviceCenters)
+        {
             TestHost.Smtp();
             AppDbScalar("DELETE c FROM MstCompanyAndServiceCenterDetail c JOIN MstUser u ON u.UserId = c.UserId WHERE u.UserName = @p0; DELETE FROM MstUser WHERE UserName = @p0", name);
             int roleId = Convert.ToInt32(AppDbScalar("INSERT INTO MstRole (RoleName) SELECT 'ua-role' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM MstRole WHERE RoleName = 'ua-role');"
@@ -50,7 +56,7 @@ namespace eWarehouse.Tests
             {
                 ["UserData"] = JsonConvert.SerializeObject(user),
                 ["CallBackUrl"] = "http://web.test/SetPassword",
-                ["IsAD"] = "false",
+                ["IsAD"] = isAd ? "true" : "false",
                 ["IsAzureAD"] = "false",
                 ["Shift"] = "A",
                 ["LstObject"] = JsonConvert.SerializeObject(serviceCenters.Select(sc => new CompanyServiceCentre { Company = company, ServiceCenter = sc })),
@@ -93,6 +99,19 @@ namespace eWarehouse.Tests
             Assert.Equal("Your eWarehouse account ua-add", mail.Subject);
             Assert.Contains("Dear Employee ua-add", mail.Body);
             Assert.Contains("http://web.test/SetPassword?userId=" + Encoded(id.ToString()) + "&customerCode=" + Encoded(TestHost.Tenant), mail.Body);
+
+            // A network (AD) user gets no link, so there is nothing for TinyURL to shorten.
+            Config("TinyURLApi", Tiny.Value.Url + "create");
+            Config("UseTinyURL", "true");
+            try
+            {
+                Add(true, "ua-add-ad", "UACOMP", true, false, new[] { "UA-SC1" });
+            }
+            finally
+            {
+                Config("UseTinyURL", "false");
+            }
+            Assert.Contains("Sign in with your network password", LastMailTo("ua-add-ad@example.test").Body);
         }
 
         [Fact]
@@ -205,7 +224,7 @@ namespace eWarehouse.Tests
         }
 
         [Fact]
-        public void GenerateLinkForgotPassword_MailsTheShortenedResetLinkAndStampsItsDate()
+        public void GenerateLinkForgotPassword_MailsTheShortenedResetLinkInTheUsersLanguageAndStampsItsDate()
         {
             int id = Add("ua-forgot", "UACOMP", true, false, "UA-SC1").UserId;
             Config("ForgetPasswordUrl", "http://web.test/ResetPassword");
@@ -232,6 +251,13 @@ namespace eWarehouse.Tests
 
             UserDetails unknown = TestHost.UserManager().GenerateLinkForgotPassword(Request(("UserName", "ua-no-such-user")));
             Assert.Equal((false, "UserNotExist"), (unknown.UserExists, unknown.ErrorMsg));
+
+            // The template of the user's own language, at the user's default company and service centre.
+            AppDbScalar("DELETE FROM TrnNotifTemplateSetup WHERE Company = 'UACOMP'; UPDATE MstUser SET Culture = 'lv-LV' WHERE UserId = @p0", id);
+            TestHost.TemplateSetUpManager().Save(new TemplateSetUp { TenantCode = TestHost.Tenant, ModuleId = 4, ActionId = 6, Company = "UACOMP", ServiceCenter = "UA-SC1", Type = "email",
+                LanguageCode = "lv-LV", SendToId = 1, Subject = "Paroles atjaunosana {UserName}", TemplateBody = "<p>{URL}</p>", IsActive = true, CreatedBy = "uatest" });
+            TestHost.UserManager().GenerateLinkForgotPassword(Request(("UserName", "ua-forgot")));
+            Assert.Equal("Paroles atjaunosana ua-forgot", LastMailTo("ua-forgot@example.test").Subject);
         }
 
         [Fact]

@@ -24,7 +24,7 @@ namespace eWarehouse.Data.Common
                 return null;
             if (tenants.TryGetValue(tenantCode, out TenantData cached))
                 return cached;
-            JToken tenant = ReadSettings()["Tenants"]?[tenantCode];
+            JToken tenant = ((JObject)ReadSettings()["Tenants"])?.GetValue(tenantCode, StringComparison.OrdinalIgnoreCase);
             if (tenant == null)
                 return null;
             TenantData tenantData = new TenantData

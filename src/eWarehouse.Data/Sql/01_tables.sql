@@ -306,7 +306,7 @@ CREATE TABLE `MstIntegratorUrl` (
 CREATE TABLE `MstApiClient` (
     `ApiClientId` INT NOT NULL AUTO_INCREMENT,
     `ClientId` VARCHAR(200) NOT NULL,
-    `ClientSecretKey` VARCHAR(500) NOT NULL,
+    `ClientSecretKey` VARCHAR(500) COLLATE utf8mb4_bin NOT NULL,
     `UserName` VARCHAR(256) NOT NULL,
     `Password` VARCHAR(512) NULL,
     `IsActive` TINYINT(1) NOT NULL DEFAULT 1,
