@@ -59,6 +59,13 @@ namespace eWarehouse.Tests
 
             List<ApplicationConfiguration> global = manager.GetAllAppConfig(Request()).ApplicationConfigurations;
             Assert.Equal("global", global.Single(c => c.Key == "CfgTestPerComp").Value);
+
+            // A company's configuration copy, made as a user of the company signs in: each key once.
+            AppDbScalar("DELETE FROM MstApplicationConfiguration WHERE Company = '300'");
+            TestHost.ComServCentrManager().GetDefaultCompSerCenterUser(Request(("UserId", NewUser("cfg-copy-user").ToString()), ("Company", "300")));
+            List<ApplicationConfiguration> copied = manager.GetAllAppConfig(Request(("Company", "300"))).ApplicationConfigurations;
+            Assert.Equal(copied.Count, copied.Select(c => c.Key).Distinct().Count());
+            Assert.Contains(copied, c => c.Key == "SMTPHost");
         }
 
         [Fact]
@@ -68,7 +75,7 @@ namespace eWarehouse.Tests
 
             Assert.Equal(new[] { "CacheTimeOut", "CheckUserSessionExists", "EnableADAuthentication", "EnableAzureADAuthentication", "GoogleAnalyticServices",
                 "IsAnalyticsEnabled", "MessageDelay", "ShowPassword", "UsePrincipleName", "Version" },
-                result.Select(c => c.Key).Distinct().OrderBy(k => k, StringComparer.Ordinal));
+                result.Select(c => c.Key).OrderBy(k => k, StringComparer.Ordinal));
         }
 
         [Fact]

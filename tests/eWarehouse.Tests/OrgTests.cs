@@ -167,8 +167,9 @@ namespace eWarehouse.Tests
         }
 
         [Fact]
-        public void GetServiceCenterList_GivesErpNamesAndTheDefault_AndEveryMappedCentreToAnAdminInAppSettings()
+        public void GetServiceCenterList_GivesErpNamesAndTheDefault_AndEveryCentreMappedToALiveUserToAnAdminInAppSettings()
         {
+            AppDbScalar("DELETE FROM MstCompanyAndServiceCenterDetail WHERE Company = '300'");
             int userId = NewUser("orgtest-sc-user"), other = NewUser("orgtest-sc-other");
             Map(userId, "300", "W21", "W21");
             Map(userId, "300", "W20", "W21");
@@ -179,6 +180,9 @@ namespace eWarehouse.Tests
             Assert.Equal(new[] { false, true }, mine.Select(w => w.Selected));
             List<WareHouseModel> all = TestHost.ComServCentrManager().GetServiceCenterList(Req("UserId", userId, "CallFrom", "appSettings", "IsSuperAdmin", "true"));
             Assert.Equal(new[] { "W20", "W22", "W21" }, all.Where(w => w.Company == "300").Select(w => w.WareHouse));
+            TestHost.UserManager().DeleteUser(other, TestHost.Tenant, "");
+            all = TestHost.ComServCentrManager().GetServiceCenterList(Req("UserId", userId, "CallFrom", "appSettings", "IsSuperAdmin", "true"));
+            Assert.Equal(new[] { "W20", "W21" }, all.Where(w => w.Company == "300").Select(w => w.WareHouse));
         }
 
         [Fact]
@@ -262,12 +266,15 @@ namespace eWarehouse.Tests
         public void GetMappedEmployeeList_GivesTheUsersOfAServiceCentre_ThoseWithTheirDefaultThereFirst()
         {
             MappedUsers();
+            object idOfA = AppDbScalar("UPDATE MstUser SET EmployeeName = 'Anna A' WHERE UserName = 'orgtest-map-a'; SELECT UserId FROM MstUser WHERE UserName = 'orgtest-map-a'");
             Func<string, List<EmployeeSCDetails>> mapped = sc => TestHost.DeactivateServiceCenterManager()
                 .GetMappedEmployeeList(new Dictionary<string, object> { ["TenantCode"] = TestHost.Tenant, ["Company"] = "300", ["ServiceCenter"] = sc });
 
             List<EmployeeSCDetails> atW21 = mapped("W21");
             Assert.Equal(new[] { "W21", "W20" }, atW21.Select(e => e.MappedDetails.Single().DefaultWareHouse));
             Assert.All(atW21, e => Assert.Equal("Tampere Depot", e.MappedDetails.Single().WareHouseDesc));
+            Assert.Equal((Convert.ToInt32(idOfA), "orgtest-map-a", "Anna A"), (atW21[0].UserId, atW21[0].UserName, atW21[0].EmployeeName));
+            Assert.Equal("orgtest-map-b", atW21[1].UserName);
             List<EmployeeSCDetails> all = mapped("selectallsc");
             Assert.Equal(3, all.Count);
             Assert.Equal(new[] { "W21", "W20" }, all.Single(e => e.MappedDetails.Count == 2).MappedDetails.Select(m => m.WareHouse));

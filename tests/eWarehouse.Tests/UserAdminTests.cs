@@ -92,8 +92,8 @@ namespace eWarehouse.Tests
             Assert.Equal(("ua-add", "Employee ua-add", 1), (read.UserName, read.EmployeeName, read.EditionId));
             Assert.Equal(new[] { "UACOMP/UA-SC1/UA-SC1", "UACOMP/UA-SC2/UA-SC1" }, read.listComServCentr.Select(c => c.Company + "/" + c.ServiceCenter + "/" + c.DefaultServiceCenter));
             Assert.Contains(read.ListCulture, c => c.CultureCode == "en-US");
-            Assert.Equal(AppDbScalar("SELECT COUNT(*) FROM MstApplicationConfiguration WHERE Company = 'all'"),
-                AppDbScalar("SELECT COUNT(*) FROM MstApplicationConfiguration WHERE Company = 'UACOMP' AND IsDefault = 0"));
+            Assert.Equal(AppDbScalar("SELECT COUNT(*) FROM MstApplicationConfiguration WHERE Company = 'all' AND IsDefault = 0"),
+                AppDbScalar("SELECT COUNT(*) FROM MstApplicationConfiguration WHERE Company = 'UACOMP'"));
 
             SmtpMessage mail = LastMailTo("ua-add@example.test");
             Assert.Equal("Your eWarehouse account ua-add", mail.Subject);

@@ -220,7 +220,7 @@ namespace eWarehouse.Data.Local
         {
             if (userId == 0)
             {
-                return context.MstCompanyAndServiceCenterDetail.Where(c => c.IsDelete == false)
+                return context.MstCompanyAndServiceCenterDetail.Where(c => c.IsDelete == false && context.MstUser.Any(u => u.UserId == c.UserId && u.IsDelete == false))
                     .Select(c => new { c.Company, c.ServiceCenter }).Distinct().ToList()
                     .OrderBy(c => c.Company).ThenBy(c => c.ServiceCenter)
                     .Select(c => new MstCompanyAndServiceCenterDetail { Company = c.Company, ServiceCenter = c.ServiceCenter, DefaultCompany = string.Empty, DefaultServiceCenter = string.Empty })
@@ -267,17 +267,21 @@ namespace eWarehouse.Data.Local
             item.Value = value;
         }
 
-        // Live users mapped to the company (and to the service centre when one is given), each with all its live mappings.
+        // Live users mapped to the company (and to the service centre when one is given), who they are and all their live mappings.
         public List<EmployeeSCDetails> GetAllUsersForCompSC(string company, string serviceCenter, string tenantCode)
         {
             List<MstCompanyAndServiceCenterDetail> mappings = (from c in context.MstCompanyAndServiceCenterDetail
                                                                join u in context.MstUser on c.UserId equals u.UserId
                                                                where c.IsDelete == false && u.IsDelete == false
                                                                select c).ToList();
+            Dictionary<int, MstUser> users = context.MstUser.Where(u => u.IsDelete == false).ToDictionary(u => u.UserId);
             return mappings.Where(c => c.Company == company && (serviceCenter == null || c.ServiceCenter == serviceCenter))
                 .Select(c => c.UserId).Distinct().OrderBy(id => id)
                 .Select(id => new EmployeeSCDetails
                 {
+                    UserId = id,
+                    UserName = users[id].UserName,
+                    EmployeeName = users[id].EmployeeName,
                     ServiceCenter = serviceCenter,
                     MappedDetails = mappings.Where(c => c.UserId == id).OrderBy(c => c.CompanyAndServiceCenterDetailId).Select(c => new WareHouseModel
                     {

@@ -160,14 +160,13 @@ namespace eWarehouse.Data.Local
             return context.MstApplicationConfiguration.Any(c => c.Company == company);
         }
 
-        // Gives the company its own copy of every global ("all") configuration row.
+        // Gives the company its own copy of every per-company (IsDefault = 0) "all" row; IsDefault = 1 rows stay one global value.
         public void insertAppConfigForComp(string company, string tenantCode, string userId)
         {
-            foreach (MstApplicationConfiguration row in context.MstApplicationConfiguration.AsNoTracking().Where(c => c.Company == "all").ToList())
+            foreach (MstApplicationConfiguration row in context.MstApplicationConfiguration.AsNoTracking().Where(c => c.Company == "all" && c.IsDefault == false).ToList())
             {
                 row.ConfigurationId = 0;
                 row.Company = company;
-                row.IsDefault = false;
                 row.CreatedBy = userId;
                 row.CreatedOn = DateTime.UtcNow;
                 row.ModifiedBy = null;

@@ -5,6 +5,9 @@ namespace eWarehouse.Model.User
 {
     public class EmployeeSCDetails
     {
+        public int UserId { get; set; }
+        public string UserName { get; set; }
+        public string EmployeeName { get; set; }
         public string ServiceCenter { get; set; }
         public List<WareHouseModel> MappedDetails { get; set; }
     }
