@@ -270,11 +270,12 @@ namespace eWarehouse.Data.Local
         // Live users mapped to the company (and to the service centre when one is given), who they are and all their live mappings.
         public List<EmployeeSCDetails> GetAllUsersForCompSC(string company, string serviceCenter, string tenantCode)
         {
-            List<MstCompanyAndServiceCenterDetail> mappings = (from c in context.MstCompanyAndServiceCenterDetail
-                                                               join u in context.MstUser on c.UserId equals u.UserId
-                                                               where c.IsDelete == false && u.IsDelete == false
-                                                               select c).ToList();
-            Dictionary<int, MstUser> users = context.MstUser.Where(u => u.IsDelete == false).ToDictionary(u => u.UserId);
+            var rows = (from c in context.MstCompanyAndServiceCenterDetail
+                        join u in context.MstUser on c.UserId equals u.UserId
+                        where c.IsDelete == false && u.IsDelete == false
+                        select new { Mapping = c, User = u }).ToList();
+            List<MstCompanyAndServiceCenterDetail> mappings = rows.Select(r => r.Mapping).ToList();
+            Dictionary<int, MstUser> users = rows.Select(r => r.User).DistinctBy(u => u.UserId).ToDictionary(u => u.UserId);
             return mappings.Where(c => c.Company == company && (serviceCenter == null || c.ServiceCenter == serviceCenter))
                 .Select(c => c.UserId).Distinct().OrderBy(id => id)
                 .Select(id => new EmployeeSCDetails
