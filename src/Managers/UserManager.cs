@@ -276,7 +276,7 @@ namespace eWarehouse.Master
                     {
                         login.AppImage = list.FirstOrDefault(x => x.Key.Trim() == "WebAPIBase").Value + "api/Common/GetThumbnailByLink?filePath=" + list.FirstOrDefault(x => x.Key.Trim() == "ThumbLocalUrl").Value + "\\ApplicationImages\\ic_intro_image1.png";
                     }
-                    login.AppImageModifiedDate = imageappconfig.ModifiedOn.Value;
+                    login.AppImageModifiedDate = imageappconfig.ModifiedOn ?? imageappconfig.CreatedOn;
                     login.Version = list.FirstOrDefault(x => (x.Key.Trim() == "Version")).Value;
                     login.VersionCode = list.FirstOrDefault(x => (x.Key.Trim() == "VersionCode")).Value;
                     login.CustomerCode = list.FirstOrDefault(x => (x.Key.Trim() == "LMSCustomerCode")).Value;
@@ -382,9 +382,6 @@ namespace eWarehouse.Master
                     string clientId = azureConfiguration.ClientID.ToLower();
                     string authority = String.Format(CultureInfo.InvariantCulture, "https://login.microsoftonline.com/{0}/v2.0", tenantId);
 
-                    string secretKey = azureConfiguration.ClientSecretValue;
-                    var securitykey = new SymmetricSecurityKey(Encoding.ASCII.GetBytes(secretKey));
-
                     //We have to hit the discovery url  to get to signing key so that we can varify the recieved token now that we know the issuer, this is critical piece.
                     string discoveryEndpoint = String.Format(CultureInfo.InvariantCulture, "https://login.microsoftonline.com/{0}/.well-known/openid-configuration", tenantId);
                     ConfigurationManager<OpenIdConnectConfiguration> configurationManager = new(discoveryEndpoint, new OpenIdConnectConfigurationRetriever());
@@ -397,8 +394,7 @@ namespace eWarehouse.Master
                         ValidAudience = clientId,
                         ValidIssuer = authority,
                         IssuerSigningKeys = config.SigningKeys,
-                        ValidateLifetime = true,
-                        IssuerSigningKey = securitykey
+                        ValidateLifetime = true
                     };
                     jwtHandler.ValidateToken(login.azureAdToken, parameters, out var securityToken);
                     return securityToken;
@@ -425,6 +421,10 @@ namespace eWarehouse.Master
                 {
                     Login login = new Login();
                     var apiDetails = new LocalRepository(cs.SetContext(dictionary["TenantCode"].ToString())).GetAuthrizedUser(dictionary["ClientId"], dictionary["ClientSecretKey"], dictionary["TenantCode"].ToString());
+                    if (apiDetails.FirstOrDefault() == null)
+                    {
+                        return null;
+                    }
                     GeneratePassword DecryptPassword = new GeneratePassword();
                     login.UserName = apiDetails.FirstOrDefault().UserName;
                     login.Password = DecryptPassword.Decrypt(apiDetails.FirstOrDefault().Password);

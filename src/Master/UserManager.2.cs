@@ -39,11 +39,11 @@ namespace eWarehouse.Master
                 {
                     var callbackUrl = dictionary["CallBackUrl"].ToString();
                     var isAd = dictionary["IsAD"].ToString().ToLower();
-                    var isAzureAD = dictionary["IsAzureAD"].ToString();
+                    var isAzureAD = dictionary["IsAzureAD"].ToString().ToLower();
                     var shift = Convert.ToString(dictionary["Shift"]);
 
                     dynamic username, principalName;
-                    if (isAd == "false" || isAzureAD == "false")
+                    if (isAd == "false" && isAzureAD == "false")
                     {
                         username = Convert.ToString(user.UserName.Trim());
                         principalName = Convert.ToString(user.Email.Trim());

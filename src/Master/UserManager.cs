@@ -97,7 +97,7 @@ namespace eWarehouse.Master
                                                  claims, null,
                                                  expires, creds);
 
-                token.Header.Add("kid", TenantCode + defaultSetting.Value.JwtKey);
+                token.Header.Add("kid", TenantCode);
                 var encodedToken = new JwtSecurityTokenHandler().WriteToken(token);
 
                 TrnUserToken tras = new TrnUserToken()
@@ -186,9 +186,9 @@ namespace eWarehouse.Master
                                     adPassword = login.Password
                                 };
 
-                                DirectoryEntry dReturn = objCodeSecurity.GetDirectoryEntry(ldap);
+                                using DirectoryEntry dReturn = objCodeSecurity.GetDirectoryEntry(ldap);
                                 dReturn.AuthenticationType = AuthenticationTypes.Secure;
-                                DirectorySearcher ds = new DirectorySearcher(dReturn);
+                                using DirectorySearcher ds = new DirectorySearcher(dReturn);
 
                                 if (configDetails.FirstOrDefault(x => x.Key.ToLower().Trim() == "validationtype").Value.ToLower() == "userprincipalname")
                                 {
@@ -211,6 +211,7 @@ namespace eWarehouse.Master
                             }
                             catch (Exception ex)
                             {
+                                nLogger.logError(ex);
                                 objResult = null;
                             }
                         }
@@ -223,7 +224,7 @@ namespace eWarehouse.Master
                             {
                                 azureAdUserEma = ((JwtSecurityToken)securityToken).Payload["preferred_username"].ToString();
 
-                                if (login.UserName.ToLower() != login.UserName.ToLower() && login.UserName.ToLower() != azureAdUserEma)
+                                if (Convert.ToString(objResult.FirstOrDefault().PrincipalName).ToLower() != azureAdUserEma.ToLower() && login.UserName.ToLower() != azureAdUserEma)
                                 {
                                     objResult = null;
                                 }
@@ -297,13 +298,13 @@ namespace eWarehouse.Master
                                     }
                                     else
                                     {
-                                        dict.Add("Company", companyServcenter.DefaultCompany);
-                                        dict.Add("TenantCode", login.TenantCode);
-                                        dict.Add("ServiceCenterList", "'" + companyServcenter.DefaultServiceCenter + "'");
+                                        dict["Company"] = companyServcenter.DefaultCompany;
+                                        dict["TenantCode"] = login.TenantCode;
+                                        dict["ServiceCenterList"] = "'" + companyServcenter.DefaultServiceCenter + "'";
                                         var servicecenterresult = common.GetServiceCenterList(dict);
                                         result.DefaultCompany = companyServcenter.DefaultCompany;
                                         result.DefaultServCenter = companyServcenter.DefaultServiceCenter;
-                                        result.DefaultServCenterDesc = servicecenterresult[0].WareHouseDesc;
+                                        result.DefaultServCenterDesc = servicecenterresult.FirstOrDefault()?.WareHouseDesc ?? "";
                                     }
                                     
                                     result.JwtToken = GenerateJwtToken(result, defaultSetting);

@@ -149,9 +149,9 @@ namespace eWarehouse.Master
                                     adUserName = login.UserName,
                                     adPassword = login.Password
                                 };
-                                DirectoryEntry entry = security.GetDirectoryEntry(lParams);
+                                using DirectoryEntry entry = security.GetDirectoryEntry(lParams);
                                 entry.AuthenticationType = AuthenticationTypes.Secure;
-                                DirectorySearcher search = new DirectorySearcher(entry);
+                                using DirectorySearcher search = new DirectorySearcher(entry);
 
                                 security.filterVal = login.UserName;
                                 if (validationType == "userprincipalname")
@@ -170,8 +170,9 @@ namespace eWarehouse.Master
                                     userEntity = null;
                                 }
                             }
-                            catch (Exception)
+                            catch (Exception ex)
                             {
+                                logger.logError(ex);
                                 userEntity = null;
                             }
                         }
@@ -244,15 +245,15 @@ namespace eWarehouse.Master
                                     }
                                     else
                                     {
-                                        parameters.Add("Company", mstDefault.DefaultCompany);
-                                        parameters.Add("TenantCode", login.TenantCode);
-                                        parameters.Add("ServiceCenterList", "'" + mstDefault.DefaultServiceCenter + "'"); //ssm
+                                        parameters["Company"] = mstDefault.DefaultCompany;
+                                        parameters["TenantCode"] = login.TenantCode;
+                                        parameters["ServiceCenterList"] = "'" + mstDefault.DefaultServiceCenter + "'"; //ssm
 
                                         List<WareHouseModel> wareHouse = commonManager.GetServiceCenterList(parameters);
 
                                         usever.DefaultCompany = mstDefault.DefaultCompany;
                                         usever.DefaultServCenter = mstDefault.DefaultServiceCenter;
-                                        usever.DefaultServCenterDesc = wareHouse[0].WareHouseDesc;
+                                        usever.DefaultServCenterDesc = wareHouse.FirstOrDefault()?.WareHouseDesc ?? "";
                                     }
 
                                     usever.JwtToken = GenerateJwtToken(null, defaultSetting, usever);

@@ -144,7 +144,7 @@ namespace eWarehouse.Tests
 
             Assert.Equal(("signin-api", "signin-role-api", "200", "W10"), (user.UserName, user.RoleName, user.DefaultCompany, user.DefaultServCenter));
             Assert.False(string.IsNullOrEmpty(user.JwtToken));
-            Assert.Throws<NullReferenceException>(() => TestHost.UserManager().Authenticate(new Dictionary<string, string> { ["ClientId"] = "signin-client", ["ClientSecretKey"] = "SIGNIN-SECRET", ["TenantCode"] = T }, TestHost.Settings));
+            Assert.Null(TestHost.UserManager().Authenticate(new Dictionary<string, string> { ["ClientId"] = "signin-client", ["ClientSecretKey"] = "SIGNIN-SECRET", ["TenantCode"] = T }, TestHost.Settings));
         }
 
         [Fact]
@@ -162,6 +162,7 @@ namespace eWarehouse.Tests
             }, out SecurityToken validated);
             Assert.Equal("signin-jwt", principal.FindFirst(ClaimTypes.NameIdentifier).Value);
             Assert.Equal(SecurityAlgorithms.HmacSha256, ((JwtSecurityToken)validated).Header.Alg);
+            Assert.Equal(T, ((JwtSecurityToken)validated).Header.Kid);
             Assert.Equal(1L, AppDbScalar("SELECT COUNT(*) FROM TrnUserToken WHERE UserId = @p0 AND JwtToken = @p1", userId, token));
         }
 
@@ -221,6 +222,17 @@ namespace eWarehouse.Tests
             Assert.EndsWith("api/Common/GetThumbnailByLink?filePath=/var/lib/ewarehouse\\ApplicationImages\\eWarehouseLogo.png", login.AppImage);
             Assert.Equal(new DateTime(2026, 1, 15), login.AppImageModifiedDate);
             Assert.Equal(("100", "DEMO", "DEV"), (login.VersionCode, login.CustomerCode, login.Environment));
+
+            // A logo setting that was never modified: the date it was created.
+            AppDbScalar("UPDATE MstApplicationConfiguration SET ModifiedOn = NULL WHERE `Key` = 'eInspectionLogoPath' AND Company = 'all'");
+            try
+            {
+                Assert.Equal(AppDbScalar("SELECT CreatedOn FROM MstApplicationConfiguration WHERE `Key` = 'eInspectionLogoPath' AND Company = 'all'"), TestHost.UserManager().GetADEnvironment(T).AppImageModifiedDate);
+            }
+            finally
+            {
+                AppDbScalar("UPDATE MstApplicationConfiguration SET ModifiedOn = '2026-01-15' WHERE `Key` = 'eInspectionLogoPath' AND Company = 'all'");
+            }
         }
 
         [Fact]

@@ -40,7 +40,7 @@ namespace eWarehouse.Tests
             return Add(false, name, company, active, mobile, serviceCenters);
         }
 
-        private static UserDetails Add(bool isAd, string name, string company, bool active, bool mobile, string[] serviceCenters)
+        private static UserDetails Add(bool isAd, string name, string company, bool active, bool mobile, string[] serviceCenters, string isAzureAd = "false")
         {
             TestHost.Smtp();
             AppDbScalar("DELETE c FROM MstCompanyAndServiceCenterDetail c JOIN MstUser u ON u.UserId = c.UserId WHERE u.UserName = @p0; DELETE FROM MstUser WHERE UserName = @p0", name);
@@ -57,11 +57,11 @@ namespace eWarehouse.Tests
                 ["UserData"] = JsonConvert.SerializeObject(user),
                 ["CallBackUrl"] = "http://web.test/SetPassword",
                 ["IsAD"] = isAd ? "true" : "false",
-                ["IsAzureAD"] = "false",
+                ["IsAzureAD"] = isAzureAd,
                 ["Shift"] = "A",
                 ["LstObject"] = JsonConvert.SerializeObject(serviceCenters.Select(sc => new CompanyServiceCentre { Company = company, ServiceCenter = sc })),
-                ["SAMAccountName"] = "",
-                ["UPNUserName"] = ""
+                ["SAMAccountName"] = name,
+                ["UPNUserName"] = name + "@corp.test"
             });
         }
 
@@ -103,15 +103,22 @@ namespace eWarehouse.Tests
             // A network (AD) user gets no link, so there is nothing for TinyURL to shorten.
             Config("TinyURLApi", Tiny.Value.Url + "create");
             Config("UseTinyURL", "true");
+            int adId;
             try
             {
-                Add(true, "ua-add-ad", "UACOMP", true, false, new[] { "UA-SC1" });
+                adId = Add(true, "ua-add-ad", "UACOMP", true, false, new[] { "UA-SC1" }).UserId;
             }
             finally
             {
                 Config("UseTinyURL", "false");
             }
             Assert.Contains("Sign in with your network password", LastMailTo("ua-add-ad@example.test").Body);
+
+            // Directory users are stored under their directory principal names; the Azure AD flag may come capitalised.
+            UserDetails ad = TestHost.UserManager().GetUserById(adId, TestHost.Tenant);
+            UserDetails azure = TestHost.UserManager().GetUserById(Add(false, "ua-add-azure", "UACOMP", true, false, new[] { "UA-SC1" }, "True").UserId, TestHost.Tenant);
+            Assert.Equal(("ua-add-ad", "ua-add-ad@corp.test"), (ad.UserName, ad.PrincipalName));
+            Assert.Equal((true, "ua-add-azure@corp.test"), (azure.IsAzureADUser == true, azure.PrincipalName));
         }
 
         [Fact]

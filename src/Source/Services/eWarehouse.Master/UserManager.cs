@@ -94,6 +94,10 @@ namespace eWarehouse.Master
                         {
                             dictionary.Add("FilterByRoot", "true");
                         }
+                        else
+                        {
+                            dictionary.Add("FilterByRoot", "false");
+                        }
 
                         dictionary.Add("SearchUser", "");
                     }
@@ -174,13 +178,13 @@ namespace eWarehouse.Master
                         directorySearch.SearchRoot = directoryRoot;
                         directorySearch.SearchScope = SearchScope.Subtree;
                         directorySearch.PageSize = Convert.ToInt32(ADUserLimit);
-                        SearchResultCollection allUsers = directorySearch.FindAll();
+                        using SearchResultCollection allUsers = directorySearch.FindAll();
 
                         if (!dictionary.ContainsKey("VerifyADSetUp"))
                         {
                             foreach (System.DirectoryServices.SearchResult user in allUsers)
                             {
-                                DirectoryEntry aduser = user.GetDirectoryEntry();
+                                using DirectoryEntry aduser = user.GetDirectoryEntry();
 
                                 if (aduser.Properties["objectClass"].Contains("user") && aduser.Properties["cn"].Count > 0)
                                 {
