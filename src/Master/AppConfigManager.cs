@@ -706,14 +706,14 @@ namespace eWarehouse.Master
 
         public void AddSettings(List<Model.Master.ApplicationConfiguration> appConfigs)
         {
-            using (NLogger logger = new NLogger(string.Empty, appConfigs[0].TenantCode, MethodBase.GetCurrentMethod(), appConfigs))
+            using (NLogger logger = new NLogger(string.Empty, appConfigs.FirstOrDefault()?.TenantCode, MethodBase.GetCurrentMethod(), appConfigs))
             {
                 ;
                 try
                 {
-                    LocalRepository localRepository = new LocalRepository(new ConnectionSetting().SetContext(appConfigs[0].TenantCode));
                     if (appConfigs.Count() > 0)
                     {
+                        LocalRepository localRepository = new LocalRepository(new ConnectionSetting().SetContext(appConfigs[0].TenantCode));
                         localRepository.AddNewSettings(appConfigs, appConfigs[0].TenantCode, appConfigs[0].CreatedBy);
                     }
                 }

@@ -123,7 +123,7 @@ namespace eWarehouse.Master
             catch (Exception ex)
             {
                 objlog.logError(ex);
-                throw ex;
+                throw;
             }
         }
 

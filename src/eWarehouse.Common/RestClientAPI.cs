@@ -2,6 +2,7 @@ using System;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace eWarehouse.Common
@@ -11,7 +12,10 @@ namespace eWarehouse.Common
     {
         private static readonly HttpClient client = new HttpClient();
 
-        public static string IntegratorUrl { get; set; }
+        // Each request's own URL: concurrent requests of other tenants or companies do not see it.
+        private static readonly AsyncLocal<string> integratorUrl = new AsyncLocal<string>();
+
+        public static string IntegratorUrl { get => integratorUrl.Value; set => integratorUrl.Value = value; }
 
         public static string MakeRequest(string jsonContent, string accessToken = "", bool isJson = true)
         {

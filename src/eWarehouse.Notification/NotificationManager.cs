@@ -49,6 +49,7 @@ namespace eWarehouse.Notification
                             { "{UserName}", user.UserName },
                             { "{EmployeeName}", user.EmployeeName },
                             { "{URL}", url },
+                            { "{Comments}", comments },
                             { "{ExpiryHours}", expiryHours }
                         };
                         string subject = template.Subject ?? string.Empty;

@@ -265,6 +265,7 @@ namespace eWarehouse.Tests
 
             Assert.Equal(new[] { "CfgTestAdded1=x", "CfgTestAdded2=y" }, manager.GetAllAppConfig(Request()).ApplicationConfigurations
                 .Where(c => c.GroupName == "CfgTestAdd").Select(c => c.Key + "=" + c.Value).OrderBy(k => k, StringComparer.Ordinal));
+            manager.AddSettings(new List<ApplicationConfiguration>());
         }
 
         [Fact]

@@ -262,9 +262,10 @@ namespace eWarehouse.Tests
             // The template of the user's own language, at the user's default company and service centre.
             AppDbScalar("DELETE FROM TrnNotifTemplateSetup WHERE Company = 'UACOMP'; UPDATE MstUser SET Culture = 'lv-LV' WHERE UserId = @p0", id);
             TestHost.TemplateSetUpManager().Save(new TemplateSetUp { TenantCode = TestHost.Tenant, ModuleId = 4, ActionId = 6, Company = "UACOMP", ServiceCenter = "UA-SC1", Type = "email",
-                LanguageCode = "lv-LV", SendToId = 1, Subject = "Paroles atjaunosana {UserName}", TemplateBody = "<p>{URL}</p>", IsActive = true, CreatedBy = "uatest" });
+                LanguageCode = "lv-LV", SendToId = 1, Subject = "Paroles atjaunosana {UserName}", TemplateBody = "<p>{URL}</p><p>{Comments}</p>", IsActive = true, CreatedBy = "uatest" });
             TestHost.UserManager().GenerateLinkForgotPassword(Request(("UserName", "ua-forgot")));
             Assert.Equal("Paroles atjaunosana ua-forgot", LastMailTo("ua-forgot@example.test").Subject);
+            Assert.DoesNotContain("{Comments}", LastMailTo("ua-forgot@example.test").Body);
         }
 
         [Fact]

@@ -59,7 +59,7 @@ namespace eWarehouse.Master
                     }
                     else if ((sortBy.Trim().ToLower() == "rolename"))
                     {
-                        if ((sortOrder.Trim().ToLower() == "asc"))
+                        if ((sortOrder?.Trim().ToLower() == "asc"))
                         {
                             sortDesc = new eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole>(p => p.RoleName, ListSortDirection.Ascending);
                         }
@@ -70,7 +70,7 @@ namespace eWarehouse.Master
                     }
                     else if ((sortBy.Trim().ToLower() == "roledescription"))
                     {
-                        if ((sortOrder.Trim().ToLower() == "asc"))
+                        if ((sortOrder?.Trim().ToLower() == "asc"))
                         {
                             sortDesc = new eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole>(p => p.RoleDescription, ListSortDirection.Ascending);
                         }
@@ -81,7 +81,7 @@ namespace eWarehouse.Master
                     }
                     else if ((sortBy.Trim().ToLower() == "createdon"))
                     {
-                        if ((sortOrder.Trim().ToLower() == "asc"))
+                        if ((sortOrder?.Trim().ToLower() == "asc"))
                         {
                             sortDesc = new eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole>(p => p.CreatedOn, ListSortDirection.Ascending);
                         }
@@ -90,9 +90,9 @@ namespace eWarehouse.Master
                             sortDesc = new eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole>(p => p.CreatedOn, ListSortDirection.Descending);
                         }
                     }
-                    else if ((sortBy.ToLower() == "modifiedon"))
+                    else if ((sortBy.Trim().ToLower() == "modifiedon"))
                     {
-                        if ((sortOrder.Trim().ToLower() == "asc"))
+                        if ((sortOrder?.Trim().ToLower() == "asc"))
                         {
                             sortDesc = new eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole>(p => p.ModifiedOn, ListSortDirection.Ascending);
                         }

@@ -51,8 +51,16 @@ namespace eWarehouse.Data.Common
         public DbDataReader GetDataReader(string commandText, List<DbParameter> parameters = null, CommandType commandType = CommandType.StoredProcedure)
         {
             MySqlConnection connection = new MySqlConnection(connectionString);
-            MySqlCommand command = CreateCommand(connection, commandText, parameters, commandType);
-            return command.ExecuteReader(CommandBehavior.CloseConnection);
+            try
+            {
+                MySqlCommand command = CreateCommand(connection, commandText, parameters, commandType);
+                return command.ExecuteReader(CommandBehavior.CloseConnection);
+            }
+            catch
+            {
+                connection.Dispose();
+                throw;
+            }
         }
 
         public int ExecuteNonQuery(string commandText, List<DbParameter> parameters = null, CommandType commandType = CommandType.StoredProcedure)

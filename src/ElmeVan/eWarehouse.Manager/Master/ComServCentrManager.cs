@@ -320,7 +320,7 @@ namespace eWarehouse.Master
                                 compSCAppConViewModel.IsPutAwayUpdated = true;
                                 model.Value = eWarehousePutAwayParameterID.ToString();
                             }
-                            if (items.Key == "eWarehouseCycleCountParam" && Convert.ToInt32(items.Value) != eWarehouseCycleCountParameterID)
+                            else if (items.Key == "eWarehouseCycleCountParam" && Convert.ToInt32(items.Value) != eWarehouseCycleCountParameterID)
                             {
                                 localRepository.updateAppConfigKey(items, eWarehouseCycleCountParameterID.ToString(), dictionary["TenantCode"].ToString());
                                 compSCAppConViewModel.IsCycleCountUpdated = true;
