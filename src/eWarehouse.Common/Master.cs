@@ -1,12 +1,12 @@
 namespace eWarehouse.Common
 {
-    // Imported statically by Master/UserManager.2.cs; it holds nothing that file calls.
+    // Imported statically by eWarehouse.Master/UserManager.Add.cs; it holds nothing that file calls.
     public static class Master
     {
     }
 }
 
-// Namespaces that first-commit files import but take nothing from.
+// Namespaces that the managers import but take nothing from.
 namespace eWarehouse.Common.CustomObjects
 {
 }

@@ -1,4 +1,4 @@
-// eWarehouse.Master/UserManager.2.cs imports these two namespaces but uses none of their types;
+// eWarehouse.Master/UserManager.AppSignIn.cs imports these two namespaces but uses none of their types;
 // each holds one internal marker so that the namespace exists.
 namespace eWarehouse.Model.Common.Request
 {
