@@ -6,7 +6,6 @@ using eWarehouse.ERPIntegrator;
 using eWarehouse.Model.Common;
 using eWarehouse.Model.Master;
 using Newtonsoft.Json;
-using Sys = System.Convert;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -87,7 +86,7 @@ namespace eWarehouse.Master
                     DBHelper dbCommon = new DBHelper(new TenantHelper().GetTenantData(dictionary["TenantCode"].ToString()), DBHelper.DatabaseType.Web);
                     List<DbParameter> paramList = new List<DbParameter>
                         {
-                            (DbParameter)dbCommon.GetParameter(DBParameterLocal.Culture, dictionary["UserCulture"].ToString()),
+                            dbCommon.GetParameter(DBParameterLocal.Culture, dictionary["UserCulture"].ToString()),
                         };
                     using (var dataReader = dbCommon.GetDataReader(DBPropertyLocal.GetLocalizationList, paramList, System.Data.CommandType.StoredProcedure))
                     {
@@ -133,16 +132,16 @@ namespace eWarehouse.Master
                     configurationList = localRepository.FillAppconfigsDictionary(dictionary["TenantCode"].ToString(), "");
                     if (dictionary.ContainsKey("UserID"))
                     {
-                        AdminUserId = Sys.ToInt32(dictionary["UserID"]);
+                        AdminUserId = Convert.ToInt32(dictionary["UserID"]);
                     }
                     else
                     {
                         AdminUserId = 0;
                     }
-                    localRepository.GetCompanyByUser(Sys.ToInt32(AdminUserId), dictionary["TenantCode"]);
+                    localRepository.GetCompanyByUser(AdminUserId, dictionary["TenantCode"]);
                     List<Model.Master.FunctionalPoint> functionalPointList = new List<Model.Master.FunctionalPoint>();
                     List<MstNotifFunctionalPoint> actions = new List<MstNotifFunctionalPoint>();
-                    actions = localRepository.GetActions(Sys.ToInt16(AppEnums.Module.ServiceOrder));
+                    actions = localRepository.GetActions(Convert.ToInt16(AppEnums.Module.ServiceOrder));
 
                     if (dictionary.ContainsKey("Company") && configurationList.Where(x => x.IsVisible == true && x.Company == dictionary["Company"]).Count() > 0)
                     {
@@ -442,7 +441,7 @@ namespace eWarehouse.Master
                             };
                             if (item.Key == "EnableRentReadyOnActivity" || item.Key == "DisableRentReadyOnActivity")
                             {
-                                local.EnumData = JsonConvert.SerializeObject(localRepository.GetActions(Sys.ToInt16(AppEnums.Module.ServiceOrder)).Where(a => a.ErpActivityId != 0).ToList());
+                                local.EnumData = JsonConvert.SerializeObject(localRepository.GetActions(Convert.ToInt16(AppEnums.Module.ServiceOrder)).Where(a => a.ErpActivityId != 0).ToList());
                             }
                             else
                             {
@@ -547,8 +546,8 @@ namespace eWarehouse.Master
                     DBHelper dbCommon = new DBHelper(new TenantHelper().GetTenantData(tenantCode), DBHelper.DatabaseType.ERP);
                     List<DbParameter> paramList = new List<DbParameter>
                         {
-                            (DbParameter)dbCommon.GetParameter(Data.ERP.DBParameter.Company, compName),
-                            (DbParameter)dbCommon.GetParameter(Data.ERP.DBParameter.JobCode, prefix)
+                            dbCommon.GetParameter(Data.ERP.DBParameter.Company, compName),
+                            dbCommon.GetParameter(Data.ERP.DBParameter.JobCode, prefix)
                         };
                     using (var result = dbCommon.GetDataSet(Data.ERP.DBProperty.GetJobCode, paramList, System.Data.CommandType.StoredProcedure))
                     {
@@ -558,7 +557,7 @@ namespace eWarehouse.Master
                             {
                                 jobCodelst = result.Tables[0].AsEnumerable().Select(dataRow => new JobCodeDetails
                                 {
-                                    JobID = Sys.ToString(dataRow.Field<int>("JobID")),
+                                    JobID = Convert.ToString(dataRow.Field<int>("JobID")),
                                     JobCode = dataRow.Field<string>("JobCode"),
                                     JobCodeDescription = dataRow.Field<string>("JobCodeDescription"),
                                 }).ToList();

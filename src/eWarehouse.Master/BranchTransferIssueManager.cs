@@ -174,7 +174,7 @@ namespace eWarehouse.Master
                     transaction.UserId = Convert.ToInt32(confirmBranchTransferIssueLinesRequest.ApplicationData.UserId);
                     transaction.Company = confirmBranchTransferIssueLinesRequest.CompanyNo;
                     transaction.Warehouse = confirmBranchTransferIssueLinesRequest.TransactionData.Warehouse;
-                    transaction.TransactionData = JsonConvert.SerializeObject(confirmBranchTransferIssueLinesRequest).ToString();
+                    transaction.TransactionData = JsonConvert.SerializeObject(confirmBranchTransferIssueLinesRequest);
                     transaction.PartsCount = confirmBranchTransferIssueLinesRequest.TransactionData.PartsCount;
                     transaction.CreatedBy = confirmBranchTransferIssueLinesRequest.ApplicationUser;
                     var WYId = transactionsManager.InsertUpdateTransaction(confirmBranchTransferIssueLinesRequest.ApplicationData.TenantCode, transaction);
@@ -182,9 +182,9 @@ namespace eWarehouse.Master
                     {
                         confirmBranchTransferIssueLinesRequest.BCIShipment.TransactionOrderNo = WYId;
                         JObject jo = JObject.FromObject(confirmBranchTransferIssueLinesRequest);
-                        ((JToken)jo.SelectToken("ApplicationData").Parent).Remove();
-                        ((JToken)jo.SelectToken("TransactionData").Parent).Remove();
-                        string vsJson = JsonConvert.SerializeObject(jo).ToString();
+                        jo.SelectToken("ApplicationData").Parent.Remove();
+                        jo.SelectToken("TransactionData").Parent.Remove();
+                        string vsJson = JsonConvert.SerializeObject(jo);
                         string url = localRepository.getBDEUrl(confirmBranchTransferIssueLinesRequest.CompanyNo.ToString(), "Common", confirmBranchTransferIssueLinesRequest.ApplicationData.TenantCode).URL;
                         try
                         {

@@ -126,7 +126,7 @@ namespace eWarehouse.Master
                     transaction.UserId = Convert.ToInt32(confirmBranchTransferReceiptLinesRequest.ApplicationData.UserId);
                     transaction.Company = confirmBranchTransferReceiptLinesRequest.CompanyNo;
                     transaction.Warehouse = confirmBranchTransferReceiptLinesRequest.TransactionData.Warehouse;
-                    transaction.TransactionData = JsonConvert.SerializeObject(confirmBranchTransferReceiptLinesRequest).ToString();
+                    transaction.TransactionData = JsonConvert.SerializeObject(confirmBranchTransferReceiptLinesRequest);
                     transaction.PartsCount = confirmBranchTransferReceiptLinesRequest.TransactionData.PartsCount;
                     transaction.CreatedBy = confirmBranchTransferReceiptLinesRequest.ApplicationUser;
                     string strTransactionOrderno = InsertUpdateTransaction(confirmBranchTransferReceiptLinesRequest.ApplicationData.TenantCode, transaction);
@@ -140,7 +140,7 @@ namespace eWarehouse.Master
                         NewApplicationJsonObject.SelectToken("ApplicationData").Parent.Remove();
                         NewApplicationJsonObject.SelectToken("TransactionData").Parent.Remove();
 
-                        var application = JsonConvert.SerializeObject(NewApplicationJsonObject).ToString();
+                        var application = JsonConvert.SerializeObject(NewApplicationJsonObject);
                         var URL = localRepository.getBDEUrl(confirmBranchTransferReceiptLinesRequest.CompanyNo.ToString(), "Common", confirmBranchTransferReceiptLinesRequest.ApplicationData.TenantCode).URL;
 
                         try
@@ -254,7 +254,7 @@ namespace eWarehouse.Master
                     LocalizationMgr localizationMgr = new LocalizationMgr();
                     JObject NewApplicationJsonObject = JObject.FromObject(retrieveBranchTransferReceiptLinesRequest);
                     NewApplicationJsonObject.SelectToken("ApplicationData").Parent.Remove();
-                    var application = JsonConvert.SerializeObject(NewApplicationJsonObject).ToString();
+                    var application = JsonConvert.SerializeObject(NewApplicationJsonObject);
 
                     RestClientAPI.IntegratorUrl = localRepository.getBDEUrl(retrieveBranchTransferReceiptLinesRequest.CompanyNo.ToString(), "Common", retrieveBranchTransferReceiptLinesRequest.ApplicationData.TenantCode).URL;
                     var result = RestClientAPI.MakeRequest(application, string.Empty, true);

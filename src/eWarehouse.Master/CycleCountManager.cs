@@ -94,9 +94,9 @@ namespace eWarehouse.Master
                     var _localization = new Common.LocalizationMgr();
                     JObject jRetrieveCycleCountOrderDetails = JObject.FromObject(retrieveCycleCountOrderDetailsRequest);
 
-                    ((JToken)jRetrieveCycleCountOrderDetails.SelectToken("ApplicationData").Parent).Remove();
+                    jRetrieveCycleCountOrderDetails.SelectToken("ApplicationData").Parent.Remove();
 
-                    string jsonRetrieveRequisitionOrderLinks = JsonConvert.SerializeObject(jRetrieveCycleCountOrderDetails).ToString();
+                    string jsonRetrieveRequisitionOrderLinks = JsonConvert.SerializeObject(jRetrieveCycleCountOrderDetails);
                     Common.RestClientAPI.IntegratorUrl = _localrepo.getBDEUrl(retrieveCycleCountOrderDetailsRequest.CompanyNo.ToString(), "Common", retrieveCycleCountOrderDetailsRequest.ApplicationData.TenantCode).URL;
                     var responseData = Common.RestClientAPI.MakeRequest(jsonRetrieveRequisitionOrderLinks, string.Empty, true);
 
@@ -162,7 +162,7 @@ namespace eWarehouse.Master
                     transaction.UserId = Convert.ToInt32(processCycleCountOrderLinesRequest.ApplicationData.UserId);
                     transaction.Company = processCycleCountOrderLinesRequest.CompanyNo;
                     transaction.Warehouse = processCycleCountOrderLinesRequest.TransactionData.Warehouse;
-                    transaction.TransactionData = JsonConvert.SerializeObject(processCycleCountOrderLinesRequest).ToString();
+                    transaction.TransactionData = JsonConvert.SerializeObject(processCycleCountOrderLinesRequest);
                     transaction.PartsCount = processCycleCountOrderLinesRequest.TransactionData.PartsCount;
                     transaction.CreatedBy = processCycleCountOrderLinesRequest.ApplicationUser;
                     string transactionNo = transactionsManager.InsertUpdateTransaction(processCycleCountOrderLinesRequest.ApplicationData.TenantCode, transaction);
@@ -173,9 +173,9 @@ namespace eWarehouse.Master
                         processCycleCountOrderLinesRequest.BCICycleCount.TransactionOrderNo = transactionNo;
 
                         JObject jProcessCycleCountOrder = JObject.FromObject(processCycleCountOrderLinesRequest);
-                        ((JToken)jProcessCycleCountOrder.SelectToken("ApplicationData").Parent).Remove();
-                        ((JToken)jProcessCycleCountOrder.SelectToken("TransactionData").Parent).Remove();
-                        string jsonProcessCycleCountOrder = JsonConvert.SerializeObject(jProcessCycleCountOrder).ToString();
+                        jProcessCycleCountOrder.SelectToken("ApplicationData").Parent.Remove();
+                        jProcessCycleCountOrder.SelectToken("TransactionData").Parent.Remove();
+                        string jsonProcessCycleCountOrder = JsonConvert.SerializeObject(jProcessCycleCountOrder);
                         string URL = _localrepo.getBDEUrl(processCycleCountOrderLinesRequest.CompanyNo.ToString(), "Common", processCycleCountOrderLinesRequest.ApplicationData.TenantCode).URL;
                         try
                         {

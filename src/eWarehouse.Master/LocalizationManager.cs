@@ -42,7 +42,7 @@ namespace eWarehouse.Master
                     var dbHelperMau = new DBHelper(tenantData, DBHelper.DatabaseType.AppDb);
                     List<DbParameter> dbParameters = new List<DbParameter>
                     {
-                       ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.Culture,userCulture),
+                       dbHelperMau.GetParameter(DBParameterLocal.Culture,userCulture),
                     };
 
                     using (DataSet dataSetMau = dbHelperMau.GetDataSet(DBPropertyLocal.GetLocalizationList, dbParameters, CommandType.StoredProcedure))
@@ -84,8 +84,8 @@ namespace eWarehouse.Master
                     var dbHelperMau = new DBHelper(tenantData, DBHelper.DatabaseType.AppDb);
                     List<DbParameter> dbParameters = new List<DbParameter>
                     {
-                       ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.LanguageCode,dictionary["LanguageCode"]),
-                       ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.LastSyncDate,dictionary["LastSyncDate"])
+                       dbHelperMau.GetParameter(DBParameterLocal.LanguageCode,dictionary["LanguageCode"]),
+                       dbHelperMau.GetParameter(DBParameterLocal.LastSyncDate,dictionary["LastSyncDate"])
                     };
 
                     using (DbDataReader dbDataReader = dbHelperMau.GetDataReader(DBPropertyLocal.GetLocalizationData, dbParameters, CommandType.StoredProcedure))
@@ -189,11 +189,11 @@ namespace eWarehouse.Master
 
                             List<DbParameter> dbParameters = new List<DbParameter>
                                 {
-                                    ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.ResourceKeyList,resourceKeyList),
-                                    ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.ResourceValueList,resourceValueList),
-                                    ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.InsertedBy,userName),
-                                    ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.IsForMobileWebList,isForMobileWebList),
-                                    ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.DeleteKeyList,"")
+                                    dbHelperMau.GetParameter(DBParameterLocal.ResourceKeyList,resourceKeyList),
+                                    dbHelperMau.GetParameter(DBParameterLocal.ResourceValueList,resourceValueList),
+                                    dbHelperMau.GetParameter(DBParameterLocal.InsertedBy,userName),
+                                    dbHelperMau.GetParameter(DBParameterLocal.IsForMobileWebList,isForMobileWebList),
+                                    dbHelperMau.GetParameter(DBParameterLocal.DeleteKeyList,"")
                                 };
 
                             using (DbDataReader dbDataReader = dbHelperMau.GetDataReader(DBPropertyLocal.SetLocalizationList, dbParameters, CommandType.StoredProcedure))
@@ -225,11 +225,11 @@ namespace eWarehouse.Master
 
                             List<DbParameter> dbParameters = new List<DbParameter>
                                 {
-                                    ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.ResourceKeyList,resourceKeyList),
-                                    ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.ResourceValueList,resourceValueList),
-                                    ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.InsertedBy,userName),
-                                    ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.IsForMobileWebList,isForMobileWebList),
-                                    ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.DeleteKeyList,"")
+                                    dbHelperMau.GetParameter(DBParameterLocal.ResourceKeyList,resourceKeyList),
+                                    dbHelperMau.GetParameter(DBParameterLocal.ResourceValueList,resourceValueList),
+                                    dbHelperMau.GetParameter(DBParameterLocal.InsertedBy,userName),
+                                    dbHelperMau.GetParameter(DBParameterLocal.IsForMobileWebList,isForMobileWebList),
+                                    dbHelperMau.GetParameter(DBParameterLocal.DeleteKeyList,"")
 
                                 };
 
@@ -253,11 +253,11 @@ namespace eWarehouse.Master
                     {
                         List<DbParameter> dbParameters = new List<DbParameter>
                             {
-                                ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.ResourceKeyList,""),
-                                ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.ResourceValueList,""),
-                                ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.InsertedBy,userName),
-                                ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.IsForMobileWebList,""),
-                                ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.DeleteKeyList,deleteList)
+                                dbHelperMau.GetParameter(DBParameterLocal.ResourceKeyList,""),
+                                dbHelperMau.GetParameter(DBParameterLocal.ResourceValueList,""),
+                                dbHelperMau.GetParameter(DBParameterLocal.InsertedBy,userName),
+                                dbHelperMau.GetParameter(DBParameterLocal.IsForMobileWebList,""),
+                                dbHelperMau.GetParameter(DBParameterLocal.DeleteKeyList,deleteList)
                             };
 
                         using (DbDataReader dbDataReader = dbHelperMau.GetDataReader(DBPropertyLocal.SetLocalizationList, dbParameters, CommandType.StoredProcedure))
@@ -317,10 +317,10 @@ namespace eWarehouse.Master
 
                         List<DbParameter> dbParameters = new List<DbParameter>
                         {
-                           ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.ResourceKeyList,resourceKeyList),
-                           ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.ResourceValueList,resourceValueList),
-                           ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.InsertedBy,userName),
-                           ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.IsForMobileWebList,isForMobileWebList),
+                           dbHelperMau.GetParameter(DBParameterLocal.ResourceKeyList,resourceKeyList),
+                           dbHelperMau.GetParameter(DBParameterLocal.ResourceValueList,resourceValueList),
+                           dbHelperMau.GetParameter(DBParameterLocal.InsertedBy,userName),
+                           dbHelperMau.GetParameter(DBParameterLocal.IsForMobileWebList,isForMobileWebList),
                         };
 
                         using (DbDataReader dbDataReader = dbHelperMau.GetDataReader(DBPropertyLocal.SetLocalizationList, dbParameters, CommandType.StoredProcedure))
@@ -370,7 +370,7 @@ namespace eWarehouse.Master
 
                     List<DbParameter> dbParameters = new List<DbParameter>
                     {
-                       ( DbParameter)dbHelpererp.GetParameter(DBParameter.Company,company)
+                       dbHelpererp.GetParameter(DBParameter.Company,company)
                     };
 
                     using (DbDataReader dbDataReader = dbHelpererp.GetDataReader(DBPropertyLocal.GetERPCultureCodes, dbParameters, CommandType.StoredProcedure))
@@ -455,11 +455,11 @@ namespace eWarehouse.Master
 
                     List<DbParameter> dbParameters = new List<DbParameter>
                         {
-                           ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.ERPLanguageCode,erpLanguageCode),
-                           ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.GMAPLanguageCode,gmapLanguageCode),
-                           ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.LanguageCode,languageCode),
-                           ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.Description,description),
-                           ( DbParameter)dbHelperMau.GetParameter(DBParameterLocal.InsertedBy,userName),
+                           dbHelperMau.GetParameter(DBParameterLocal.ERPLanguageCode,erpLanguageCode),
+                           dbHelperMau.GetParameter(DBParameterLocal.GMAPLanguageCode,gmapLanguageCode),
+                           dbHelperMau.GetParameter(DBParameterLocal.LanguageCode,languageCode),
+                           dbHelperMau.GetParameter(DBParameterLocal.Description,description),
+                           dbHelperMau.GetParameter(DBParameterLocal.InsertedBy,userName),
 
                         };
 

@@ -79,7 +79,7 @@ namespace eWarehouse.Master
                         dbHelper.GetParameter(DBParameter.SearchCriteria, searchCriteria),
                         dbHelper.GetParameter(DBParameter.PageIndex, pageNumber),
                         dbHelper.GetParameter(DBParameter.PageSize, pageSize),
-                        dbHelper.GetParameter(DBParameter.ExactMatch, string.IsNullOrEmpty(exactMatch) ? (object)System.DBNull.Value : exactMatch)
+                        dbHelper.GetParameter(DBParameter.ExactMatch, string.IsNullOrEmpty(exactMatch) ? System.DBNull.Value : exactMatch)
                     };
                     using (DataSet dataSet = dbHelper.GetDataSet(DBProperty.GetBinLocationsForLocationTransfer, paramList, CommandType.StoredProcedure))
                     {
@@ -119,7 +119,7 @@ namespace eWarehouse.Master
                     LocalizationMgr localizationMgr = new LocalizationMgr();
                     var data = JObject.FromObject(retrieveLocationTransferLinesRequest);
                     data.SelectToken("ApplicationData").Parent.Remove();
-                    string jsondata = JsonConvert.SerializeObject(data).ToString();
+                    string jsondata = JsonConvert.SerializeObject(data);
                     var bdeAPIURL = localRepository.getBDEUrl(retrieveLocationTransferLinesRequest.CompanyNo.ToString(), "Common", retrieveLocationTransferLinesRequest.ApplicationData.TenantCode);
                     RestClientAPI.IntegratorUrl = bdeAPIURL.URL;
                     string retrieveLocationTransferDetailsResponse = RestClientAPI.MakeRequest(jsondata, string.Empty, true);
@@ -179,7 +179,7 @@ namespace eWarehouse.Master
                     transaction.UserId = Convert.ToInt32(confirmLocationTransferLinesRequest.ApplicationData.UserId);
                     transaction.Company = confirmLocationTransferLinesRequest.CompanyNo;
                     transaction.Warehouse = confirmLocationTransferLinesRequest.TransactionData.Warehouse;
-                    transaction.TransactionData = JsonConvert.SerializeObject(confirmLocationTransferLinesRequest).ToString();
+                    transaction.TransactionData = JsonConvert.SerializeObject(confirmLocationTransferLinesRequest);
                     transaction.PartsCount = confirmLocationTransferLinesRequest.TransactionData.PartsCount;
                     transaction.CreatedBy = confirmLocationTransferLinesRequest.ApplicationUser;
                     string transactionOrderNo = InsertUpdateTransaction(confirmLocationTransferLinesRequest.ApplicationData.TenantCode, transaction);
@@ -191,7 +191,7 @@ namespace eWarehouse.Master
                         JObject jObject = JObject.FromObject(confirmLocationTransferLinesRequest);
                         jObject.SelectToken("ApplicationData").Parent.Remove();
                         jObject.SelectToken("TransactionData").Parent.Remove();
-                        string data = JsonConvert.SerializeObject(jObject).ToString();
+                        string data = JsonConvert.SerializeObject(jObject);
 
                         string ERPIntegratorURL = localRepository.getBDEUrl(confirmLocationTransferLinesRequest.CompanyNo.ToString(), "Common", confirmLocationTransferLinesRequest.ApplicationData.TenantCode).URL;
                         try

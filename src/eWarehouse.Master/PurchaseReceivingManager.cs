@@ -295,7 +295,7 @@ namespace eWarehouse.Master
                     transaction.UserId = Convert.ToInt32(confirmReceiptLinesRequest.ApplicationData.UserId);
                     transaction.Company = confirmReceiptLinesRequest.CompanyNo;
                     transaction.Warehouse = confirmReceiptLinesRequest.TransactionData.Warehouse;
-                    transaction.TransactionData = JsonConvert.SerializeObject(confirmReceiptLinesRequest).ToString();
+                    transaction.TransactionData = JsonConvert.SerializeObject(confirmReceiptLinesRequest);
                     transaction.PartsCount = confirmReceiptLinesRequest.TransactionData.PartsCount;
                     transaction.CreatedBy = confirmReceiptLinesRequest.ApplicationUser;
 
@@ -307,7 +307,7 @@ namespace eWarehouse.Master
                         jsonObj.SelectToken("ApplicationData").Parent.Remove();
                         jsonObj.SelectToken("TransactionData").Parent.Remove();
 
-                        string json = JsonConvert.SerializeObject(jsonObj).ToString();
+                        string json = JsonConvert.SerializeObject(jsonObj);
 
                         string bdeURL = localRepository.getBDEUrl(confirmReceiptLinesRequest.CompanyNo.ToString(), "Common", confirmReceiptLinesRequest.ApplicationData.TenantCode).URL;
                         try
@@ -433,7 +433,7 @@ namespace eWarehouse.Master
                     JObject jsonObj = JObject.FromObject(retrieveReceiptLinesRequest);
                     jsonObj.SelectToken("ApplicationData").Parent.Remove();
 
-                    string json = JsonConvert.SerializeObject(jsonObj).ToString();
+                    string json = JsonConvert.SerializeObject(jsonObj);
 
                     RestClientAPI.IntegratorUrl = localRepository.getBDEUrl(retrieveReceiptLinesRequest.CompanyNo.ToString(), "Common", retrieveReceiptLinesRequest.ApplicationData.TenantCode).URL;
                     string strRetrievePurchaseLines = RestClientAPI.MakeRequest(json);

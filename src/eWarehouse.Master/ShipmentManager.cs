@@ -189,7 +189,7 @@ namespace eWarehouse.Master
                     transaction.UserId = Convert.ToInt32(confirmShipmentLinesRequest.ApplicationData.UserId);
                     transaction.Company = confirmShipmentLinesRequest.CompanyNo;
                     transaction.Warehouse = confirmShipmentLinesRequest.TransactionData.Warehouse;
-                    transaction.TransactionData = JsonConvert.SerializeObject(confirmShipmentLinesRequest).ToString();
+                    transaction.TransactionData = JsonConvert.SerializeObject(confirmShipmentLinesRequest);
                     transaction.PartsCount = confirmShipmentLinesRequest.TransactionData.PartsCount;
                     transaction.CreatedBy = confirmShipmentLinesRequest.ApplicationUser;
 
@@ -201,7 +201,7 @@ namespace eWarehouse.Master
                         JObject joRequest = JObject.FromObject(confirmShipmentLinesRequest);
                         joRequest.SelectToken("ApplicationData").Parent.Remove();
                         joRequest.SelectToken("TransactionData").Parent.Remove();
-                        string requestPayload = JsonConvert.SerializeObject(joRequest).ToString();
+                        string requestPayload = JsonConvert.SerializeObject(joRequest);
 
                         string url = _localRepository.getCYRANIAUrl(confirmShipmentLinesRequest.CompanyNo.ToString(), "Common", confirmShipmentLinesRequest.ApplicationData.TenantCode).URL;
 

@@ -127,15 +127,15 @@ namespace eWarehouse.Master
                     var generatePassword = new GeneratePassword();
                     var objNotificationManager = new NotificationManager();
                     var notificationType = isAd == "true" ? NotificationEventType.NonEwarehouseUserAccountCreated : NotificationEventType.UserAccountCreatedNotification;
-                    string passwordResetUrl = isAd == "true" ? "" : (callbackUrl.Trim().ToString() +
-                                            "?userId=" + HttpUtility.UrlEncode(generatePassword.Encrypt(Convert.ToString(dbUser.UserId).Trim().ToString())) +
-                                            "&customerCode=" + HttpUtility.UrlEncode(generatePassword.Encrypt(user.TenantCode.Trim().ToString())));
+                    string passwordResetUrl = isAd == "true" ? "" : (callbackUrl.Trim() +
+                                            "?userId=" + HttpUtility.UrlEncode(generatePassword.Encrypt(Convert.ToString(dbUser.UserId).Trim())) +
+                                            "&customerCode=" + HttpUtility.UrlEncode(generatePassword.Encrypt(user.TenantCode.Trim())));
 
                     #region URL Shortner
 
                     var tinyURLClient = new TinyURLClient(_repoAppConfig);
-                    localRepository.GetAllAppConfigDetails(user.TenantCode.Trim().ToString(), "all");
-                    if (string.Compare(localRepository.GetAppConfigDetails("UseTinyURL", user.TenantCode.Trim().ToString()).Value, "true", StringComparison.CurrentCulture) == 0)
+                    localRepository.GetAllAppConfigDetails(user.TenantCode.Trim(), "all");
+                    if (string.Compare(localRepository.GetAppConfigDetails("UseTinyURL", user.TenantCode.Trim()).Value, "true", StringComparison.CurrentCulture) == 0)
                     {
                         passwordResetUrl = tinyURLClient.MakeRequestPost(passwordResetUrl, user.TenantCode);
                     }

@@ -266,11 +266,10 @@ namespace eWarehouse.Master
                     {
                         if (group.GetType() == typeof(Microsoft.Graph.Group))
                         {
-                            var groupObject = ((Microsoft.Graph.Group)group);
                             lstADGroups.Add(new AzureADGroups()
                             {
-                                groupName = groupObject.DisplayName,
-                                groupId = groupObject.Id
+                                groupName = group.DisplayName,
+                                groupId = group.Id
                             });
                         }
                     }
@@ -356,13 +355,12 @@ namespace eWarehouse.Master
                                         .Request()
                                         .GetAsync().ConfigureAwait(false).GetAwaiter().GetResult();
 
-                                    var memberObject = ((Microsoft.Graph.User)member);
                                     lstADUsers.Add(new AzureADUsers()
                                     {
-                                        ObjectId = memberObject.Id,
-                                        userName = memberObject.UserPrincipalName,
-                                        fullName = memberObject.DisplayName,
-                                        emailId = memberObject.Mail == null ? string.Empty : memberObject.Mail
+                                        ObjectId = member.Id,
+                                        userName = member.UserPrincipalName,
+                                        fullName = member.DisplayName,
+                                        emailId = member.Mail == null ? string.Empty : member.Mail
                                     });
                                 }
                             }

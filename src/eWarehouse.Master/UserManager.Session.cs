@@ -104,7 +104,7 @@ namespace eWarehouse.Master
 				{
 					bool returnFlag = true;
 					Expression<Func<MstUser, bool>> filterUser = c => true;
-					filterUser = PredicateBuilder.And(PredicateBuilder.True<MstUser>(), (Expression<Func<MstUser, bool>>)(i => i.IsDelete == false && i.UserName == username));
+					filterUser = PredicateBuilder.And(PredicateBuilder.True<MstUser>(), i => i.IsDelete == false && i.UserName == username);
 					IEnumerable<MstUser> user = _repoUser.GetWithFilter(tenantCode, filterUser);
 					if (user != null)
 					{

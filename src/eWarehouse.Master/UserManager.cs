@@ -102,7 +102,7 @@ namespace eWarehouse.Master
 
                 TrnUserToken tras = new TrnUserToken()
                 {
-                    JwtToken = encodedToken.ToString(),
+                    JwtToken = encodedToken,
                     UserId = UserId,
                     CreatedDate = DateTime.Now
                 };
