@@ -337,31 +337,31 @@ namespace eWarehouse.Master
                     string result = string.Empty;
                     var adAuth = appCon.Where(a => a.Key.ToLower() == "enableadauthentication").FirstOrDefault();
                     //Check AD settings whether saved values are correct.If not,it means user is trying to save incorrect credentials.
-                    bool valBool = true;
+                    bool adSettingsValid = true;
                     if (adAuth != null && adAuth.Value == "true")
                     {
                         GeneratePassword generatePassword = new GeneratePassword();
-                        Dictionary<string, string> valPriority = new Dictionary<string, string>();
-                        valPriority.Add("TenantCode", tenantCode);
-                        valPriority.Add("VerifyADSetUp", appCon.Where(a => a.Key.ToLower() == "enableadauthentication").Select(a => a.Value).FirstOrDefault());
-                        valPriority.Add("ADLDAPPath", appCon.Where(a => a.Key.ToLower() == "adldappath").Select(a => a.Value).FirstOrDefault());
-                        valPriority.Add("ADUserName", appCon.Where(a => a.Key.ToLower() == "adusername").Select(a => a.Value).FirstOrDefault());
-                        valPriority.Add("ADPassword", generatePassword.Decrypt(appCon.Where(a => a.Key.ToLower() == "adpassword").Select(a => a.Value).FirstOrDefault()));
-                        valPriority.Add("ADRoot", appCon.Where(a => a.Key.ToLower() == "adroot").Select(a => a.Value).FirstOrDefault());
-                        valPriority.Add("ADFilter", appCon.Where(a => a.Key.ToLower() == "adfilter").Select(a => a.Value).FirstOrDefault());
-                        valPriority.Add("ValidationType", appCon.Where(a => a.Key.ToLower() == "validationtype").Select(a => a.Value).FirstOrDefault());
+                        Dictionary<string, string> adSettings = new Dictionary<string, string>();
+                        adSettings.Add("TenantCode", tenantCode);
+                        adSettings.Add("VerifyADSetUp", appCon.Where(a => a.Key.ToLower() == "enableadauthentication").Select(a => a.Value).FirstOrDefault());
+                        adSettings.Add("ADLDAPPath", appCon.Where(a => a.Key.ToLower() == "adldappath").Select(a => a.Value).FirstOrDefault());
+                        adSettings.Add("ADUserName", appCon.Where(a => a.Key.ToLower() == "adusername").Select(a => a.Value).FirstOrDefault());
+                        adSettings.Add("ADPassword", generatePassword.Decrypt(appCon.Where(a => a.Key.ToLower() == "adpassword").Select(a => a.Value).FirstOrDefault()));
+                        adSettings.Add("ADRoot", appCon.Where(a => a.Key.ToLower() == "adroot").Select(a => a.Value).FirstOrDefault());
+                        adSettings.Add("ADFilter", appCon.Where(a => a.Key.ToLower() == "adfilter").Select(a => a.Value).FirstOrDefault());
+                        adSettings.Add("ValidationType", appCon.Where(a => a.Key.ToLower() == "validationtype").Select(a => a.Value).FirstOrDefault());
                         UserManager mgr = new UserManager();
                         try
                         {
-                            mgr.GetADUserList(valPriority);
+                            mgr.GetADUserList(adSettings);
 
                         }
                         catch
                         {
-                            valBool = false;
+                            adSettingsValid = false;
                         }
                     }
-                    if (adAuth == null || valBool)
+                    if (adAuth == null || adSettingsValid)
                     {
                         foreach (Model.Master.ApplicationConfiguration item in appCon)
                         {
@@ -505,7 +505,7 @@ namespace eWarehouse.Master
                     List<Model.Common.Localization> localizations = new List<Model.Common.Localization>();
                     localizations = localizationManager.GetLocalization(culture, tenantCode);
                     List<Introduction> introductionList = new List<Introduction>();
-                    IntroductionList dbTenant = new IntroductionList();
+                    IntroductionList introductionScreens = new IntroductionList();
                     if (dbIntroduction != null)
                     {
                         LocalRepository localRepository = new LocalRepository(conn.SetContext(tenantCode));
@@ -522,10 +522,10 @@ namespace eWarehouse.Master
                             };
                             introductionList.Add(introduction);
                         }
-                        dbTenant.Introductions = introductionList;
-                        dbTenant.TotalCount = introductionList.Count();
+                        introductionScreens.Introductions = introductionList;
+                        introductionScreens.TotalCount = introductionList.Count();
                     }
-                    return dbTenant;
+                    return introductionScreens;
                 }
                 catch (Exception ex)
                 {
@@ -622,7 +622,7 @@ namespace eWarehouse.Master
                     ConnectionSetting conn = new ConnectionSetting();
                     dbAppsVersions = _repoAppVersion.GetWithFilter(tenantCode, d => d.IsActive == Convert.ToBoolean(isActive) && d.AppPlatform == appPlatform);
                     List<Model.Common.AppVersions> versionsList = new List<Model.Common.AppVersions>();
-                    AppVersionsList dbTenant = new AppVersionsList();
+                    AppVersionsList appVersionsList = new AppVersionsList();
                     if (dbAppsVersions != null)
                     {
                         AppVersions appVersions = null;
@@ -643,10 +643,10 @@ namespace eWarehouse.Master
                             };
                             versionsList.Add(appVersions);
                         }
-                        dbTenant.AppVersions = versionsList;
-                        dbTenant.TotalCount = versionsList.Count();
+                        appVersionsList.AppVersions = versionsList;
+                        appVersionsList.TotalCount = versionsList.Count();
                     }
-                    return dbTenant;
+                    return appVersionsList;
                 }
                 catch (Exception ex)
                 {

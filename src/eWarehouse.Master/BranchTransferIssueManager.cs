@@ -177,25 +177,25 @@ namespace eWarehouse.Master
                     transaction.TransactionData = JsonConvert.SerializeObject(confirmBranchTransferIssueLinesRequest);
                     transaction.PartsCount = confirmBranchTransferIssueLinesRequest.TransactionData.PartsCount;
                     transaction.CreatedBy = confirmBranchTransferIssueLinesRequest.ApplicationUser;
-                    var WYId = transactionsManager.InsertUpdateTransaction(confirmBranchTransferIssueLinesRequest.ApplicationData.TenantCode, transaction);
-                    if (WYId != string.Empty)
+                    var transactionOrderNo = transactionsManager.InsertUpdateTransaction(confirmBranchTransferIssueLinesRequest.ApplicationData.TenantCode, transaction);
+                    if (transactionOrderNo != string.Empty)
                     {
-                        confirmBranchTransferIssueLinesRequest.BCIShipment.TransactionOrderNo = WYId;
+                        confirmBranchTransferIssueLinesRequest.BCIShipment.TransactionOrderNo = transactionOrderNo;
                         JObject jo = JObject.FromObject(confirmBranchTransferIssueLinesRequest);
                         jo.SelectToken("ApplicationData").Parent.Remove();
                         jo.SelectToken("TransactionData").Parent.Remove();
-                        string vsJson = JsonConvert.SerializeObject(jo);
+                        string json = JsonConvert.SerializeObject(jo);
                         string url = localRepository.getBDEUrl(confirmBranchTransferIssueLinesRequest.CompanyNo.ToString(), "Common", confirmBranchTransferIssueLinesRequest.ApplicationData.TenantCode).URL;
                         try
                         {
                             RestClientAPI.IntegratorUrl = url;
-                            RestClientAPI.FireAndForget(vsJson, string.Empty, true);
+                            RestClientAPI.FireAndForget(json, string.Empty, true);
                         }
                         catch (Exception)
                         {
                             throw;
                         }
-                        confirmBranchTransferIssueLinesResponse.TransactionOrderNo = WYId;
+                        confirmBranchTransferIssueLinesResponse.TransactionOrderNo = transactionOrderNo;
                     }
                     else
                     {

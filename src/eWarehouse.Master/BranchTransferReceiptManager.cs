@@ -135,18 +135,18 @@ namespace eWarehouse.Master
                     {
                         confirmBranchTransferReceiptLinesRequest.BCIReceipt.TransactionOrderNo = strTransactionOrderno;
 
-                        JObject NewApplicationJsonObject = JObject.FromObject(confirmBranchTransferReceiptLinesRequest);
+                        JObject jsonObj = JObject.FromObject(confirmBranchTransferReceiptLinesRequest);
 
-                        NewApplicationJsonObject.SelectToken("ApplicationData").Parent.Remove();
-                        NewApplicationJsonObject.SelectToken("TransactionData").Parent.Remove();
+                        jsonObj.SelectToken("ApplicationData").Parent.Remove();
+                        jsonObj.SelectToken("TransactionData").Parent.Remove();
 
-                        var application = JsonConvert.SerializeObject(NewApplicationJsonObject);
+                        var json = JsonConvert.SerializeObject(jsonObj);
                         var URL = localRepository.getBDEUrl(confirmBranchTransferReceiptLinesRequest.CompanyNo.ToString(), "Common", confirmBranchTransferReceiptLinesRequest.ApplicationData.TenantCode).URL;
 
                         try
                         {
                             RestClientAPI.IntegratorUrl = URL;
-                            RestClientAPI.FireAndForget(application, string.Empty, true);
+                            RestClientAPI.FireAndForget(json, string.Empty, true);
                         }
                         catch (Exception ex)
                         {
@@ -252,12 +252,12 @@ namespace eWarehouse.Master
                     LocalRepository localRepository = new LocalRepository(cs.SetContext(tenantCode));
                     ERPIntegrator.ERPIntegratorManager erpIntegratorManager = new eWarehouse.ERPIntegrator.ERPIntegratorManager();
                     LocalizationMgr localizationMgr = new LocalizationMgr();
-                    JObject NewApplicationJsonObject = JObject.FromObject(retrieveBranchTransferReceiptLinesRequest);
-                    NewApplicationJsonObject.SelectToken("ApplicationData").Parent.Remove();
-                    var application = JsonConvert.SerializeObject(NewApplicationJsonObject);
+                    JObject jsonObj = JObject.FromObject(retrieveBranchTransferReceiptLinesRequest);
+                    jsonObj.SelectToken("ApplicationData").Parent.Remove();
+                    var json = JsonConvert.SerializeObject(jsonObj);
 
                     RestClientAPI.IntegratorUrl = localRepository.getBDEUrl(retrieveBranchTransferReceiptLinesRequest.CompanyNo.ToString(), "Common", retrieveBranchTransferReceiptLinesRequest.ApplicationData.TenantCode).URL;
-                    var result = RestClientAPI.MakeRequest(application, string.Empty, true);
+                    var result = RestClientAPI.MakeRequest(json, string.Empty, true);
 
                     if (string.IsNullOrEmpty(result))
                     {

@@ -49,23 +49,23 @@ namespace eWarehouse.Master
                         {
                             roleName = localRepository.GetRoleName(Convert.ToInt32(dictionary["RoleId"]), dictionary["TenantCode"].ToString()) ?? string.Empty;
                         }
-                        List<Company> lstCompany1 = new List<Company>();
+                        List<Company> otherCompanies = new List<Company>();
                         if (Convert.ToString(dictionary["CallFrom"]) == "editUser" && (Convert.ToString(dictionary["IsSuperAdmin"]) == "true" || roleName.ToLower() == "administrator" || roleName.ToLower() == "admin"))
                         {
-                            lstCompany1 = localRepository.GetCompanyByUser(0, dictionary["TenantCode"].ToString());
+                            otherCompanies = localRepository.GetCompanyByUser(0, dictionary["TenantCode"].ToString());
                         }
                         else if (Convert.ToString(dictionary["CallFrom"]) == "editUser" || Convert.ToString(dictionary["CallFrom"]) == "editdpuser")
                         {
                             if (Convert.ToString(dictionary["LoggedInUserId"]) != null)
                             {
-                                lstCompany1 = localRepository.GetCompanyByUser(Convert.ToInt32(dictionary["LoggedInUserId"]), dictionary["TenantCode"].ToString());
+                                otherCompanies = localRepository.GetCompanyByUser(Convert.ToInt32(dictionary["LoggedInUserId"]), dictionary["TenantCode"].ToString());
                             }
                         }
                         var keys = lstCompany.Select(x => new { x.CompanyId });
                         if (keys != null)
                         {
-                            lstCompany1.RemoveAll(x => keys.Any(k => k.CompanyId == x.CompanyId));
-                            lstCompany.AddRange(lstCompany1);
+                            otherCompanies.RemoveAll(x => keys.Any(k => k.CompanyId == x.CompanyId));
+                            lstCompany.AddRange(otherCompanies);
                         }
                     }
                     return lstCompany;
@@ -165,20 +165,20 @@ namespace eWarehouse.Master
                         }
                         if (Convert.ToString(dictionary["CallFrom"]) == "editUser" && (Convert.ToString(dictionary["IsSuperAdmin"]) == "true" || roleName.ToLower() == "administrator" || roleName.ToLower() == "admin"))
                         {
-                            List<WareHouseModel> objServiceCenters1 = localRepository.GetServiceCentersByUser(0, dictionary["Company"], dictionary["TenantCode"].ToString());
+                            List<WareHouseModel> otherServiceCenters = localRepository.GetServiceCentersByUser(0, dictionary["Company"], dictionary["TenantCode"].ToString());
                             var keys = objServiceCenters.Select(x => new { x.WareHouse });
-                            objServiceCenters1.RemoveAll(x => keys.Any(k => k.WareHouse == x.WareHouse));
-                            objServiceCenters.AddRange(objServiceCenters1);
+                            otherServiceCenters.RemoveAll(x => keys.Any(k => k.WareHouse == x.WareHouse));
+                            objServiceCenters.AddRange(otherServiceCenters);
                         }
                         else if (Convert.ToString(dictionary["CallFrom"]) == "editUser")
                         {
                             if (Convert.ToString(dictionary["LoggedInUserId"]) != null)
                             {
-                                List<WareHouseModel> objServiceCenters1 = localRepository.GetServiceCentersByUser(Convert.ToInt32(dictionary["LoggedInUserId"]), dictionary["Company"], dictionary["TenantCode"].ToString());
+                                List<WareHouseModel> otherServiceCenters = localRepository.GetServiceCentersByUser(Convert.ToInt32(dictionary["LoggedInUserId"]), dictionary["Company"], dictionary["TenantCode"].ToString());
                                 var keys = objServiceCenters.Select(x => new { x.WareHouse });
-                                objServiceCenters1.RemoveAll(x => keys.Any(k => k.WareHouse == x.WareHouse));
-                                objServiceCenters1.ForEach(x => x.DefaultWareHouse = string.Empty);
-                                objServiceCenters.AddRange(objServiceCenters1);
+                                otherServiceCenters.RemoveAll(x => keys.Any(k => k.WareHouse == x.WareHouse));
+                                otherServiceCenters.ForEach(x => x.DefaultWareHouse = string.Empty);
+                                objServiceCenters.AddRange(otherServiceCenters);
                             }
                         }
                     }

@@ -96,9 +96,9 @@ namespace eWarehouse.Master
 
                     jRetrieveCycleCountOrderDetails.SelectToken("ApplicationData").Parent.Remove();
 
-                    string jsonRetrieveRequisitionOrderLinks = JsonConvert.SerializeObject(jRetrieveCycleCountOrderDetails);
+                    string jsonRetrieveCycleCountOrderDetails = JsonConvert.SerializeObject(jRetrieveCycleCountOrderDetails);
                     Common.RestClientAPI.IntegratorUrl = _localrepo.getBDEUrl(retrieveCycleCountOrderDetailsRequest.CompanyNo.ToString(), "Common", retrieveCycleCountOrderDetailsRequest.ApplicationData.TenantCode).URL;
-                    var responseData = Common.RestClientAPI.MakeRequest(jsonRetrieveRequisitionOrderLinks, string.Empty, true);
+                    var responseData = Common.RestClientAPI.MakeRequest(jsonRetrieveCycleCountOrderDetails, string.Empty, true);
 
                     if (string.IsNullOrEmpty(responseData))
                     {

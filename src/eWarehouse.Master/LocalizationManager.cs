@@ -39,17 +39,17 @@ namespace eWarehouse.Master
                     List<Localization> localizationList = new();
 
                     TenantData tenantData = new TenantHelper().GetTenantData(tenantCode);
-                    var dbHelperMau = new DBHelper(tenantData, DBHelper.DatabaseType.AppDb);
+                    var dbHelper = new DBHelper(tenantData, DBHelper.DatabaseType.AppDb);
                     List<DbParameter> dbParameters = new List<DbParameter>
                     {
-                       dbHelperMau.GetParameter(DBParameterLocal.Culture,userCulture),
+                       dbHelper.GetParameter(DBParameterLocal.Culture,userCulture),
                     };
 
-                    using (DataSet dataSetMau = dbHelperMau.GetDataSet(DBPropertyLocal.GetLocalizationList, dbParameters, CommandType.StoredProcedure))
+                    using (DataSet dataSet = dbHelper.GetDataSet(DBPropertyLocal.GetLocalizationList, dbParameters, CommandType.StoredProcedure))
                     {
-                        if (dataSetMau != null)
+                        if (dataSet != null)
                         {
-                            localizationList = dataSetMau.Tables[0].AsEnumerable().Select(dataRow => new Localization
+                            localizationList = dataSet.Tables[0].AsEnumerable().Select(dataRow => new Localization
                             {
                                 ResourceKey = dataRow.Field<string>("ResourceKey"),
                                 ResourceValue = dataRow.Field<string>("ResourceValue")
@@ -81,14 +81,14 @@ namespace eWarehouse.Master
                     List<Localization> localizationList = new List<Localization>();
 
                     TenantData tenantData = new TenantHelper().GetTenantData(dictionary["TenantCode"]);
-                    var dbHelperMau = new DBHelper(tenantData, DBHelper.DatabaseType.AppDb);
+                    var dbHelper = new DBHelper(tenantData, DBHelper.DatabaseType.AppDb);
                     List<DbParameter> dbParameters = new List<DbParameter>
                     {
-                       dbHelperMau.GetParameter(DBParameterLocal.LanguageCode,dictionary["LanguageCode"]),
-                       dbHelperMau.GetParameter(DBParameterLocal.LastSyncDate,dictionary["LastSyncDate"])
+                       dbHelper.GetParameter(DBParameterLocal.LanguageCode,dictionary["LanguageCode"]),
+                       dbHelper.GetParameter(DBParameterLocal.LastSyncDate,dictionary["LastSyncDate"])
                     };
 
-                    using (DbDataReader dbDataReader = dbHelperMau.GetDataReader(DBPropertyLocal.GetLocalizationData, dbParameters, CommandType.StoredProcedure))
+                    using (DbDataReader dbDataReader = dbHelper.GetDataReader(DBPropertyLocal.GetLocalizationData, dbParameters, CommandType.StoredProcedure))
                     {
                         if (dbDataReader != null && dbDataReader.HasRows)
                         {
@@ -123,24 +123,24 @@ namespace eWarehouse.Master
         /// <returns></returns>
         public List<SelectListItem> GetLocalizationColumns(string tenantCode)
         {
-            List<SelectListItem> res1 = new List<SelectListItem>();
-            List<string> days = new List<string>();
+            List<SelectListItem> columns = new List<SelectListItem>();
+            List<string> cultureDescriptions = new List<string>();
 
             using (NLogger nlog = new NLogger(string.Empty, tenantCode, MethodBase.GetCurrentMethod(), new object[] { tenantCode }))
             {
                 try
                 {
                     TenantData tenantData = new TenantHelper().GetTenantData(tenantCode);
-                    res1 = GetColumns(tenantData);
+                    columns = GetColumns(tenantData);
                     IEnumerable<MstCulture> mstcultureList = new LocalRepository(new ConnectionSetting().SetContext(tenantCode)).GetCulture();
 
                     if (mstcultureList != null && mstcultureList.Count() > 0)
                     {
                         foreach (MstCulture mstculture in mstcultureList)
                         {
-                            if (!string.IsNullOrEmpty(res1.Where(x => x.Text.ToLower().Trim() == mstculture.CultureCode.ToLower().Trim()).FirstOrDefault()?.Value))
+                            if (!string.IsNullOrEmpty(columns.Where(x => x.Text.ToLower().Trim() == mstculture.CultureCode.ToLower().Trim()).FirstOrDefault()?.Value))
                             {
-                                days.Add(mstculture.CultureDesc);
+                                cultureDescriptions.Add(mstculture.CultureDesc);
                             }
                         }
                     }
@@ -151,7 +151,7 @@ namespace eWarehouse.Master
                     throw;
                 }
             }
-            return res1;
+            return columns;
         }
 
         /// <summary>
@@ -174,7 +174,7 @@ namespace eWarehouse.Master
 
                     TenantData tenantData = new TenantHelper().GetTenantData(tenantCode);
 
-                    DBHelper dbHelperMau = new DBHelper(tenantData, DBHelper.DatabaseType.AppDb);
+                    DBHelper dbHelper = new DBHelper(tenantData, DBHelper.DatabaseType.AppDb);
                     int inserted = 0;
                     int updated = 0;
                     int deleted = 0;
@@ -189,14 +189,14 @@ namespace eWarehouse.Master
 
                             List<DbParameter> dbParameters = new List<DbParameter>
                                 {
-                                    dbHelperMau.GetParameter(DBParameterLocal.ResourceKeyList,resourceKeyList),
-                                    dbHelperMau.GetParameter(DBParameterLocal.ResourceValueList,resourceValueList),
-                                    dbHelperMau.GetParameter(DBParameterLocal.InsertedBy,userName),
-                                    dbHelperMau.GetParameter(DBParameterLocal.IsForMobileWebList,isForMobileWebList),
-                                    dbHelperMau.GetParameter(DBParameterLocal.DeleteKeyList,"")
+                                    dbHelper.GetParameter(DBParameterLocal.ResourceKeyList,resourceKeyList),
+                                    dbHelper.GetParameter(DBParameterLocal.ResourceValueList,resourceValueList),
+                                    dbHelper.GetParameter(DBParameterLocal.InsertedBy,userName),
+                                    dbHelper.GetParameter(DBParameterLocal.IsForMobileWebList,isForMobileWebList),
+                                    dbHelper.GetParameter(DBParameterLocal.DeleteKeyList,"")
                                 };
 
-                            using (DbDataReader dbDataReader = dbHelperMau.GetDataReader(DBPropertyLocal.SetLocalizationList, dbParameters, CommandType.StoredProcedure))
+                            using (DbDataReader dbDataReader = dbHelper.GetDataReader(DBPropertyLocal.SetLocalizationList, dbParameters, CommandType.StoredProcedure))
                             {
 
                                 if (dbDataReader != null)
@@ -225,15 +225,15 @@ namespace eWarehouse.Master
 
                             List<DbParameter> dbParameters = new List<DbParameter>
                                 {
-                                    dbHelperMau.GetParameter(DBParameterLocal.ResourceKeyList,resourceKeyList),
-                                    dbHelperMau.GetParameter(DBParameterLocal.ResourceValueList,resourceValueList),
-                                    dbHelperMau.GetParameter(DBParameterLocal.InsertedBy,userName),
-                                    dbHelperMau.GetParameter(DBParameterLocal.IsForMobileWebList,isForMobileWebList),
-                                    dbHelperMau.GetParameter(DBParameterLocal.DeleteKeyList,"")
+                                    dbHelper.GetParameter(DBParameterLocal.ResourceKeyList,resourceKeyList),
+                                    dbHelper.GetParameter(DBParameterLocal.ResourceValueList,resourceValueList),
+                                    dbHelper.GetParameter(DBParameterLocal.InsertedBy,userName),
+                                    dbHelper.GetParameter(DBParameterLocal.IsForMobileWebList,isForMobileWebList),
+                                    dbHelper.GetParameter(DBParameterLocal.DeleteKeyList,"")
 
                                 };
 
-                            using (DbDataReader dbDataReader = dbHelperMau.GetDataReader(DBPropertyLocal.SetLocalizationList, dbParameters, CommandType.StoredProcedure))
+                            using (DbDataReader dbDataReader = dbHelper.GetDataReader(DBPropertyLocal.SetLocalizationList, dbParameters, CommandType.StoredProcedure))
                             {
 
                                 if (dbDataReader != null)
@@ -253,14 +253,14 @@ namespace eWarehouse.Master
                     {
                         List<DbParameter> dbParameters = new List<DbParameter>
                             {
-                                dbHelperMau.GetParameter(DBParameterLocal.ResourceKeyList,""),
-                                dbHelperMau.GetParameter(DBParameterLocal.ResourceValueList,""),
-                                dbHelperMau.GetParameter(DBParameterLocal.InsertedBy,userName),
-                                dbHelperMau.GetParameter(DBParameterLocal.IsForMobileWebList,""),
-                                dbHelperMau.GetParameter(DBParameterLocal.DeleteKeyList,deleteList)
+                                dbHelper.GetParameter(DBParameterLocal.ResourceKeyList,""),
+                                dbHelper.GetParameter(DBParameterLocal.ResourceValueList,""),
+                                dbHelper.GetParameter(DBParameterLocal.InsertedBy,userName),
+                                dbHelper.GetParameter(DBParameterLocal.IsForMobileWebList,""),
+                                dbHelper.GetParameter(DBParameterLocal.DeleteKeyList,deleteList)
                             };
 
-                        using (DbDataReader dbDataReader = dbHelperMau.GetDataReader(DBPropertyLocal.SetLocalizationList, dbParameters, CommandType.StoredProcedure))
+                        using (DbDataReader dbDataReader = dbHelper.GetDataReader(DBPropertyLocal.SetLocalizationList, dbParameters, CommandType.StoredProcedure))
                         {
 
                             if (dbDataReader != null)
@@ -313,17 +313,17 @@ namespace eWarehouse.Master
 
                         TenantData tenantData = new TenantHelper().GetTenantData(tenantCode);
 
-                        DBHelper dbHelperMau = new DBHelper(tenantData, DBHelper.DatabaseType.AppDb);
+                        DBHelper dbHelper = new DBHelper(tenantData, DBHelper.DatabaseType.AppDb);
 
                         List<DbParameter> dbParameters = new List<DbParameter>
                         {
-                           dbHelperMau.GetParameter(DBParameterLocal.ResourceKeyList,resourceKeyList),
-                           dbHelperMau.GetParameter(DBParameterLocal.ResourceValueList,resourceValueList),
-                           dbHelperMau.GetParameter(DBParameterLocal.InsertedBy,userName),
-                           dbHelperMau.GetParameter(DBParameterLocal.IsForMobileWebList,isForMobileWebList),
+                           dbHelper.GetParameter(DBParameterLocal.ResourceKeyList,resourceKeyList),
+                           dbHelper.GetParameter(DBParameterLocal.ResourceValueList,resourceValueList),
+                           dbHelper.GetParameter(DBParameterLocal.InsertedBy,userName),
+                           dbHelper.GetParameter(DBParameterLocal.IsForMobileWebList,isForMobileWebList),
                         };
 
-                        using (DbDataReader dbDataReader = dbHelperMau.GetDataReader(DBPropertyLocal.SetLocalizationList, dbParameters, CommandType.StoredProcedure))
+                        using (DbDataReader dbDataReader = dbHelper.GetDataReader(DBPropertyLocal.SetLocalizationList, dbParameters, CommandType.StoredProcedure))
                         {
 
                             if (dbDataReader != null)
@@ -410,14 +410,14 @@ namespace eWarehouse.Master
             try
             {
                 List<SelectListItem> LangColumns = new List<SelectListItem>();
-                DBHelper dbHelpermas = new DBHelper(tenantData, DBHelper.DatabaseType.AppDb);
-                using (DbDataReader dbDataReaderMas = dbHelpermas.GetDataReader(DBPropertyLocal.GetLocalizationColumns, null, CommandType.StoredProcedure))
+                DBHelper dbHelper = new DBHelper(tenantData, DBHelper.DatabaseType.AppDb);
+                using (DbDataReader dbDataReader = dbHelper.GetDataReader(DBPropertyLocal.GetLocalizationColumns, null, CommandType.StoredProcedure))
                 {
-                    if (dbDataReaderMas != null && dbDataReaderMas.HasRows)
+                    if (dbDataReader != null && dbDataReader.HasRows)
                     {
-                        while (dbDataReaderMas.Read())
+                        while (dbDataReader.Read())
                         {
-                            string lang = Convert.ToString(dbDataReaderMas["COLUMN_NAME"]);
+                            string lang = Convert.ToString(dbDataReader["COLUMN_NAME"]);
                             LangColumns.Add(new SelectListItem { Text = lang, Value = lang });
                         }
                     }
@@ -451,19 +451,19 @@ namespace eWarehouse.Master
                     int returnValue = 3;
 
                     TenantData tenantData = new TenantHelper().GetTenantData(tenantCode);
-                    DBHelper dbHelperMau = new DBHelper(tenantData, DBHelper.DatabaseType.AppDb);
+                    DBHelper dbHelper = new DBHelper(tenantData, DBHelper.DatabaseType.AppDb);
 
                     List<DbParameter> dbParameters = new List<DbParameter>
                         {
-                           dbHelperMau.GetParameter(DBParameterLocal.ERPLanguageCode,erpLanguageCode),
-                           dbHelperMau.GetParameter(DBParameterLocal.GMAPLanguageCode,gmapLanguageCode),
-                           dbHelperMau.GetParameter(DBParameterLocal.LanguageCode,languageCode),
-                           dbHelperMau.GetParameter(DBParameterLocal.Description,description),
-                           dbHelperMau.GetParameter(DBParameterLocal.InsertedBy,userName),
+                           dbHelper.GetParameter(DBParameterLocal.ERPLanguageCode,erpLanguageCode),
+                           dbHelper.GetParameter(DBParameterLocal.GMAPLanguageCode,gmapLanguageCode),
+                           dbHelper.GetParameter(DBParameterLocal.LanguageCode,languageCode),
+                           dbHelper.GetParameter(DBParameterLocal.Description,description),
+                           dbHelper.GetParameter(DBParameterLocal.InsertedBy,userName),
 
                         };
 
-                    using (DbDataReader dbDataReader = dbHelperMau.GetDataReader(DBPropertyLocal.SetNewLangauge, dbParameters, CommandType.StoredProcedure))
+                    using (DbDataReader dbDataReader = dbHelper.GetDataReader(DBPropertyLocal.SetNewLangauge, dbParameters, CommandType.StoredProcedure))
                     {
                         if (dbDataReader != null)
                         {
@@ -496,21 +496,21 @@ namespace eWarehouse.Master
             try
             {
                 List<Localization> Locals = new List<Localization>();
-                DBHelper dbHelpermas = new DBHelper(tenantData, DBHelper.DatabaseType.AppDb);
-                using (DbDataReader dbDataReaderMas = dbHelpermas.GetDataReader(DBPropertyLocal.GetLocalizationAllData, null, CommandType.StoredProcedure))
+                DBHelper dbHelper = new DBHelper(tenantData, DBHelper.DatabaseType.AppDb);
+                using (DbDataReader dbDataReader = dbHelper.GetDataReader(DBPropertyLocal.GetLocalizationAllData, null, CommandType.StoredProcedure))
                 {
-                    if (dbDataReaderMas != null && dbDataReaderMas.HasRows)
+                    if (dbDataReader != null && dbDataReader.HasRows)
                     {
-                        while (dbDataReaderMas.Read())
+                        while (dbDataReader.Read())
                         {
                             Localization local = new Localization();
-                            local.ResourceKey = dbDataReaderMas["ResourceKey"].ToString();
-                            string[] langArray = dbDataReaderMas["ResourceValues"].ToString().Split('|');
+                            local.ResourceKey = dbDataReader["ResourceKey"].ToString();
+                            string[] langArray = dbDataReader["ResourceValues"].ToString().Split('|');
                             if (langArray.Length > 0)
                             {
                                 local.ResourceValueList = langArray.ToList();
                             }
-                            local.IsForMobileWeb = Convert.ToInt32(dbDataReaderMas["IsForMobileWeb"]);
+                            local.IsForMobileWeb = Convert.ToInt32(dbDataReader["IsForMobileWeb"]);
 
                             Locals.Add(local);
                         }

@@ -89,7 +89,7 @@ namespace eWarehouse.Master
                         predicate1 = PredicateBuilder.And(predicate1, d => Convert.ToString(dictionary["ServiceCenter"]).ToLower().Contains(d.ServiceCenter.Trim().ToLower()));
                     }
 
-                    var mstModalDetails = repository.GetActions(Convert.ToInt16(dictionary["ModuleId"].ToString())).Where(x => x.IsVisible == true).ToList();
+                    var actionList = repository.GetActions(Convert.ToInt16(dictionary["ModuleId"].ToString())).Where(x => x.IsVisible == true).ToList();
 
                     predicate = predicate1;
                     var sortExpression = new SortExpression<NotificationSetUp>(p => p.NotifSetUpId, ListSortDirection.Descending);
@@ -97,7 +97,7 @@ namespace eWarehouse.Master
                     {
                         sortExpression = new SortExpression<NotificationSetUp>(p => p.NotifSetUpId, ListSortDirection.Descending);
                     }
-                    // Sorting - Modal
+                    // Sorting - Module
                     else if (sorting.Trim().ToLower() == "module")
                     {
                         if (sortOrder.Trim().ToLower() == "asc")
@@ -181,9 +181,9 @@ namespace eWarehouse.Master
                             var notif = new NotificationSetUp();
                             notif.NotifSetUpId = item.NotifSetUpId;
                             notif.Modules = moduleList.Select(x => new SelectListItem { Value = x.ModuleId.ToString(), Text = x.ModuleName }).ToList();
-                            notif.Actions = mstModalDetails.Select(x => new SelectListItem { Value = x.FunctionalPointNo.ToString(), Text = x.FunctionalPointCode }).ToList();
+                            notif.Actions = actionList.Select(x => new SelectListItem { Value = x.FunctionalPointNo.ToString(), Text = x.FunctionalPointCode }).ToList();
                             notif.ModuleName = moduleList.Where(x => x.ModuleId == item.ModuleId).FirstOrDefault().ModuleName;
-                            notif.ActionName = mstModalDetails.Where(x => x.FunctionalPointNo == item.ActionId).FirstOrDefault().FunctionalPointCode;
+                            notif.ActionName = actionList.Where(x => x.FunctionalPointNo == item.ActionId).FirstOrDefault().FunctionalPointCode;
                             notif.Company = item.Company;
                             notif.ServiceCenter = item.ServiceCenter;
                             notif.IsDefault = item.IsDefault;
@@ -203,7 +203,7 @@ namespace eWarehouse.Master
                     {
                         var notif = new NotificationSetUp();
                         notif.Modules = moduleList.Select(x => new SelectListItem { Value = x.ModuleId.ToString(), Text = x.ModuleName }).ToList();
-                        notif.Actions = mstModalDetails.Select(x => new SelectListItem { Value = x.FunctionalPointNo.ToString(), Text = x.FunctionalPointCode }).ToList();
+                        notif.Actions = actionList.Select(x => new SelectListItem { Value = x.FunctionalPointNo.ToString(), Text = x.FunctionalPointCode }).ToList();
                         notif.Companies = new List<SelectListItem>();
                         notif.Companies.Add(new SelectListItem { Value = "All", Text = "All", Selected = (string.IsNullOrEmpty(Convert.ToString(dictionary["Company"])) || (Convert.ToString(dictionary["Company"]) == "All")) });
                         notif.Companies.AddRange(repository.GetCompanyByUser(Convert.ToInt32(dictionary["UserId"].ToString()), tenantCode).Select(x => new SelectListItem { Value = x.CompanyId.ToString(), Text = x.CompanyId, Selected = (Convert.ToString(dictionary["Company"]) == x.CompanyId.ToString()) }).ToList());
@@ -267,10 +267,10 @@ namespace eWarehouse.Master
                     }
 
                     // Listing - Actions
-                    var mstModalDetails = repository.GetActions(moduleId).Where(x => x.IsVisible == true).ToList();
-                    if (mstModalDetails != null && mstModalDetails.Count() > 0)
+                    var actionList = repository.GetActions(moduleId).Where(x => x.IsVisible == true).ToList();
+                    if (actionList != null && actionList.Count() > 0)
                     {
-                        foreach (var items in mstModalDetails)
+                        foreach (var items in actionList)
                         {
                             notifyModel.Actions.Add(new SelectListItem
                             {
@@ -396,10 +396,10 @@ namespace eWarehouse.Master
                         }
 
                         // listing Action
-                        var mstModalModals = repository.GetActions(trnNotifTempSetup.ModuleId).Where(x => x.IsVisible == true).ToList();
-                        if (mstModalModals != null && mstModalModals.Count() > 0)
+                        var actionList = repository.GetActions(trnNotifTempSetup.ModuleId).Where(x => x.IsVisible == true).ToList();
+                        if (actionList != null && actionList.Count() > 0)
                         {
-                            foreach (var items in mstModalModals)
+                            foreach (var items in actionList)
                             {
                                 tempSetUp.Actions.Add(new SelectListItem
                                 {
@@ -479,23 +479,23 @@ namespace eWarehouse.Master
             {
                 try
                 {
-                    NotificationSetUp Actions = new NotificationSetUp();
+                    NotificationSetUp notificationSetUp = new NotificationSetUp();
                     LocalRepository repository = new LocalRepository(cs.SetContext(dictionary["TenantCode"]));
 
                     // listing Actions
-                    var mstModalDetails = repository.GetActions(Convert.ToInt16(dictionary["ModuleId"])).Where(x => x.IsVisible == true).ToList();
-                    if (mstModalDetails != null && mstModalDetails.Count() > 0)
+                    var actionList = repository.GetActions(Convert.ToInt16(dictionary["ModuleId"])).Where(x => x.IsVisible == true).ToList();
+                    if (actionList != null && actionList.Count() > 0)
                     {
-                        foreach (var items in mstModalDetails)
+                        foreach (var items in actionList)
                         {
-                            Actions.Actions.Add(new SelectListItem
+                            notificationSetUp.Actions.Add(new SelectListItem
                             {
                                 Text = items.FunctionalPointDescription,
                                 Value = items.FunctionalPointNo.ToString()
                             });
                         }
                     }
-                    return Actions;
+                    return notificationSetUp;
                 }
                 catch (Exception ex)
                 {
@@ -565,11 +565,11 @@ namespace eWarehouse.Master
                     NotificationSetUp notifSetup = new NotificationSetUp();
                     List<WareHouseModel> whList = new List<WareHouseModel>();
                     List<MstCompanyAndServiceCenterDetail> listCompSC = new List<MstCompanyAndServiceCenterDetail>();
-                    LocalRepository inventoryRepository = new LocalRepository(cs.SetContext(dictionary["TenantCode"]));
+                    LocalRepository repository = new LocalRepository(cs.SetContext(dictionary["TenantCode"]));
                     string selCompany = Convert.ToString(dictionary["Company"]);
                     if ((Convert.ToString(dictionary["Company"]) != string.Empty) && Convert.ToString(dictionary["Company"]) != null)
                     {
-                        listCompSC = inventoryRepository.GetServiceCentersByUser(Convert.ToInt32(dictionary["UserId"]), selCompany);
+                        listCompSC = repository.GetServiceCentersByUser(Convert.ToInt32(dictionary["UserId"]), selCompany);
                     }
                     string serviceCenter = string.Empty;
                     if (listCompSC != null && listCompSC.Count() > 0)
@@ -718,10 +718,10 @@ namespace eWarehouse.Master
                         }
 
                         // listing Actions
-                        var mstModalDetails = repository.GetActions(tempSetUp.ModuleId).Where(x => x.IsVisible == true).ToList();
-                        if (mstModalDetails != null && mstModalDetails.Count() > 0)
+                        var actionList = repository.GetActions(tempSetUp.ModuleId).Where(x => x.IsVisible == true).ToList();
+                        if (actionList != null && actionList.Count() > 0)
                         {
-                            foreach (var items in mstModalDetails)
+                            foreach (var items in actionList)
                             {
                                 tempSetUp.Actions.Add(new SelectListItem
                                 {

@@ -299,10 +299,10 @@ namespace eWarehouse.Master
                     transaction.PartsCount = confirmReceiptLinesRequest.TransactionData.PartsCount;
                     transaction.CreatedBy = confirmReceiptLinesRequest.ApplicationUser;
 
-                    String trsnOrderNo = InsertUpdateTransaction(confirmReceiptLinesRequest.ApplicationData.TenantCode, transaction);
-                    if (trsnOrderNo != String.Empty)
+                    String transactionOrderNo = InsertUpdateTransaction(confirmReceiptLinesRequest.ApplicationData.TenantCode, transaction);
+                    if (transactionOrderNo != String.Empty)
                     {
-                        confirmReceiptLinesRequest.BCIReceipt.TransactionOrderNo = trsnOrderNo;
+                        confirmReceiptLinesRequest.BCIReceipt.TransactionOrderNo = transactionOrderNo;
                         JObject jsonObj = JObject.FromObject(confirmReceiptLinesRequest);
                         jsonObj.SelectToken("ApplicationData").Parent.Remove();
                         jsonObj.SelectToken("TransactionData").Parent.Remove();
@@ -320,7 +320,7 @@ namespace eWarehouse.Master
                             log.logError(e);
                             throw;
                         }
-                        confirmReceiptLinesRespons.TransactionOrderNo = trsnOrderNo;
+                        confirmReceiptLinesRespons.TransactionOrderNo = transactionOrderNo;
                     }
                     else
                     {

@@ -51,7 +51,7 @@ namespace eWarehouse.Master
         public List<RoleAuthorization> GetRoleAuthorizations(Dictionary<string, string> dictionary)
         {
 
-            using (var additional = new NLogger(String.Empty, dictionary["TenantCode"].ToString(), MethodInfo.GetCurrentMethod(), new object[] { dictionary })) // NLayer Logger
+            using (var logger = new NLogger(String.Empty, dictionary["TenantCode"].ToString(), MethodInfo.GetCurrentMethod(), new object[] { dictionary })) // NLayer Logger
             {
                 try
                 {
@@ -61,7 +61,7 @@ namespace eWarehouse.Master
                     var roleAuth = _repoRoleAuth.GetWithFilter(dictionary["TenantCode"], result => result.RoleId == Convert.ToInt32(dictionary["RoleId"]));
                     var roleMenu = _roleMenu.GetWithFilter(dictionary["TenantCode"]);
 
-                    var ra = roleAuth.Join(roleMenu, rauth => rauth.RoleMenuId, rmenu => rmenu.RoleMenuId,
+                    var roleAuthMenus = roleAuth.Join(roleMenu, rauth => rauth.RoleMenuId, rmenu => rmenu.RoleMenuId,
                             (rAuth, rMenu) => new
                             {
                                 roleAuth = rAuth,
@@ -71,7 +71,7 @@ namespace eWarehouse.Master
 
                     var role = _role.GetWithFilter(dictionary["TenantCode"], x => x.IsActive == true);
 
-                    var ra1 = ra.Join(role, rauth => rauth.roleAuth.RoleId, r => r.RoleId,
+                    var roleAuthMenuRoles = roleAuthMenus.Join(role, rauth => rauth.roleAuth.RoleId, r => r.RoleId,
                             (rauth, r) => new
                             {
                                 roleAuth = rauth.roleAuth,
@@ -80,7 +80,7 @@ namespace eWarehouse.Master
                             });
 
 
-                    var lst = ra1.Select(x => new RoleAuthorization()
+                    var lst = roleAuthMenuRoles.Select(x => new RoleAuthorization()
                     {
                         RoleAuthorizationId = x.roleAuth.RoleAuthorizationId,
                         RoleId = x.roleAuth.RoleId,
@@ -104,7 +104,7 @@ namespace eWarehouse.Master
                 }
                 catch (Exception ex) // Catch
                 {
-                    additional.logError(ex);
+                    logger.logError(ex);
                     throw ex;
                 } // End of Try-Catch
             }// End of USING            

@@ -46,59 +46,59 @@ namespace eWarehouse.Master
         /// <returns></returns>
         public List<Role> GetAllRole(string tenantCode, int pageNumber, int pageSize, string filter, string sortBy, string sortOrder, bool isSuperAdmin)
         {
-            using (var additional = new NLogger(String.Empty, tenantCode, MethodInfo.GetCurrentMethod(), new object[] { tenantCode, pageNumber, pageSize, filter, sortBy, sortOrder, isSuperAdmin })) // NLayer Logger
+            using (var logger = new NLogger(String.Empty, tenantCode, MethodInfo.GetCurrentMethod(), new object[] { tenantCode, pageNumber, pageSize, filter, sortBy, sortOrder, isSuperAdmin })) // NLayer Logger
             {
                 try
                 {
                     List<Role> lst = new List<Role>();
                     List<eWarehouse.Data.Local.Models.MstRole> lstMstRoles = new List<eWarehouse.Data.Local.Models.MstRole>();
-                    eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole> sortDesc = new eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole>(p => p.CreatedOn, ListSortDirection.Descending);
+                    eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole> sortExpression = new eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole>(p => p.CreatedOn, ListSortDirection.Descending);
                     if ((sortBy == null || sortBy == ""))
                     {
-                        sortDesc = new eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole>(p => p.CreatedOn, ListSortDirection.Descending);
+                        sortExpression = new eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole>(p => p.CreatedOn, ListSortDirection.Descending);
                     }
                     else if ((sortBy.Trim().ToLower() == "rolename"))
                     {
                         if ((sortOrder?.Trim().ToLower() == "asc"))
                         {
-                            sortDesc = new eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole>(p => p.RoleName, ListSortDirection.Ascending);
+                            sortExpression = new eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole>(p => p.RoleName, ListSortDirection.Ascending);
                         }
                         else
                         {
-                            sortDesc = new eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole>(p => p.RoleName, ListSortDirection.Descending);
+                            sortExpression = new eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole>(p => p.RoleName, ListSortDirection.Descending);
                         }
                     }
                     else if ((sortBy.Trim().ToLower() == "roledescription"))
                     {
                         if ((sortOrder?.Trim().ToLower() == "asc"))
                         {
-                            sortDesc = new eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole>(p => p.RoleDescription, ListSortDirection.Ascending);
+                            sortExpression = new eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole>(p => p.RoleDescription, ListSortDirection.Ascending);
                         }
                         else
                         {
-                            sortDesc = new eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole>(p => p.RoleDescription, ListSortDirection.Descending);
+                            sortExpression = new eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole>(p => p.RoleDescription, ListSortDirection.Descending);
                         }
                     }
                     else if ((sortBy.Trim().ToLower() == "createdon"))
                     {
                         if ((sortOrder?.Trim().ToLower() == "asc"))
                         {
-                            sortDesc = new eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole>(p => p.CreatedOn, ListSortDirection.Ascending);
+                            sortExpression = new eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole>(p => p.CreatedOn, ListSortDirection.Ascending);
                         }
                         else
                         {
-                            sortDesc = new eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole>(p => p.CreatedOn, ListSortDirection.Descending);
+                            sortExpression = new eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole>(p => p.CreatedOn, ListSortDirection.Descending);
                         }
                     }
                     else if ((sortBy.Trim().ToLower() == "modifiedon"))
                     {
                         if ((sortOrder?.Trim().ToLower() == "asc"))
                         {
-                            sortDesc = new eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole>(p => p.ModifiedOn, ListSortDirection.Ascending);
+                            sortExpression = new eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole>(p => p.ModifiedOn, ListSortDirection.Ascending);
                         }
                         else
                         {
-                            sortDesc = new eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole>(p => p.ModifiedOn, ListSortDirection.Descending);
+                            sortExpression = new eWarehouse.Data.Local.SortExpression<eWarehouse.Data.Local.Models.MstRole>(p => p.ModifiedOn, ListSortDirection.Descending);
                         }
                     }
                     System.Linq.Expressions.Expression<Func<eWarehouse.Data.Local.Models.MstRole, bool>> expression;
@@ -111,7 +111,7 @@ namespace eWarehouse.Master
                         expression = u => (u.RoleName.Contains(filter) || u.RoleDescription.Contains(filter)) && u.IsDelete == false && (isSuperAdmin == true ? true : (u.RoleId > 0));
                     }
                     int TotalCount;
-                    IEnumerable<MstRole> ilstMstRoles = _repoRole.Get(tenantCode, sortBy: sortDesc, totalCount: out TotalCount, filter: expression, pageNumber: pageNumber, pageSize: pageSize);
+                    IEnumerable<MstRole> ilstMstRoles = _repoRole.Get(tenantCode, sortBy: sortExpression, totalCount: out TotalCount, filter: expression, pageNumber: pageNumber, pageSize: pageSize);
                     foreach (eWarehouse.Data.Local.Models.MstRole item in ilstMstRoles)
                     {
                         Role role = new Role();
@@ -132,7 +132,7 @@ namespace eWarehouse.Master
                 }
                 catch (Exception ex) // Catch
                 {
-                    additional.logError(ex);
+                    logger.logError(ex);
                     throw ex;
                 } // End of Try-Catch
             }// End of USING
@@ -145,7 +145,7 @@ namespace eWarehouse.Master
         /// <returns></returns>
         public IList Add(string tenantCode)
         {
-            using (var additional = new NLogger(String.Empty, tenantCode, MethodInfo.GetCurrentMethod(), new object[] { tenantCode })) // NLayer Logger
+            using (var logger = new NLogger(String.Empty, tenantCode, MethodInfo.GetCurrentMethod(), new object[] { tenantCode })) // NLayer Logger
             {
                 try
                 {
@@ -155,7 +155,7 @@ namespace eWarehouse.Master
                 }
                 catch (Exception ex) // Catch
                 {
-                    additional.logError(ex);
+                    logger.logError(ex);
                     throw ex;
                 } // End of Try-Catch
             }// End of USING
@@ -168,7 +168,7 @@ namespace eWarehouse.Master
         /// <returns></returns>
         public IList Edit(int roleId, string tenantCode)
         {
-            using (var additional = new NLogger(String.Empty, tenantCode, MethodInfo.GetCurrentMethod(), new object[] { roleId, tenantCode })) // NLayer Logger
+            using (var logger = new NLogger(String.Empty, tenantCode, MethodInfo.GetCurrentMethod(), new object[] { roleId, tenantCode })) // NLayer Logger
             {
                 try
                 {
@@ -178,7 +178,7 @@ namespace eWarehouse.Master
                 }
                 catch (Exception ex) // Catch
                 {
-                    additional.logError(ex);
+                    logger.logError(ex);
                     throw ex;
                 } // End of Try-Catch
             }// End of USING
@@ -190,7 +190,7 @@ namespace eWarehouse.Master
         /// <returns></returns>
         public int Save(Dictionary<string, object> dictionary)
         {
-            using (var additional = new NLogger(String.Empty, dictionary["TenantCode"].ToString(), MethodInfo.GetCurrentMethod(), new object[] { dictionary })) // NLayer Logger
+            using (var logger = new NLogger(String.Empty, dictionary["TenantCode"].ToString(), MethodInfo.GetCurrentMethod(), new object[] { dictionary })) // NLayer Logger
             {
                 try
                 {
@@ -200,7 +200,7 @@ namespace eWarehouse.Master
                 }
                 catch (Exception ex) // Catch
                 {
-                    additional.logError(ex);
+                    logger.logError(ex);
                     throw ex;
                 } // End of Try-Catch
             }// End of USING
@@ -212,7 +212,7 @@ namespace eWarehouse.Master
         /// <returns></returns>
         public int Update(Dictionary<string, object> dictionary)
         {
-            using (var additional = new NLogger(String.Empty, dictionary["TenantCode"].ToString(), MethodInfo.GetCurrentMethod(), new object[] { dictionary })) // NLayer Logger
+            using (var logger = new NLogger(String.Empty, dictionary["TenantCode"].ToString(), MethodInfo.GetCurrentMethod(), new object[] { dictionary })) // NLayer Logger
             {
                 try
                 {
@@ -221,7 +221,7 @@ namespace eWarehouse.Master
                 }
                 catch (Exception ex) // Catch
                 {
-                    additional.logError(ex);
+                    logger.logError(ex);
                     throw ex;
                 } // End of Try-Catch
             }// End of USING
@@ -235,7 +235,7 @@ namespace eWarehouse.Master
         
         public bool Delete(int roleId, string tenantCode)
         {
-            using (var additional = new NLogger(String.Empty, tenantCode, MethodInfo.GetCurrentMethod(), new object[] { roleId, tenantCode })) // NLayer Logger
+            using (var logger = new NLogger(String.Empty, tenantCode, MethodInfo.GetCurrentMethod(), new object[] { roleId, tenantCode })) // NLayer Logger
             {
                 try
                 {
@@ -251,7 +251,7 @@ namespace eWarehouse.Master
                 }
                 catch (Exception ex) // Catch
                 {
-                    additional.logError(ex);
+                    logger.logError(ex);
                     throw ex;
                 } // End of Try-Catch
             }// End of USING
@@ -263,7 +263,7 @@ namespace eWarehouse.Master
         /// <returns></returns>
         public List<RoleDependentValues> GetDependantValues(Dictionary<string, string> dictionary)
         {
-            using (var additional = new NLogger(String.Empty, dictionary["TenantCode"].ToString(), MethodInfo.GetCurrentMethod(), new object[] { dictionary })) // NLayer Logger
+            using (var logger = new NLogger(String.Empty, dictionary["TenantCode"].ToString(), MethodInfo.GetCurrentMethod(), new object[] { dictionary })) // NLayer Logger
             {
                 try
                 {
@@ -272,7 +272,7 @@ namespace eWarehouse.Master
                 }
                 catch (Exception ex) // Catch
                 {
-                    additional.logError(ex);
+                    logger.logError(ex);
                     throw ex;
                 } // End of Try-Catch
             }// End of USING 
@@ -284,7 +284,7 @@ namespace eWarehouse.Master
         /// <returns></returns>
         public bool CheckDuplicateRole(Dictionary<string, string> dictionary)
         {
-            using (var additional = new NLogger(String.Empty, dictionary["TenantCode"].ToString(), MethodInfo.GetCurrentMethod(), new object[] { dictionary })) // NLayer Logger
+            using (var logger = new NLogger(String.Empty, dictionary["TenantCode"].ToString(), MethodInfo.GetCurrentMethod(), new object[] { dictionary })) // NLayer Logger
             {
                 try
                 {
@@ -307,7 +307,7 @@ namespace eWarehouse.Master
                 }
                 catch (Exception ex) // Catch
                 {
-                    additional.logError(ex);
+                    logger.logError(ex);
                     throw ex;
                 } // End of Try-Catch
             }// End of USING 

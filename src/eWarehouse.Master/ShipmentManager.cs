@@ -193,10 +193,10 @@ namespace eWarehouse.Master
                     transaction.PartsCount = confirmShipmentLinesRequest.TransactionData.PartsCount;
                     transaction.CreatedBy = confirmShipmentLinesRequest.ApplicationUser;
 
-                    string transactionId = transactionsManager.InsertUpdateTransaction(confirmShipmentLinesRequest.ApplicationData.TenantCode, transaction);
-                    if (transactionId != string.Empty)
+                    string transactionOrderNo = transactionsManager.InsertUpdateTransaction(confirmShipmentLinesRequest.ApplicationData.TenantCode, transaction);
+                    if (transactionOrderNo != string.Empty)
                     {
-                        confirmShipmentLinesRequest.SELRODEXShipment.TransactionOrderNo = transactionId;
+                        confirmShipmentLinesRequest.SELRODEXShipment.TransactionOrderNo = transactionOrderNo;
 
                         JObject joRequest = JObject.FromObject(confirmShipmentLinesRequest);
                         joRequest.SelectToken("ApplicationData").Parent.Remove();
@@ -216,7 +216,7 @@ namespace eWarehouse.Master
                             throw;
                         }
 
-                        confirmShipmentLinesResponse.TransactionOrderNo = transactionId;
+                        confirmShipmentLinesResponse.TransactionOrderNo = transactionOrderNo;
                     }
                     else
                     {

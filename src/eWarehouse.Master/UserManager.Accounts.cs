@@ -82,8 +82,8 @@ namespace eWarehouse.Master
                         _reposUser.UpdateCompServiceCenterDetails(MstCompanyAndServiceCenterDetail, entity.TenantCode);
                     }
 
-                    List<string> iscomp = LstCompSerCent.Select(x => x.Company).Distinct().ToList();
-                    foreach (string distinctcomp in iscomp)
+                    List<string> companies = LstCompSerCent.Select(x => x.Company).Distinct().ToList();
+                    foreach (string distinctcomp in companies)
                     {
                         var result = _reposUser.checkAppConfExistForComp(distinctcomp, entity.TenantCode);
                         if (result == false)
@@ -143,7 +143,7 @@ namespace eWarehouse.Master
 
         #endregion
 
-        #region Get User Io
+        #region Get User By Id
 
         /// <summary>
         /// Method for getting user
@@ -341,8 +341,8 @@ namespace eWarehouse.Master
                     List<User> userslist = new List<User>();
                     UserDetails userdetails = new UserDetails();
                     var _reposUser = new LocalRepository(cs.SetContext(dictionary["TenantCode"]));
-                    bool successAD = Convert.ToBoolean(_reposUser.GetAppConfigDetails("EnableADAuthentication", dictionary["TenantCode"]).Value);
-                    var users = _reposUser.GetUserNameByPrefix(dictionary["Prefix"], successAD);
+                    bool adEnabled = Convert.ToBoolean(_reposUser.GetAppConfigDetails("EnableADAuthentication", dictionary["TenantCode"]).Value);
+                    var users = _reposUser.GetUserNameByPrefix(dictionary["Prefix"], adEnabled);
                     if (users != null && users.Count() > 0)
                     {
                         foreach (MstUser data in users)
@@ -429,11 +429,11 @@ namespace eWarehouse.Master
                     login.UserName = apiDetails.FirstOrDefault().UserName;
                     login.Password = DecryptPassword.Decrypt(apiDetails.FirstOrDefault().Password);
                     login.TenantCode = dictionary["TenantCode"].ToString();
-                    Expression<Func<MstUser, bool>> whereClasue = c => true;
-                    whereClasue = PredicateBuilder.And(PredicateBuilder.True<MstUser>(), d => (d.IsDelete == false && d.UserName == login.UserName));
+                    Expression<Func<MstUser, bool>> whereClause = c => true;
+                    whereClause = PredicateBuilder.And(PredicateBuilder.True<MstUser>(), d => (d.IsDelete == false && d.UserName == login.UserName));
                     var _reposRole = new LocalRepository(cs.SetContext(login.TenantCode));
                     IEnumerable<MstUser> users = null;
-                    users = _repoUser.GetWithFilter(login.TenantCode, whereClasue);
+                    users = _repoUser.GetWithFilter(login.TenantCode, whereClause);
                     User _user = null;
                     if (users != null)
                     {

@@ -23,7 +23,7 @@ namespace eWarehouse.Master
 {
     public partial class UserManager
     {
-        #region Public Methods - (Add,Update,SaveProfile,SaveProfileImage,GetMenuList,GetChild)
+        #region Public Methods - (Add)
 
         /// <summary>
         /// To Insert The User Details

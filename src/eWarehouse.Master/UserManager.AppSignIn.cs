@@ -75,32 +75,32 @@ namespace eWarehouse.Master
 
                     // Check whether the Email-Id is registered or not
                     var userEntity = _repoUser.GetWithFilter(login.TenantCode, exp);
-                    MstUser useroptional = null;
-                    AppUser usever = null;
+                    MstUser firstUser = null;
+                    AppUser appUser = null;
                     if (userEntity != null && userEntity.Count() > 0)
                     {
                         //Check whether ADAuthenitcation is enabled or not
-                        useroptional = userEntity.FirstOrDefault();
+                        firstUser = userEntity.FirstOrDefault();
 
                         if (Convert.ToString(userEntity.FirstOrDefault().IsSuperAdmin).ToLower() != "true")
                         {
                             if (EnableAzureADAuthentication.ToLower() == "true")
                             {
-                                if (!(userEntity.FirstOrDefault().IsAzureADuser != null && Convert.ToBoolean(useroptional.IsAzureADuser)))
+                                if (!(userEntity.FirstOrDefault().IsAzureADuser != null && Convert.ToBoolean(firstUser.IsAzureADuser)))
                                 {
                                     return null;
                                 }
                             }
                             if (ADAuthenticationEnabled == "true" || ADAuthenticationEnabled == "1")
                             {
-                                if (!(userEntity.FirstOrDefault().IsADUser != null && Convert.ToBoolean(useroptional.IsADUser)))
+                                if (!(userEntity.FirstOrDefault().IsADUser != null && Convert.ToBoolean(firstUser.IsADUser)))
                                 {
                                     return null;
                                 }
                             }
                             if (ADAuthenticationEnabled == "false" || ADAuthenticationEnabled == "0")
                             {
-                                if (userEntity.FirstOrDefault().IsADUser != null && Convert.ToBoolean(useroptional.IsADUser))
+                                if (userEntity.FirstOrDefault().IsADUser != null && Convert.ToBoolean(firstUser.IsADUser))
                                 {
                                     return null;
                                 }
@@ -206,7 +206,7 @@ namespace eWarehouse.Master
                             List<Localization> listLocalizations = new List<Localization>();
                             foreach (var item in userEntity)
                             {
-                                var lLoalization = localizationManager.GetLocalization(item.Culture.Trim(), login.TenantCode);
+                                var localization = localizationManager.GetLocalization(item.Culture.Trim(), login.TenantCode);
                                 var mstRole = repo1.GetRoleOnlyById(item.RoleId, login.TenantCode);
                                 var mstDefault = repo1.GetbyParameters(item.UserId, login.TenantCode);
                                 var lMobMstUser = repo1.GetEmpImg(login.TenantCode, item.EmployeeCode);
@@ -220,7 +220,7 @@ namespace eWarehouse.Master
                                 if (item.UserName != null)
                                 {
                                     //Set values to AppUser Model for JWT
-                                    usever = new AppUser
+                                    appUser = new AppUser
                                     {
                                         UserId = item.UserId,
                                         UserName = item.UserName,
@@ -239,9 +239,9 @@ namespace eWarehouse.Master
 
                                     if (mstDefault == null)
                                     {
-                                        usever.DefaultCompany = "";
-                                        usever.DefaultServCenter = "";
-                                        usever.DefaultServCenterDesc = "";
+                                        appUser.DefaultCompany = "";
+                                        appUser.DefaultServCenter = "";
+                                        appUser.DefaultServCenterDesc = "";
                                     }
                                     else
                                     {
@@ -251,14 +251,14 @@ namespace eWarehouse.Master
 
                                         List<WareHouseModel> wareHouse = commonManager.GetServiceCenterList(parameters);
 
-                                        usever.DefaultCompany = mstDefault.DefaultCompany;
-                                        usever.DefaultServCenter = mstDefault.DefaultServiceCenter;
-                                        usever.DefaultServCenterDesc = wareHouse.FirstOrDefault()?.WareHouseDesc ?? "";
+                                        appUser.DefaultCompany = mstDefault.DefaultCompany;
+                                        appUser.DefaultServCenter = mstDefault.DefaultServiceCenter;
+                                        appUser.DefaultServCenterDesc = wareHouse.FirstOrDefault()?.WareHouseDesc ?? "";
                                     }
 
-                                    usever.JwtToken = GenerateJwtToken(null, defaultSetting, usever);
+                                    appUser.JwtToken = GenerateJwtToken(null, defaultSetting, appUser);
 
-                                    usever.ProfileImage = GetProfileImage(lMstApplicationConfiguration.FirstOrDefault(x => x.Key.Trim() == "WebAPIBase").Value, lMstApplicationConfiguration.FirstOrDefault(x => x.Key.Trim() == "RootPath").Value, usever.EmployeeCode, usever.UserId.ToString(), login.TenantCode);
+                                    appUser.ProfileImage = GetProfileImage(lMstApplicationConfiguration.FirstOrDefault(x => x.Key.Trim() == "WebAPIBase").Value, lMstApplicationConfiguration.FirstOrDefault(x => x.Key.Trim() == "RootPath").Value, appUser.EmployeeCode, appUser.UserId.ToString(), login.TenantCode);
                                     item.LastActivityDate = DateTime.UtcNow;
                                     _repoUser.Update(item, item.UserId, login.TenantCode);
                                 }
@@ -266,15 +266,15 @@ namespace eWarehouse.Master
 
                                 #region Config-Screen
 
-                                lMstApplicationConfiguration = repo1.GetAllAppConfigDetails(login.TenantCode, usever.DefaultCompany);
+                                lMstApplicationConfiguration = repo1.GetAllAppConfigDetails(login.TenantCode, appUser.DefaultCompany);
                                 var enableofflinefeature = lMstApplicationConfiguration.FirstOrDefault(x => x.Key.Trim() == "IsOfflineFeatureEnabled").Value;
                                 var enablerfid = lMstApplicationConfiguration.FirstOrDefault(x => x.Key.Trim() == "IsRFIDAvailable").Value;
                                 var enablecyclecount = lMstApplicationConfiguration.FirstOrDefault(x => x.Key.Trim() == "EnableCycleCount").Value;
                                 var enableaddequipment = lMstApplicationConfiguration.FirstOrDefault(x => x.Key.Trim() == "EnableAddEquipment").Value;
-                                usever.AppMenus = new List<Model.Application.MobileAppMenu>();
-                                var appMenus = repo1.getMenusForMobile(usever.RoleId, login.TenantCode, enableofflinefeature, enablerfid, enablecyclecount, enableaddequipment);
+                                appUser.AppMenus = new List<Model.Application.MobileAppMenu>();
+                                var appMenus = repo1.getMenusForMobile(appUser.RoleId, login.TenantCode, enableofflinefeature, enablerfid, enablecyclecount, enableaddequipment);
 
-                                usever.AppMenus = appMenus.Select(x => new Model.Application.MobileAppMenu
+                                appUser.AppMenus = appMenus.Select(x => new Model.Application.MobileAppMenu
                                 {
                                     Title = x.MenuDescription,
                                     Type = x.MenuType,
@@ -285,18 +285,18 @@ namespace eWarehouse.Master
                                     SortOrder = x.SortOrder
                                 }).ToList();
 
-                                string MenuERPIsptype = string.Empty;
+                                string erpParam = string.Empty;
                                 List<Model.Master.ApplicationConfiguration> eWMobApplicationConfiguration = new List<Model.Master.ApplicationConfiguration>();
-                                foreach (var items in usever.AppMenus)
+                                foreach (var items in appUser.AppMenus)
                                 {
-                                    eWMobApplicationConfiguration = GetApplicationConfigurationERPParams(login.TenantCode, usever.DefaultCompany);
+                                    eWMobApplicationConfiguration = GetApplicationConfigurationERPParams(login.TenantCode, appUser.DefaultCompany);
                                     if (eWMobApplicationConfiguration != null)
                                     {
                                         switch (items.MenuCode)
                                         {
                                             case "PurchaseReceiving":
-                                                MenuERPIsptype = eWMobApplicationConfiguration.Where(x => x.Key == "eWarehousePutAwayParam").FirstOrDefault().Value;
-                                                if (MenuERPIsptype == "1")
+                                                erpParam = eWMobApplicationConfiguration.Where(x => x.Key == "eWarehousePutAwayParam").FirstOrDefault().Value;
+                                                if (erpParam == "1")
                                                 {
                                                     items.IsERPParamEnabled = false;
                                                 }
@@ -307,8 +307,8 @@ namespace eWarehouse.Master
                                                 break;
 
                                             case "CycleCount":
-                                                MenuERPIsptype = eWMobApplicationConfiguration.Where(x => x.Key == "eWarehouseCycleCountParam").FirstOrDefault().Value;
-                                                if (MenuERPIsptype == "1")
+                                                erpParam = eWMobApplicationConfiguration.Where(x => x.Key == "eWarehouseCycleCountParam").FirstOrDefault().Value;
+                                                if (erpParam == "1")
                                                 {
                                                     items.IsERPParamEnabled = false;
                                                 }
@@ -319,8 +319,8 @@ namespace eWarehouse.Master
                                                 break;
 
                                             case "Shipment":
-                                                MenuERPIsptype = eWMobApplicationConfiguration.Where(x => x.Key == "eWarehouseShippingPutAwayParam").FirstOrDefault().Value;
-                                                if (MenuERPIsptype == "10")
+                                                erpParam = eWMobApplicationConfiguration.Where(x => x.Key == "eWarehouseShippingPutAwayParam").FirstOrDefault().Value;
+                                                if (erpParam == "10")
                                                 {
                                                     items.IsERPParamEnabled = false;
                                                 }
@@ -331,8 +331,8 @@ namespace eWarehouse.Master
                                                 break;
 
                                             case "BranchTransferIssue":
-                                                MenuERPIsptype = eWMobApplicationConfiguration.Where(x => x.Key == "eWarehouseBranchTransferIssueParam").FirstOrDefault().Value;
-                                                if (MenuERPIsptype == "10")
+                                                erpParam = eWMobApplicationConfiguration.Where(x => x.Key == "eWarehouseBranchTransferIssueParam").FirstOrDefault().Value;
+                                                if (erpParam == "10")
                                                 {
                                                     items.IsERPParamEnabled = false;
                                                 }
@@ -343,8 +343,8 @@ namespace eWarehouse.Master
                                                 break;
 
                                             case "BranchTransferReceipt":
-                                                MenuERPIsptype = eWMobApplicationConfiguration.Where(x => x.Key == "eWarehouseBranchTransferReceiptParam").FirstOrDefault().Value;
-                                                if (MenuERPIsptype == "1")
+                                                erpParam = eWMobApplicationConfiguration.Where(x => x.Key == "eWarehouseBranchTransferReceiptParam").FirstOrDefault().Value;
+                                                if (erpParam == "1")
                                                 {
                                                     items.IsERPParamEnabled = false;
                                                 }
@@ -355,8 +355,8 @@ namespace eWarehouse.Master
                                                 break;
 
                                             case "LocationTransfer":
-                                                MenuERPIsptype = eWMobApplicationConfiguration.Where(x => x.Key == "eWarehouseLocationTransferParam").FirstOrDefault().Value;
-                                                if (MenuERPIsptype == "2")
+                                                erpParam = eWMobApplicationConfiguration.Where(x => x.Key == "eWarehouseLocationTransferParam").FirstOrDefault().Value;
+                                                if (erpParam == "2")
                                                 {
                                                     items.IsERPParamEnabled = false;
                                                 }
@@ -373,9 +373,9 @@ namespace eWarehouse.Master
                                     }
                                 }
 
-                                usever.TransactionTypes = repo1.GetTransactionTypes(login.TenantCode);
+                                appUser.TransactionTypes = repo1.GetTransactionTypes(login.TenantCode);
                                 List<MstEnumData> enumDatas = _repoEnumData.GetWithFilter(login.TenantCode, a => a.IsActive && (a.Key == "TrnHistoryFilter" || a.Key == "TrnHistoryFilterShipment")).OrderBy(a => a.DisplayOrder).ToList();
-                                usever.TrnHistoryFilter = enumDatas.Select(x => new EnumData
+                                appUser.TrnHistoryFilter = enumDatas.Select(x => new EnumData
                                 {
                                     EnumDataId = x.EnumDataId,
                                     Key = x.Key,
@@ -394,16 +394,16 @@ namespace eWarehouse.Master
                                     }
                                     else
                                     {
-                                        RoleAuthSync = repo1.GetRoleAuthorizationByUser(usever.UserName, login.TenantCode).Where(x => ((x.ModifiedOn == null ? Convert.ToDateTime(x.CreatedOn) : Convert.ToDateTime(x.ModifiedOn)) > login.LastRoleSyncDate)).Count() > 0 ? true : false;
+                                        RoleAuthSync = repo1.GetRoleAuthorizationByUser(appUser.UserName, login.TenantCode).Where(x => ((x.ModifiedOn == null ? Convert.ToDateTime(x.CreatedOn) : Convert.ToDateTime(x.ModifiedOn)) > login.LastRoleSyncDate)).Count() > 0 ? true : false;
                                     }
                                     if (RoleAuthSync)
                                     {
                                         RoleAuthorizationManager roleAuthorizationManager = new RoleAuthorizationManager(_repoRoleAuth, _repoRoleMenu, _role);
                                         Dictionary<string, string> param = new Dictionary<string, string>();
                                         param.Add("TenantCode", login.TenantCode);
-                                        param.Add("RoleId", usever.RoleId.ToString());
+                                        param.Add("RoleId", appUser.RoleId.ToString());
 
-                                        usever.RoleAuthorizations = roleAuthorizationManager.GetRoleAuthorizations(param);
+                                        appUser.RoleAuthorizations = roleAuthorizationManager.GetRoleAuthorizations(param);
                                     }
                                 }
 
@@ -414,7 +414,7 @@ namespace eWarehouse.Master
                                     if (ConfigSync)
                                     {
 
-                                        if (lMstApplicationConfiguration.Where(x => x.IsVisible && x.Company == usever.DefaultCompany).Count() > 0)
+                                        if (lMstApplicationConfiguration.Where(x => x.IsVisible && x.Company == appUser.DefaultCompany).Count() > 0)
                                         {
                                             lMstApplicationConfiguration = (from x in lMstApplicationConfiguration
                                                                             where x.IsVisible && ((x.Company == parameters["Company"] && x.IsDefault == false)
@@ -430,7 +430,7 @@ namespace eWarehouse.Master
 
                                         }
 
-                                        var com = repo1.GetCompanyByUser(Convert.ToInt32(usever.UserId), Convert.ToString(login.TenantCode));
+                                        var com = repo1.GetCompanyByUser(Convert.ToInt32(appUser.UserId), Convert.ToString(login.TenantCode));
 
                                         List<MstNotifFunctionalPoint> lCntVisibility = new List<MstNotifFunctionalPoint>();
                                         List<MstNotifFunctionalPoint> notifAction = repo1.GetActions((Int16)AppEnums.Module.UserApprovalMail);
@@ -461,8 +461,8 @@ namespace eWarehouse.Master
                                             applicationConfigurations.Add(config);
                                         }
                                     }
-                                    usever.ApplicationConfigurations = applicationConfigurations;
-                                    usever.SOAuthorization = lServiceOrder;
+                                    appUser.ApplicationConfigurations = applicationConfigurations;
+                                    appUser.SOAuthorization = lServiceOrder;
                                 }
                                 #endregion
                             }
@@ -470,7 +470,7 @@ namespace eWarehouse.Master
                         #endregion
                     }
 
-                    return usever;
+                    return appUser;
                 }
                 catch (Exception ex)
                 {

@@ -78,13 +78,13 @@ namespace eWarehouse.Master
 
                     var ADUserLimit = lstConfig.FirstOrDefault(x => x.Key.Trim() == "ADUserlimit").Value;
 
-                    string adUserName1, adPassword1, ADLDAPPath, ADRoot, ADFilter, ValidationType;
+                    string adUserName, adPassword, ADLDAPPath, ADRoot, ADFilter, ValidationType;
 
                     // Added for Setup 
                     if (dictionary.ContainsKey("VerifyADSetUp"))
                     {
-                        adUserName1 = dictionary["ADUserName"];
-                        adPassword1 = dictionary["ADPassword"];
+                        adUserName = dictionary["ADUserName"];
+                        adPassword = dictionary["ADPassword"];
                         ADLDAPPath = dictionary["ADLDAPPath"];
                         ADRoot = dictionary["ADRoot"];
                         ADFilter = dictionary["ADFilter"];
@@ -104,8 +104,8 @@ namespace eWarehouse.Master
                     else
                     {
                         GeneratePassword _generatePassword = new GeneratePassword();
-                        adUserName1 = lstConfig.FirstOrDefault(x => x.Key.Trim() == "ADUserName").Value;
-                        adPassword1 = _generatePassword.Decrypt(lstConfig.FirstOrDefault(x => x.Key.Trim() == "ADPassword").Value);
+                        adUserName = lstConfig.FirstOrDefault(x => x.Key.Trim() == "ADUserName").Value;
+                        adPassword = _generatePassword.Decrypt(lstConfig.FirstOrDefault(x => x.Key.Trim() == "ADPassword").Value);
                         ADLDAPPath = lstConfig.FirstOrDefault(x => x.Key.Trim() == "ADLDAPPath").Value;
                         ADRoot = lstConfig.FirstOrDefault(x => x.Key.Trim() == "ADRoot").Value;
                         ValidationType = lstConfig.FirstOrDefault(x => x.Key.Trim() == "ValidationType").Value;
@@ -133,43 +133,43 @@ namespace eWarehouse.Master
 
                         if (dictionary["FilterByRoot"].ToString() == "true" && string.IsNullOrEmpty(ADFilter))
                         {
-                            LDAPParam paRam1 = new LDAPParam
+                            LDAPParam ldapParam = new LDAPParam
                             {
                                 ldapPath = ADLDAPPath + ADRoot,
-                                adUserName = adUserName1,
-                                adPassword = adPassword1
+                                adUserName = adUserName,
+                                adPassword = adPassword
                             };
-                            directoryRoot = _codeSecurity.GetDirectoryEntry(paRam1);
+                            directoryRoot = _codeSecurity.GetDirectoryEntry(ldapParam);
                         }
                         else if (dictionary["FilterByRoot"].ToString() == "true" && !string.IsNullOrEmpty(ADFilter))
                         {
-                            LDAPParam paRam1 = new LDAPParam
+                            LDAPParam ldapParam = new LDAPParam
                             {
                                 ldapPath = ADLDAPPath + ADFilter + ADRoot,
-                                adUserName = adUserName1,
-                                adPassword = adPassword1
+                                adUserName = adUserName,
+                                adPassword = adPassword
                             };
-                            directoryRoot = _codeSecurity.GetDirectoryEntry(paRam1);
+                            directoryRoot = _codeSecurity.GetDirectoryEntry(ldapParam);
                         }
                         else if (dictionary["FilterByRoot"].ToString() != "true" && !string.IsNullOrEmpty(ADFilter))
                         {
-                            LDAPParam paRam1 = new LDAPParam
+                            LDAPParam ldapParam = new LDAPParam
                             {
                                 ldapPath = ADLDAPPath + ADFilter,
-                                adUserName = adUserName1,
-                                adPassword = adPassword1
+                                adUserName = adUserName,
+                                adPassword = adPassword
                             };
-                            directoryRoot = _codeSecurity.GetDirectoryEntry(paRam1);
+                            directoryRoot = _codeSecurity.GetDirectoryEntry(ldapParam);
                         }                      
                         else
                         {
-                            LDAPParam paRam1 = new LDAPParam
+                            LDAPParam ldapParam = new LDAPParam
                             {
                                 ldapPath = ADLDAPPath.Trim('/'),
-                                adUserName = adUserName1,
-                                adPassword = adPassword1
+                                adUserName = adUserName,
+                                adPassword = adPassword
                             };
-                            directoryRoot = _codeSecurity.GetDirectoryEntry(paRam1);
+                            directoryRoot = _codeSecurity.GetDirectoryEntry(ldapParam);
                         }
 
                         string strDirectoryFilter = "(&(objectClass=user)(objectCategory=person)" + filterSearch + "(!userAccountControl:1.2.840.113556.1.4.803:=2))";
@@ -235,8 +235,8 @@ namespace eWarehouse.Master
                 try
                 {
                     var lstADGroups = new List<AzureADGroups>();
-                    AzureConfigurationManager um = new AzureConfigurationManager(_distributedCache);
-                    AzureConfiguration azureConfiguration = um.GetAzureADConfguration(reqDictionary["TenantCode"], reqDictionary["CurrentUser"], AppEnums.DefaultADService);
+                    AzureConfigurationManager azureConfigurationManager = new AzureConfigurationManager(_distributedCache);
+                    AzureConfiguration azureConfiguration = azureConfigurationManager.GetAzureADConfguration(reqDictionary["TenantCode"], reqDictionary["CurrentUser"], AppEnums.DefaultADService);
 
                     string query = "startswith(displayName, '" + EscapeODataValue(reqDictionary["SearchGroup"].ToString()) + "')";
 
@@ -290,8 +290,8 @@ namespace eWarehouse.Master
                 try
                 {
                     var lstADUsers = new List<AzureADUsers>();
-                    AzureConfigurationManager um = new AzureConfigurationManager(_distributedCache);
-                    AzureConfiguration azureConfiguration = um.GetAzureADConfguration(reqDictionary["TenantCode"], reqDictionary["CurrentUser"], AppEnums.DefaultADService);
+                    AzureConfigurationManager azureConfigurationManager = new AzureConfigurationManager(_distributedCache);
+                    AzureConfiguration azureConfiguration = azureConfigurationManager.GetAzureADConfguration(reqDictionary["TenantCode"], reqDictionary["CurrentUser"], AppEnums.DefaultADService);
                     string filter = string.Empty;
                     if (reqDictionary["FilterByType"].ToString().ToLower() == "user")
                     {

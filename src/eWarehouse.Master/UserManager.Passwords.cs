@@ -54,11 +54,11 @@ namespace eWarehouse.Master
                         ret.TimeZone = userDetails.TimeZone;
                         var appConfig = objLocalRepository.GetAllAppConfigDetails(dictionary["TenantCode"].ToString(), companyCode);
                         string viewUrl = appConfig.Where(x => x.Key == "ForgetPasswordUrl").FirstOrDefault().Value + "?userId=" + HttpUtility.UrlEncode(convertPassword.Encrypt(userDetails.UserId.ToString())) + "&customerCode=" + HttpUtility.UrlEncode(convertPassword.Encrypt(dictionary["TenantCode"].ToString()));
-                        TinyURLClient clientURl = new TinyURLClient(this._repoAppConfig);
+                        TinyURLClient tinyURLClient = new TinyURLClient(this._repoAppConfig);
                         var useTinyURL = objLocalRepository.GetAppConfigDetails("UseTinyURL", dictionary["TenantCode"]);
                         if (string.Compare(useTinyURL.Value, "true", StringComparison.CurrentCulture) == 0)
                         {
-                            viewUrl = clientURl.MakeRequestPost(viewUrl, dictionary["TenantCode"].ToString());
+                            viewUrl = tinyURLClient.MakeRequestPost(viewUrl, dictionary["TenantCode"].ToString());
                         }
                         var objNotificationHelper = new NotificationManager();
                         ret = objNotificationHelper.SendUserNotification(6, 4, companyCode, servCode, dictionary["TenantCode"].ToString(), ret, viewUrl, "", appConfig.Where(x => x.Key == "ForgotLinkExpHrs").FirstOrDefault().Value);

@@ -105,13 +105,13 @@ namespace eWarehouse.Master
 					bool returnFlag = true;
 					Expression<Func<MstUser, bool>> filterUser = c => true;
 					filterUser = PredicateBuilder.And(PredicateBuilder.True<MstUser>(), i => i.IsDelete == false && i.UserName == username);
-					IEnumerable<MstUser> user = _repoUser.GetWithFilter(tenantCode, filterUser);
-					if (user != null)
+					IEnumerable<MstUser> users = _repoUser.GetWithFilter(tenantCode, filterUser);
+					if (users != null)
 					{
-						foreach (MstUser cc in user)
+						foreach (MstUser user in users)
 						{
-							cc.ShowIntro = showIntro == 0 ? false : true;
-							_repoUser.Update(cc, cc.UserId, tenantCode);
+							user.ShowIntro = showIntro == 0 ? false : true;
+							_repoUser.Update(user, user.UserId, tenantCode);
 						}
 					}
 					else

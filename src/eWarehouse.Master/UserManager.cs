@@ -100,14 +100,14 @@ namespace eWarehouse.Master
                 token.Header.Add("kid", TenantCode);
                 var encodedToken = new JwtSecurityTokenHandler().WriteToken(token);
 
-                TrnUserToken tras = new TrnUserToken()
+                TrnUserToken userToken = new TrnUserToken()
                 {
                     JwtToken = encodedToken,
                     UserId = UserId,
                     CreatedDate = DateTime.Now
                 };
                 var repo = new LocalRepository(cs.SetContext(TenantCode));
-                tras=repo.InsertJwtToken(tras, TenantCode);
+                userToken=repo.InsertJwtToken(userToken, TenantCode);
                 return encodedToken;
             }
             catch (Exception)
@@ -186,23 +186,23 @@ namespace eWarehouse.Master
                                     adPassword = login.Password
                                 };
 
-                                using DirectoryEntry dReturn = objCodeSecurity.GetDirectoryEntry(ldap);
-                                dReturn.AuthenticationType = AuthenticationTypes.Secure;
-                                using DirectorySearcher ds = new DirectorySearcher(dReturn);
+                                using DirectoryEntry entry = objCodeSecurity.GetDirectoryEntry(ldap);
+                                entry.AuthenticationType = AuthenticationTypes.Secure;
+                                using DirectorySearcher search = new DirectorySearcher(entry);
 
                                 if (configDetails.FirstOrDefault(x => x.Key.ToLower().Trim() == "validationtype").Value.ToLower() == "userprincipalname")
                                 {
                                     objCodeSecurity.filterVal = login.UserName;
-                                    ds.Filter = "(userPrincipalName=" + objCodeSecurity.GetFilter() + ")";
+                                    search.Filter = "(userPrincipalName=" + objCodeSecurity.GetFilter() + ")";
                                 }
                                 else
                                 {
                                     objCodeSecurity.filterVal = login.UserName;
-                                    ds.Filter = "(SAMAccountName=" + objCodeSecurity.GetFilter() + ")";
+                                    search.Filter = "(SAMAccountName=" + objCodeSecurity.GetFilter() + ")";
                                 }
 
-                                ds.PropertiesToLoad.Add("cn");
-                                var usr = ds.FindOne();
+                                search.PropertiesToLoad.Add("cn");
+                                var usr = search.FindOne();
 
                                 if (usr == null)
                                 {
@@ -217,14 +217,14 @@ namespace eWarehouse.Master
                         }
                         else if (azureadSetting.ToLower() == "true" && Convert.ToString(isSuperAdmin ?? "false").ToLower() != "true")
                         {
-                            string azureAdUserEma = string.Empty;
+                            string azureAdUserEmail = string.Empty;
 
                             SecurityToken securityToken = ValidateAzureJwtToken(login);
                             if (securityToken != null)
                             {
-                                azureAdUserEma = ((JwtSecurityToken)securityToken).Payload["preferred_username"].ToString();
+                                azureAdUserEmail = ((JwtSecurityToken)securityToken).Payload["preferred_username"].ToString();
 
-                                if (Convert.ToString(objResult.FirstOrDefault().PrincipalName).ToLower() != azureAdUserEma.ToLower() && login.UserName.ToLower() != azureAdUserEma)
+                                if (Convert.ToString(objResult.FirstOrDefault().PrincipalName).ToLower() != azureAdUserEmail.ToLower() && login.UserName.ToLower() != azureAdUserEmail)
                                 {
                                     objResult = null;
                                 }
@@ -254,7 +254,7 @@ namespace eWarehouse.Master
                             var result1 = new List<Localization>();
                             foreach (MstUser validUser in objResult)
                             {
-                                var loc1 = localizationManager.GetLocalization(validUser.Culture.Trim(), login.TenantCode);
+                                var localization = localizationManager.GetLocalization(validUser.Culture.Trim(), login.TenantCode);
                                 MstRole role = repo.GetRoleOnlyById(validUser.RoleId, login.TenantCode);
                                 var companyServcenter = repo.GetbyParameters(validUser.UserId, login.TenantCode);
                                 List<User> usrData = repo.GetEmpImg(login.TenantCode, validUser.EmployeeCode);
