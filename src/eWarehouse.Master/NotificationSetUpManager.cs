@@ -63,7 +63,7 @@ namespace eWarehouse.Master
                     }
                     else
                     {
-                        predicate1 = PredicateBuilder.And(predicate1, d => d.ModuleId == 4);
+                        predicate1 = PredicateBuilder.And(predicate1, d => d.ModuleId == (int)AppEnums.Module.UserApprovalMail);
                     }
 
                     // Filter request - ActionId

@@ -58,7 +58,7 @@ namespace eWarehouse.Master
                     }
                     else
                     {
-                        predicate = PredicateBuilder.And<TemplateSetUp>(predicate, d => d.ModuleId == 4);
+                        predicate = PredicateBuilder.And<TemplateSetUp>(predicate, d => d.ModuleId == (int)AppEnums.Module.UserApprovalMail);
                     }
                     if (Convert.ToInt16(dictionary["ActionId"].ToString()) != 0)
                     {

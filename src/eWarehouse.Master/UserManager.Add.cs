@@ -142,7 +142,7 @@ namespace eWarehouse.Master
 
                     #endregion
 
-                    user = objNotificationManager.SendUserNotification(notificationType, 4, user.DefaultCompany, user.DefaultServCenter, user.TenantCode, user, passwordResetUrl);
+                    user = objNotificationManager.SendUserNotification(notificationType, (int)AppEnums.Module.UserApprovalMail, user.DefaultCompany, user.DefaultServCenter, user.TenantCode, user, passwordResetUrl);
 
                     return user;
                 }

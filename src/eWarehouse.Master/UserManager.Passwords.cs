@@ -25,6 +25,7 @@ namespace eWarehouse.Master
     using eWarehouse.Model;
     using System.Net.Http.Headers;
     using System.Security.Claims;
+    using static eWarehouse.Common.Constants.Constants;
     #endregion Imports
 
     public partial class UserManager
@@ -61,7 +62,7 @@ namespace eWarehouse.Master
                             viewUrl = tinyURLClient.MakeRequestPost(viewUrl, dictionary["TenantCode"].ToString());
                         }
                         var objNotificationHelper = new NotificationManager();
-                        ret = objNotificationHelper.SendUserNotification(6, 4, companyCode, servCode, dictionary["TenantCode"].ToString(), ret, viewUrl, "", appConfig.Where(x => x.Key == "ForgotLinkExpHrs").FirstOrDefault().Value);
+                        ret = objNotificationHelper.SendUserNotification(NotificationEventType.ForgotPassword, (int)AppEnums.Module.UserApprovalMail, companyCode, servCode, dictionary["TenantCode"].ToString(), ret, viewUrl, "", appConfig.Where(x => x.Key == "ForgotLinkExpHrs").FirstOrDefault().Value);
                         objLocalRepository.UpdateForgotPwdLinkDate(dictionary["UserName"].ToString(), dictionary["TenantCode"].ToString());
                         ret.ErrorMsg = "";
                         ret.UserId = userDetails.UserId;
