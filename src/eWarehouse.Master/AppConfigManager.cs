@@ -47,14 +47,12 @@ namespace eWarehouse.Master
         {
             using (NLogger logger = new NLogger(string.Empty, dictionary["TenantCode"].ToString(), MethodBase.GetCurrentMethod(), dictionary))
             {
-                ;
                 try
                 {
                     CompSCAppConViewModel CompSCAppConViewModel = new CompSCAppConViewModel();
                     List<Model.Common.Localization> localizations = new List<Model.Common.Localization>();
                     List<Model.Master.ApplicationConfiguration> appConfig = new List<Model.Master.ApplicationConfiguration>();
-                    IEnumerable<MstApplicationConfiguration> configurationList = new List<MstApplicationConfiguration>();
-                    configurationList = _repoAppConfig.GetAll(dictionary["TenantCode"].ToString());
+                    IEnumerable<MstApplicationConfiguration> configurationList = _repoAppConfig.GetAll(dictionary["TenantCode"].ToString());
 
                     //Added here to fetch all the Referesh Configs Whenever Application Starts - Start
                     if (configurationList != null)
@@ -121,7 +119,6 @@ namespace eWarehouse.Master
         {
             using (NLogger logger = new NLogger(string.Empty, dictionary["TenantCode"].ToString(), MethodBase.GetCurrentMethod(), dictionary))
             {
-                ;
                 try
                 {
                     int AdminUserId = 0;
@@ -140,8 +137,7 @@ namespace eWarehouse.Master
                     }
                     localRepository.GetCompanyByUser(AdminUserId, dictionary["TenantCode"]);
                     List<Model.Master.FunctionalPoint> functionalPointList = new List<Model.Master.FunctionalPoint>();
-                    List<MstNotifFunctionalPoint> actions = new List<MstNotifFunctionalPoint>();
-                    actions = localRepository.GetActions(Convert.ToInt16(AppEnums.Module.ServiceOrder));
+                    List<MstNotifFunctionalPoint> actions = localRepository.GetActions(Convert.ToInt16(AppEnums.Module.ServiceOrder));
 
                     if (dictionary.ContainsKey("Company") && configurationList.Where(x => x.IsVisible == true && x.Company == dictionary["Company"]).Count() > 0)
                     {
@@ -213,7 +209,6 @@ namespace eWarehouse.Master
         {
             using (NLogger logger = new NLogger(string.Empty, tenantCode, MethodBase.GetCurrentMethod(), tenantCode, currentUser))
             {
-                ;
                 try
                 {
                     List<Model.Master.ApplicationConfiguration> appConfig = new List<Model.Master.ApplicationConfiguration>();
@@ -255,13 +250,11 @@ namespace eWarehouse.Master
         {
             using (NLogger logger = new NLogger(string.Empty, dictionary["TenantCode"].ToString(), MethodBase.GetCurrentMethod(), dictionary))
             {
-                ;
                 try
                 {
                     List<Model.Master.ApplicationConfiguration> appConfig = new List<Model.Master.ApplicationConfiguration>();
-                    List<MstApplicationConfiguration> configurationList = new List<MstApplicationConfiguration>();
                     LocalRepository localRepository = new LocalRepository(new ConnectionSetting().SetContext(dictionary["TenantCode"]));
-                    configurationList = _repoAppConfig.GetWithFilter(dictionary["TenantCode"], d => d.Company == dictionary["Company"] && d.IsVisible == true).ToList();
+                    List<MstApplicationConfiguration> configurationList = _repoAppConfig.GetWithFilter(dictionary["TenantCode"], d => d.Company == dictionary["Company"] && d.IsVisible == true).ToList();
                     foreach (MstApplicationConfiguration item in configurationList)
                     {
                         Model.Master.ApplicationConfiguration local = new Model.Master.ApplicationConfiguration
@@ -306,12 +299,10 @@ namespace eWarehouse.Master
         {
             using (NLogger logger = new NLogger(string.Empty, dictionary["TenantCode"].ToString(), MethodBase.GetCurrentMethod(), dictionary))
             {
-                ;
                 try
                 {
                     LocalRepository localRepository = new LocalRepository(new ConnectionSetting().SetContext(dictionary["TenantCode"].ToString()));
-                    MstCompanyAndServiceCenterDetail mstCompanyAndServiceCenter = localRepository.UpdateAppSettings(dictionary);
-                    return mstCompanyAndServiceCenter;
+                    return localRepository.UpdateAppSettings(dictionary);
                 }
                 catch (Exception ex)
                 {
@@ -325,7 +316,6 @@ namespace eWarehouse.Master
         {
             using (NLogger logger = new NLogger(string.Empty, dict["TenantCode"].ToString(), MethodBase.GetCurrentMethod(), dict))
             {
-                ;
                 try
                 {
                     var appCon = JsonConvert.DeserializeObject<IList<Model.Master.ApplicationConfiguration>>(dict["AppConfig"].ToString());
@@ -467,14 +457,12 @@ namespace eWarehouse.Master
         {
             using (NLogger logger = new NLogger(string.Empty, tenantCode, MethodBase.GetCurrentMethod(), tenantCode, isSsl, fromEmail, userName, "*****", emailId, host, portNo))
             {
-                ;
                 try
                 {
                     string msg = "Requests from " + fromEmail + " are now setup & ready to use";
                     string body = "Congratulations ! The email channel  for your Service desk has now been setup successfully.  <br/>This request comes from the test email that is automatically sent to your email address " + emailId + ". <br/> <br/>Regards, <br/> Web Store";
                     Notif.EmailManager notifMgr = new Notif.EmailManager();
                     LocalRepository localRepository = new LocalRepository(new ConnectionSetting().SetContext(tenantCode));
-                    GeneratePassword generatePassword = new GeneratePassword();
                     List<string> attachments = new List<string>();
                     List<string> attachmentNames = new List<string>();
                     attachments.Add(emailId);
@@ -493,17 +481,13 @@ namespace eWarehouse.Master
         {
             using (NLogger logger = new NLogger(string.Empty, tenantCode, MethodBase.GetCurrentMethod(), tenantCode, culture))
             {
-                ;
                 try
                 {
                     ConnectionSetting conn = new ConnectionSetting();
-                    IEnumerable<MstIntroduction> dbIntroduction = null;
-                    System.Linq.Expressions.Expression<Func<MstIntroduction, bool>> filter = c => true;
-                    filter = d => d.IsDelete == false;
-                    dbIntroduction = _repoIntroduction.GetWithFilter(tenantCode, filter);
+                    System.Linq.Expressions.Expression<Func<MstIntroduction, bool>> filter = d => d.IsDelete == false;
+                    IEnumerable<MstIntroduction> dbIntroduction = _repoIntroduction.GetWithFilter(tenantCode, filter);
                     LocalizationManager localizationManager = new LocalizationManager();
-                    List<Model.Common.Localization> localizations = new List<Model.Common.Localization>();
-                    localizations = localizationManager.GetLocalization(culture, tenantCode);
+                    List<Model.Common.Localization> localizations = localizationManager.GetLocalization(culture, tenantCode);
                     List<Introduction> introductionList = new List<Introduction>();
                     IntroductionList introductionScreens = new IntroductionList();
                     if (dbIntroduction != null)
@@ -539,7 +523,6 @@ namespace eWarehouse.Master
         {
             using (NLogger logger = new NLogger(string.Empty, tenantCode, MethodBase.GetCurrentMethod(), tenantCode, prefix, compName))
             {
-                ;
                 try
                 {
                     List<JobCodeDetails> jobCodelst = new List<JobCodeDetails>();
@@ -579,7 +562,6 @@ namespace eWarehouse.Master
             using (NLogger logger = new NLogger(dictionary["UserName"].ToString(), dictionary["TenantCode"].ToString(), MethodBase.GetCurrentMethod(), dictionary))
 
             {
-                ;
                 try
                 {
                     var soList = JsonConvert.DeserializeObject<List<Model.Master.ApplicationConfiguration>>(dictionary["soList"].ToString());
@@ -614,19 +596,15 @@ namespace eWarehouse.Master
 
             using (NLogger logger = new NLogger(string.Empty, tenantCode, MethodBase.GetCurrentMethod(), tenantCode, isActive, appPlatform))
             {
-                ;
                 try
                 {
 
-                    IEnumerable<MstAppVersions> dbAppsVersions = null;
-                    ConnectionSetting conn = new ConnectionSetting();
-                    dbAppsVersions = _repoAppVersion.GetWithFilter(tenantCode, d => d.IsActive == Convert.ToBoolean(isActive) && d.AppPlatform == appPlatform);
+                    IEnumerable<MstAppVersions> dbAppsVersions = _repoAppVersion.GetWithFilter(tenantCode, d => d.IsActive == Convert.ToBoolean(isActive) && d.AppPlatform == appPlatform);
                     List<Model.Common.AppVersions> versionsList = new List<Model.Common.AppVersions>();
                     AppVersionsList appVersionsList = new AppVersionsList();
                     if (dbAppsVersions != null)
                     {
                         AppVersions appVersions = null;
-                      ;
                         foreach (MstAppVersions item in dbAppsVersions)
                         {
                             appVersions = new AppVersions()
@@ -660,12 +638,10 @@ namespace eWarehouse.Master
         {
             using (NLogger logger = new NLogger(string.Empty, tenantCode, MethodBase.GetCurrentMethod(), tenantCode, currentUser))
             {
-                ;
                 try
                 {
                     LocalRepository localRepository = new LocalRepository(new ConnectionSetting().SetContext(tenantCode));
-                    List<MstModule> modules = new List<MstModule>();
-                    modules = localRepository.GetModules(tenantCode, currentUser).ToList();
+                    List<MstModule> modules = localRepository.GetModules(tenantCode, currentUser).ToList();
 
                     return modules.Select(x => new Microsoft.AspNetCore.Mvc.Rendering.SelectListItem { Text = x.ModuleName, Value = x.ModuleId.ToString() }).ToList();
                 }
@@ -680,7 +656,6 @@ namespace eWarehouse.Master
         {
             using (NLogger logger = new NLogger(string.Empty, tenantCode, MethodBase.GetCurrentMethod(), groupName, isDelete, newName, modBy, tenantCode))
             {
-                ;
                 try
                 {
                     LocalRepository localRepository = new LocalRepository(new ConnectionSetting().SetContext(tenantCode));
@@ -707,7 +682,6 @@ namespace eWarehouse.Master
         {
             using (NLogger logger = new NLogger(string.Empty, appConfigs.FirstOrDefault()?.TenantCode, MethodBase.GetCurrentMethod(), appConfigs))
             {
-                ;
                 try
                 {
                     if (appConfigs.Count() > 0)

@@ -153,9 +153,8 @@ namespace eWarehouse.Master
                 try
                 {
                     ConnectionSetting connectionSetting = new ConnectionSetting();
-                    List<WareHouseModel> objServiceCenters = new List<WareHouseModel>();
                     LocalRepository localRepository = new LocalRepository(connectionSetting.SetContext(dictionary["TenantCode"]));
-                    objServiceCenters = localRepository.GetServiceCentersByUser(Convert.ToInt32(dictionary["UserId"]), dictionary["Company"], dictionary["TenantCode"].ToString());
+                    List<WareHouseModel> objServiceCenters = localRepository.GetServiceCentersByUser(Convert.ToInt32(dictionary["UserId"]), dictionary["Company"], dictionary["TenantCode"].ToString());
                     if (dictionary.ContainsKey("CallFrom"))
                     {
                         string roleName = string.Empty;

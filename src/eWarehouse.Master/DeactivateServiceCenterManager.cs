@@ -50,8 +50,7 @@ namespace eWarehouse.Master
                     string? serviceCenter = Convert.ToString(dictionary["ServiceCenter"]).ToLower().Contains("selectallsc") ? null : Convert.ToString(dictionary["ServiceCenter"]);
                     List<string> scMainList = new List<string>();
 
-                    List<EmployeeSCDetails> data = new List<EmployeeSCDetails>();
-                    data = new LocalRepository(cs.SetContext(dictionary["TenantCode"].ToString())).GetAllUsersForCompSC(Convert.ToString(dictionary["Company"]), serviceCenter, Convert.ToString(dictionary["TenantCode"]));
+                    List<EmployeeSCDetails> data = new LocalRepository(cs.SetContext(dictionary["TenantCode"].ToString())).GetAllUsersForCompSC(Convert.ToString(dictionary["Company"]), serviceCenter, Convert.ToString(dictionary["TenantCode"]));
                     if (data != null && data.Count() > 0 && data[0].ServiceCenter != null)
                     {
                         scMainList.Add(Convert.ToString(dictionary["ServiceCenter"]));

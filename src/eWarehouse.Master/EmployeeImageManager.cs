@@ -90,8 +90,7 @@ namespace eWarehouse.Master
                 try
                 {
                     EmployeeImageView model = new EmployeeImageView();
-                    IEnumerable<MstEmployeeImage>? data = new List<MstEmployeeImage>();
-                    data = _repoEmpImage.Get(tenantCode, enc => enc.IsActive == true && enc.EmployeeCode == employeeCode).ToList();
+                    IEnumerable<MstEmployeeImage>? data = _repoEmpImage.Get(tenantCode, enc => enc.IsActive == true && enc.EmployeeCode == employeeCode).ToList();
                     if (data != null && data.Count() > 0)
                     {
                         model = data.Select(a => new EmployeeImageView

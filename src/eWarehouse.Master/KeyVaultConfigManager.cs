@@ -15,8 +15,7 @@ namespace eWarehouse.Master
             try
             {
                 KeyVaultSetup objConfig = new();
-                var result = objConfig.EnableKeyVault(tenantCode, currentUser);
-                return result;
+                return objConfig.EnableKeyVault(tenantCode, currentUser);
             }
             catch (Exception ex)
             {
@@ -30,8 +29,7 @@ namespace eWarehouse.Master
             try
             {
                 KeyVaultSetup objConfig = new();
-                var result = objConfig.GetKeyVaultConfig(tenantCode, currentUser);
-                return result;
+                return objConfig.GetKeyVaultConfig(tenantCode, currentUser);
             }
             catch (Exception ex)
             {
@@ -45,8 +43,7 @@ namespace eWarehouse.Master
             try
             {
                 KeyVaultSetup objConfig = new();
-                var result = objConfig.UpdateKeyVaultConfig(keyVaultConfig, tenantCode, currentUser);
-                return result;
+                return objConfig.UpdateKeyVaultConfig(keyVaultConfig, tenantCode, currentUser);
             }
             catch (Exception ex)
             {
@@ -60,8 +57,7 @@ namespace eWarehouse.Master
             try
             {
                 KeyVaultSetup objConfig = new();
-                var result = objConfig.SaveKeyVaultConfig(keyVaultConfig, tenantCode, currentUser);
-                return result;
+                return objConfig.SaveKeyVaultConfig(keyVaultConfig, tenantCode, currentUser);
             }
             catch (Exception ex)
             {

@@ -51,47 +51,45 @@ namespace eWarehouse.Master
                     string sortOrder = request.SortOrder;
                     LocalRepository repository = new LocalRepository(cs.SetContext(request.TenantCode));
                     List<NotificationSetUp> notifList = new List<NotificationSetUp>();
-                    System.Linq.Expressions.Expression<Func<NotificationSetUp, bool>> predicate = p => true;
                     IEnumerable<NotificationSetUp> notifySetUpList = new List<NotificationSetUp>();
-                    var predicate1 = PredicateBuilder.True<NotificationSetUp>();
-                    predicate1 = PredicateBuilder.And(predicate1, d => d.IsDelete == false);
+                    var predicate = PredicateBuilder.True<NotificationSetUp>();
+                    predicate = PredicateBuilder.And(predicate, d => d.IsDelete == false);
 
                     // Filter request - ModuleId
                     if (Convert.ToInt16(dictionary["ModuleId"].ToString()) != 0)
                     {
-                        predicate1 = PredicateBuilder.And(predicate1, d => d.ModuleId == Convert.ToInt16(dictionary["ModuleId"].ToString()));
+                        predicate = PredicateBuilder.And(predicate, d => d.ModuleId == Convert.ToInt16(dictionary["ModuleId"].ToString()));
                     }
                     else
                     {
-                        predicate1 = PredicateBuilder.And(predicate1, d => d.ModuleId == (int)AppEnums.Module.UserApprovalMail);
+                        predicate = PredicateBuilder.And(predicate, d => d.ModuleId == (int)AppEnums.Module.UserApprovalMail);
                     }
 
                     // Filter request - ActionId
                     if (Convert.ToInt16(dictionary["ActionId"].ToString()) != 0)
                     {
-                        predicate1 = PredicateBuilder.And(predicate1, d => d.ActionId == Convert.ToInt32(dictionary["ActionId"].ToString()));
+                        predicate = PredicateBuilder.And(predicate, d => d.ActionId == Convert.ToInt32(dictionary["ActionId"].ToString()));
                     }
 
                     // Filter request - Company
                     if ((Convert.ToString(dictionary["Company"]) != string.Empty && Convert.ToString(dictionary["Company"]) != null) && Convert.ToString(dictionary["Company"]) != "none")
                     {
-                        predicate1 = PredicateBuilder.And(predicate1, d => d.Company == Convert.ToString(dictionary["Company"]));
+                        predicate = PredicateBuilder.And(predicate, d => d.Company == Convert.ToString(dictionary["Company"]));
                     }
                     else if ((Convert.ToString(dictionary["Company"]) == string.Empty || Convert.ToString(dictionary["Company"]) == null))
                     {
                         if ((Convert.ToString(dictionary["Company"]) != "none"))
-                            predicate1 = PredicateBuilder.And(predicate1, d => d.Company == "All");
+                            predicate = PredicateBuilder.And(predicate, d => d.Company == "All");
                     }
 
                     // Filter request - ServiceCenter
                     if ((Convert.ToString(dictionary["ServiceCenter"]) != string.Empty && Convert.ToString(dictionary["ServiceCenter"]) != "0" && Convert.ToString(dictionary["ServiceCenter"]) != null))
                     {
-                        predicate1 = PredicateBuilder.And(predicate1, d => Convert.ToString(dictionary["ServiceCenter"]).ToLower().Contains(d.ServiceCenter.Trim().ToLower()));
+                        predicate = PredicateBuilder.And(predicate, d => Convert.ToString(dictionary["ServiceCenter"]).ToLower().Contains(d.ServiceCenter.Trim().ToLower()));
                     }
 
                     var actionList = repository.GetActions(Convert.ToInt16(dictionary["ModuleId"].ToString())).Where(x => x.IsVisible == true).ToList();
 
-                    predicate = predicate1;
                     var sortExpression = new SortExpression<NotificationSetUp>(p => p.NotifSetUpId, ListSortDirection.Descending);
                     if (sorting == null)
                     {
@@ -231,13 +229,12 @@ namespace eWarehouse.Master
                 try
                 {
                     var notifyModel = new NotificationSetUp();
-                    List<Company> companyList = new List<Company>();
                     LocalRepository repository = new LocalRepository(cs.SetContext(dictionary["TenantCode"]));
                     string defaultCompanyId = string.Empty;
                     short moduleId = Convert.ToInt16(dictionary["ModuleId"]);
 
                     // Listing - Companies
-                    companyList = repository.GetCompanyByUser(Convert.ToInt32(dictionary["UserId"]), Convert.ToString(dictionary["TenantCode"]));
+                    List<Company> companyList = repository.GetCompanyByUser(Convert.ToInt32(dictionary["UserId"]), Convert.ToString(dictionary["TenantCode"]));
                     if (companyList != null && companyList.Count() > 0)
                     {
                         foreach (var items in companyList)
@@ -376,8 +373,6 @@ namespace eWarehouse.Master
                         }
 
                         System.Linq.Expressions.Expression<Func<MstFunctionalPointSendToMapping, bool>> predicate = c => true;
-                        var predicate1 = PredicateBuilder.True<MstFunctionalPointSendToMapping>();
-                        predicate1 = PredicateBuilder.And(predicate1, d => d.FunctionalPointNo == trnNotifTempSetup.FunctionalPointId);
                         var mstFuncPointSendToMapping = _repoMapping.GetWithFilter(Convert.ToString(dictionary["TenantCode"]), predicate).ToList();
                         var sendToList = repository.GetSendToList();
 
@@ -733,9 +728,8 @@ namespace eWarehouse.Master
                         }
 
                         // listing Companies
-                        List<Company> companyList = new List<Company>();
                         string defaultCompanyId = Convert.ToString(tempSetUp.Company);
-                        companyList = repository.GetCompanyByUser(tempSetUp.UserId, tempSetUp.TenantCode);
+                        List<Company> companyList = repository.GetCompanyByUser(tempSetUp.UserId, tempSetUp.TenantCode);
                         if (companyList != null && companyList.Count() > 0)
                         {
                             foreach (var items in companyList)

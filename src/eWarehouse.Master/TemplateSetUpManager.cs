@@ -48,7 +48,6 @@ namespace eWarehouse.Master
                     string sortOrder = masterRequest.SortOrder;
                     LocalRepository _repo = new LocalRepository(cs.SetContext(masterRequest.TenantCode));
                     List<TemplateSetUp> templateSetUpList = new List<TemplateSetUp>();
-                    System.Linq.Expressions.Expression<Func<TemplateSetUp, bool>> filterPredicate = c => true;
                     IEnumerable<TemplateSetUp> TemplateSetUpCollection = new List<TemplateSetUp>();
                     System.Linq.Expressions.Expression<Func<TemplateSetUp, bool>> predicate = PredicateBuilder.True<TemplateSetUp>();
                     predicate = PredicateBuilder.And<TemplateSetUp>(predicate, d => d.IsDelete == false);
@@ -87,7 +86,6 @@ namespace eWarehouse.Master
                         predicate = PredicateBuilder.And<TemplateSetUp>(predicate, d => Convert.ToString(dictionary["ServiceCenter"]).ToLower().Contains(d.ServiceCenter.Trim().ToLower()));
                     }
                     List<MstNotifFunctionalPoint> listActions = _repo.GetActions(Convert.ToInt16(dictionary["ModuleId"].ToString())).Where(x => x.IsVisible).ToList();
-                    filterPredicate = predicate;
                     var sortExpression = new SortExpression<TemplateSetUp>(p => p.TemplateSetUpId, ListSortDirection.Descending);
                     //Sorting
                     if (sortColumn == null)
@@ -228,7 +226,7 @@ namespace eWarehouse.Master
 
                     }
                     int totalCount;
-                    TemplateSetUpCollection = _repo.GetTemplateList(tenantCode, sortExpression, out totalCount, filterPredicate, masterRequest.PageIndex, masterRequest.PageSize);
+                    TemplateSetUpCollection = _repo.GetTemplateList(tenantCode, sortExpression, out totalCount, predicate, masterRequest.PageIndex, masterRequest.PageSize);
                     List<MstModule> mstModules = _repo.GetModules().Where(d => d.ModuleId > 0).ToList();
                     if (TemplateSetUpCollection != null && TemplateSetUpCollection.Count() > 0)
                     {
@@ -334,10 +332,9 @@ namespace eWarehouse.Master
                 try
                 {
                     TemplateSetUp templateSetUp = new TemplateSetUp();
-                    List<Model.Common.Company> listComp = new List<Model.Common.Company>();
                     LocalRepository _repo = new LocalRepository(cs.SetContext(dictionary["TenantCode"]));
                     short moduleId = Convert.ToInt16(dictionary["ModuleId"]);
-                    listComp = _repo.GetCompanyByUser(Convert.ToInt32(dictionary["UserId"]), Convert.ToString(dictionary["TenantCode"]));
+                    List<Model.Common.Company> listComp = _repo.GetCompanyByUser(Convert.ToInt32(dictionary["UserId"]), Convert.ToString(dictionary["TenantCode"]));
                     if (listComp != null && listComp.Count() > 0)
                     {
                         foreach (Model.Common.Company mstComp in listComp)
@@ -409,7 +406,7 @@ namespace eWarehouse.Master
                             {
                                 Text = language.CultureDesc,
                                 Value = language.CultureCode.ToString(),
-                            }); ;
+                            });
                         }
                     }
                     List<MstNotifSendTo> mstNotifSendTos = _repo.GetSendToList().Where(x => x.SendToId != 3 && x.SendToId != 4).ToList();
@@ -761,9 +758,8 @@ namespace eWarehouse.Master
                                 });
                             }
                         }
-                        List<Model.Common.Company> listComp = new List<Model.Common.Company>();
                         string company = Convert.ToString(tempSetUp.Company);
-                        listComp = _repo.GetCompanyByUser(tempSetUp.UserId, tempSetUp.TenantCode);
+                        List<Model.Common.Company> listComp = _repo.GetCompanyByUser(tempSetUp.UserId, tempSetUp.TenantCode);
                         if (listComp != null && listComp.Count() > 0)
                         {
                             foreach (Model.Common.Company mstComp in listComp)

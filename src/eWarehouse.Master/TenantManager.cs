@@ -15,8 +15,7 @@ namespace eWarehouse.Master
                 try
                 {
                     bool result = false;
-                    TenantData tenant = new TenantData();
-                    tenant = TenantHelper.Instance.GetTenantData(tenantCode);
+                    TenantData tenant = TenantHelper.Instance.GetTenantData(tenantCode);
 
                     if (tenant != null)
                     {

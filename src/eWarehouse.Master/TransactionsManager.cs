@@ -236,10 +236,9 @@ namespace eWarehouse.Master
 
                                 if (intTransactionTypeId == 1)
                                 {
-                                    ConfirmReceiptLinesRequest confirmReceiptLinesRequest = new ConfirmReceiptLinesRequest();
                                     failedTransactionDetails.ReceiptLines = new List<ReceiptLines>();
 
-                                    confirmReceiptLinesRequest = JsonConvert.DeserializeObject<ConfirmReceiptLinesRequest>(
+                                    ConfirmReceiptLinesRequest confirmReceiptLinesRequest = JsonConvert.DeserializeObject<ConfirmReceiptLinesRequest>(
                                         ds.Tables[0].Rows[0]["TransactionData"].ToString());
 
                                     if(ds.Tables[1].Rows.Count > 0)
@@ -275,10 +274,9 @@ namespace eWarehouse.Master
                                 }
                                 else if (intTransactionTypeId == 2)
                                 {
-                                    ProcessCycleCountOrderLinesRequest processCycleCountOrderLinesRequest = new ProcessCycleCountOrderLinesRequest();
                                     failedTransactionDetails.CycleCountLines = new List<CycleCountLines>();
 
-                                    processCycleCountOrderLinesRequest = JsonConvert.DeserializeObject<ProcessCycleCountOrderLinesRequest>(
+                                    ProcessCycleCountOrderLinesRequest processCycleCountOrderLinesRequest = JsonConvert.DeserializeObject<ProcessCycleCountOrderLinesRequest>(
                                         ds.Tables[0].Rows[0]["TransactionData"].ToString());
 
                                     if (ds.Tables[1].Rows.Count > 0)
@@ -311,10 +309,9 @@ namespace eWarehouse.Master
                                 }
                                 else if (intTransactionTypeId == 3)
                                 {
-                                    ConfirmShipmentLinesRequest confirmShipmentLinesRequest = new ConfirmShipmentLinesRequest();
                                     failedTransactionDetails.ShipmentLines = new List<Model.Transaction.ShipmentLines>();
 
-                                    confirmShipmentLinesRequest = JsonConvert.DeserializeObject<ConfirmShipmentLinesRequest>(
+                                    ConfirmShipmentLinesRequest confirmShipmentLinesRequest = JsonConvert.DeserializeObject<ConfirmShipmentLinesRequest>(
                                         ds.Tables[0].Rows[0]["TransactionData"].ToString());
 
                                     if (ds.Tables[1].Rows.Count > 0)
@@ -357,10 +354,9 @@ namespace eWarehouse.Master
                                 }
                                 else if (intTransactionTypeId == 4)
                                 {
-                                    ConfirmBranchTransferIssueLinesRequest branchTransferIssueLinesRequest = new ConfirmBranchTransferIssueLinesRequest();
                                     failedTransactionDetails.BranchTransferIssueLines = new List<BranchTransferIssueLines>();
 
-                                    branchTransferIssueLinesRequest = JsonConvert.DeserializeObject<ConfirmBranchTransferIssueLinesRequest>(
+                                    ConfirmBranchTransferIssueLinesRequest branchTransferIssueLinesRequest = JsonConvert.DeserializeObject<ConfirmBranchTransferIssueLinesRequest>(
                                         ds.Tables[0].Rows[0]["TransactionData"].ToString());
 
                                     if (ds.Tables[1].Rows.Count > 0)
@@ -404,10 +400,9 @@ namespace eWarehouse.Master
                                 }
                                 else if (intTransactionTypeId == 5)
                                 {
-                                    ConfirmBranchTransferReceiptLinesRequest branchTransferReceiptLinesRequest = new ConfirmBranchTransferReceiptLinesRequest();
                                     failedTransactionDetails.BranchTransferReceiptLines = new List<BranchTransferReceiptLines>();
 
-                                    branchTransferReceiptLinesRequest = JsonConvert.DeserializeObject<ConfirmBranchTransferReceiptLinesRequest>(
+                                    ConfirmBranchTransferReceiptLinesRequest branchTransferReceiptLinesRequest = JsonConvert.DeserializeObject<ConfirmBranchTransferReceiptLinesRequest>(
                                         ds.Tables[0].Rows[0]["TransactionData"].ToString());
 
                                     if (ds.Tables[1].Rows.Count > 0)
@@ -443,10 +438,9 @@ namespace eWarehouse.Master
                                 }
                                 else if(intTransactionTypeId == 6)
                                 {
-                                    ConfirmLocationTransferLinesRequest locationTransferLinesRequest = new ConfirmLocationTransferLinesRequest();
                                     failedTransactionDetails.LocationTransferLines = new List<LocationTransferLines>();
 
-                                    locationTransferLinesRequest = JsonConvert.DeserializeObject<ConfirmLocationTransferLinesRequest>(
+                                    ConfirmLocationTransferLinesRequest locationTransferLinesRequest = JsonConvert.DeserializeObject<ConfirmLocationTransferLinesRequest>(
                                         ds.Tables[0].Rows[0]["TransactionData"].ToString());
 
                                     if (ds.Tables[1].Rows.Count > 0)

@@ -156,9 +156,7 @@ namespace eWarehouse.Master
                 {
                     var _repoRole = new LocalRepository(cs.SetContext(tenantCode));
                     var defaultedition = _repoRole.GetEdition().FirstOrDefault();
-                    MstUser user = new MstUser();
-                    user = _repoUser.GetbyId(userId, tenantCode);
-                    User _user = new User();
+                    MstUser user = _repoUser.GetbyId(userId, tenantCode);
                     UserDetails userdetails = new UserDetails();
                     if (user != null)
                     {
@@ -339,7 +337,6 @@ namespace eWarehouse.Master
                 try
                 {
                     List<User> userslist = new List<User>();
-                    UserDetails userdetails = new UserDetails();
                     var _reposUser = new LocalRepository(cs.SetContext(dictionary["TenantCode"]));
                     bool adEnabled = Convert.ToBoolean(_reposUser.GetAppConfigDetails("EnableADAuthentication", dictionary["TenantCode"]).Value);
                     var users = _reposUser.GetUserNameByPrefix(dictionary["Prefix"], adEnabled);
@@ -429,11 +426,9 @@ namespace eWarehouse.Master
                     login.UserName = apiDetails.FirstOrDefault().UserName;
                     login.Password = DecryptPassword.Decrypt(apiDetails.FirstOrDefault().Password);
                     login.TenantCode = dictionary["TenantCode"].ToString();
-                    Expression<Func<MstUser, bool>> whereClause = c => true;
-                    whereClause = PredicateBuilder.And(PredicateBuilder.True<MstUser>(), d => (d.IsDelete == false && d.UserName == login.UserName));
+                    Expression<Func<MstUser, bool>> whereClause = PredicateBuilder.And(PredicateBuilder.True<MstUser>(), d => (d.IsDelete == false && d.UserName == login.UserName));
                     var _reposRole = new LocalRepository(cs.SetContext(login.TenantCode));
-                    IEnumerable<MstUser> users = null;
-                    users = _repoUser.GetWithFilter(login.TenantCode, whereClause);
+                    IEnumerable<MstUser> users = _repoUser.GetWithFilter(login.TenantCode, whereClause);
                     User _user = null;
                     if (users != null)
                     {

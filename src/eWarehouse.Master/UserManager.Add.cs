@@ -111,8 +111,7 @@ namespace eWarehouse.Master
                         localRepository.UpdateCompServiceCenterDetails(objMstCompanyAndServiceCenterDetail, user.TenantCode);
                     }
 
-                    var distinctCompanies = new List<string>();
-                    distinctCompanies = companyServiceCentreData.Select(x => x.Company).Distinct().ToList();
+                    var distinctCompanies = companyServiceCentreData.Select(x => x.Company).Distinct().ToList();
 
                     foreach (var distinctCompany in distinctCompanies.ToList())
                     {

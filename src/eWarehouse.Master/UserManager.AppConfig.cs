@@ -69,8 +69,7 @@ namespace eWarehouse.Master
             {
                 try
                 {
-                    ConnectionSetting ctx = new ConnectionSetting();
-                    LocalRepository repo = new LocalRepository(ctx.SetContext(tenantCode));
+                    LocalRepository repo = new LocalRepository(cs.SetContext(tenantCode));
                     results = repo.GetAppCode(tenantCode, currentUser, Convert.ToInt32(moduleId));
 
                 }

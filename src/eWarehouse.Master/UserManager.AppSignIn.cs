@@ -42,7 +42,6 @@ namespace eWarehouse.Master
                     string validationType = lMstApplicationConfiguration.FirstOrDefault(x => x.Key.ToLower().Trim() == "validationtype").Value.ToLower();
                     string EnableAzureADAuthentication = Convert.ToString(lMstApplicationConfiguration.Where(x => x.Key == "EnableAzureADAuthentication").FirstOrDefault().Value);
 
-                    Expression<Func<MstUser, bool>> exp = c => true;
                     var expression = PredicateBuilder.True<MstUser>();
 
                     if (login.IsAzureAD && EnableAzureADAuthentication.ToLower() == "true")
@@ -71,10 +70,8 @@ namespace eWarehouse.Master
                         }
                     }
 
-                    exp = expression;
-
                     // Check whether the Email-Id is registered or not
-                    var userEntity = _repoUser.GetWithFilter(login.TenantCode, exp);
+                    var userEntity = _repoUser.GetWithFilter(login.TenantCode, expression);
                     MstUser firstUser = null;
                     AppUser appUser = null;
                     if (userEntity != null && userEntity.Count() > 0)
@@ -203,14 +200,12 @@ namespace eWarehouse.Master
                         if (userEntity != null)
                         {
                             LocalizationManager localizationManager = new LocalizationManager();
-                            List<Localization> listLocalizations = new List<Localization>();
                             foreach (var item in userEntity)
                             {
                                 var localization = localizationManager.GetLocalization(item.Culture.Trim(), login.TenantCode);
                                 var mstRole = repo1.GetRoleOnlyById(item.RoleId, login.TenantCode);
                                 var mstDefault = repo1.GetbyParameters(item.UserId, login.TenantCode);
                                 var lMobMstUser = repo1.GetEmpImg(login.TenantCode, item.EmployeeCode);
-                                var lUserImgPath = string.Empty;
 
                                 if (lMobMstUser != null && lMobMstUser.Count > 0)
                                 {
@@ -432,7 +427,6 @@ namespace eWarehouse.Master
 
                                         var com = repo1.GetCompanyByUser(Convert.ToInt32(appUser.UserId), Convert.ToString(login.TenantCode));
 
-                                        List<MstNotifFunctionalPoint> lCntVisibility = new List<MstNotifFunctionalPoint>();
                                         List<MstNotifFunctionalPoint> notifAction = repo1.GetActions((Int16)AppEnums.Module.UserApprovalMail);
 
                                         foreach (var entity in lMstApplicationConfiguration)

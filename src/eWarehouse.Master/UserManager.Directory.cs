@@ -29,8 +29,6 @@ namespace eWarehouse.Master
                 try
                 {
                     var lstConfig = new LocalRepository(cs.SetContext(dictionary["TenantCode"].ToString())).GetAllAppConfigDetails(dictionary["TenantCode"].ToString(), "all");
-                    System.Linq.Expressions.Expression<Func<MstUser, bool>> filter = s => true;
-
                     var predicate = PredicateBuilder.True<MstUser>();
                     predicate = predicate.And(d => d.IsDelete == false);
 
@@ -50,8 +48,7 @@ namespace eWarehouse.Master
                         predicate = predicate.And(d => d.UserName == dictionary["UserName"].ToString());
                     }
 
-                    filter = predicate;
-                    var getUser = _repoUser.GetWithFilter(dictionary["TenantCode"].ToString(), filter);
+                    var getUser = _repoUser.GetWithFilter(dictionary["TenantCode"].ToString(), predicate);
                     if (getUser != null && getUser.Count() > 0)
                     {
                         return true;

@@ -89,8 +89,7 @@ namespace eWarehouse.Master
                 try
                 {
                     LocalRepository objLocalRepository = new LocalRepository(cs.SetContext(tenantCode));                   
-                    var userDetails = new MstUser();
-                    userDetails = _repoUser.GetbyId(userId, tenantCode);
+                    var userDetails = _repoUser.GetbyId(userId, tenantCode);
                     var appConfig = objLocalRepository.GetAllAppConfigDetails(tenantCode, "all");
                     var ret = new UserDetails();
                     if (userDetails != null)
@@ -270,8 +269,7 @@ namespace eWarehouse.Master
                 try
                 {
                     var tmpCulture = new List<Culture>();
-                    ConnectionSetting cs1 = new ConnectionSetting();
-                    LocalRepository objLocalRepository = new LocalRepository(cs1.SetContext(tenantCode));
+                    LocalRepository objLocalRepository = new LocalRepository(cs.SetContext(tenantCode));
                     var culture = objLocalRepository.GetCulture();
                     if (culture != null && culture.Count() > 0)
                     {
@@ -301,8 +299,7 @@ namespace eWarehouse.Master
                 try
                 {
                     var tmpEdition = new List<Edition>();
-                    ConnectionSetting cs1 = new ConnectionSetting();
-                    LocalRepository objLocalRepository = new LocalRepository(cs1.SetContext(tenantCode));
+                    LocalRepository objLocalRepository = new LocalRepository(cs.SetContext(tenantCode));
                     var mstEditions = objLocalRepository.GetEdition();
                     if (mstEditions != null && mstEditions.Count() > 0)
                     {
@@ -332,8 +329,6 @@ namespace eWarehouse.Master
             {
                 try
                 {
-                    Expression<Func<MstUser, bool>> searchPredicate;
-                    searchPredicate = c => true;
                     Expression<Func<MstUser, bool>> wherePredicate = PredicateBuilder.True<MstUser>();
                     wherePredicate = wherePredicate.And(d => d.IsDelete == false);
                     wherePredicate = wherePredicate.And(d => d.EmployeeCode == dictionary["EmpCode"].ToString());
@@ -342,9 +337,7 @@ namespace eWarehouse.Master
                     {
                         wherePredicate = wherePredicate.And(d => d.UserId != Convert.ToInt32(dictionary["UserId"]));
                     }
-                    searchPredicate = wherePredicate;
-
-                    var users = _repoUser.GetWithFilter(dictionary["TenantCode"].ToString(), searchPredicate);
+                    var users = _repoUser.GetWithFilter(dictionary["TenantCode"].ToString(), wherePredicate);
                     if (users != null && users.Count() > 0)
                     {
                         return true;

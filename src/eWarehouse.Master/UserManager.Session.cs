@@ -103,8 +103,7 @@ namespace eWarehouse.Master
 				try
 				{
 					bool returnFlag = true;
-					Expression<Func<MstUser, bool>> filterUser = c => true;
-					filterUser = PredicateBuilder.And(PredicateBuilder.True<MstUser>(), i => i.IsDelete == false && i.UserName == username);
+					Expression<Func<MstUser, bool>> filterUser = PredicateBuilder.And(PredicateBuilder.True<MstUser>(), i => i.IsDelete == false && i.UserName == username);
 					IEnumerable<MstUser> users = _repoUser.GetWithFilter(tenantCode, filterUser);
 					if (users != null)
 					{

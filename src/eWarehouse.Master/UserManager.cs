@@ -61,9 +61,9 @@ namespace eWarehouse.Master
 
         public string GenerateJwtToken(User user, IOptions<DefaultSetting> defaultSetting, AppUser appUser = null)
         {
-            string UserName = string.Empty,
-                TenantCode = string.Empty;
-            int UserId = 0;
+            string UserName,
+                TenantCode;
+            int UserId;
 
             if (user != null)
             {
@@ -128,21 +128,17 @@ namespace eWarehouse.Master
                     string azureadSetting = configDetails.FirstOrDefault(x => x.Key.Trim() == "EnableAzureADAuthentication").Value;
 
                     string isSuperAdmin = "false";
-                    Expression<Func<MstUser, bool>> filter = (c => true);
-                    Expression<Func<MstUser, bool>> filter2 = PredicateBuilder.True<MstUser>();
+                    Expression<Func<MstUser, bool>> filter = PredicateBuilder.True<MstUser>();
 
 
                     if (login.azureAdToken != null && azureadSetting == "true")
-                        filter2 = PredicateBuilder.And(filter2, d => d.IsDelete == false && (d.UserName == login.UserName || d.PrincipalName == login.UserName) && d.IsAzureADuser == true);
+                        filter = PredicateBuilder.And(filter, d => d.IsDelete == false && (d.UserName == login.UserName || d.PrincipalName == login.UserName) && d.IsAzureADuser == true);
                     else
-                        filter2 = PredicateBuilder.And(filter2, d => d.IsDelete == false && (d.UserName == login.UserName || d.PrincipalName == login.UserName) && (d.IsAzureADuser == false || d.IsAzureADuser == null));
+                        filter = PredicateBuilder.And(filter, d => d.IsDelete == false && (d.UserName == login.UserName || d.PrincipalName == login.UserName) && (d.IsAzureADuser == false || d.IsAzureADuser == null));
 
-                    filter = filter2;
-
-                    IEnumerable<MstUser> objResult = null;
                     User result = null;
 
-                    objResult = _repoUser.GetWithFilter(login.TenantCode, filter);
+                    IEnumerable<MstUser> objResult = _repoUser.GetWithFilter(login.TenantCode, filter);
 
                     if (objResult.Any())
                     {
@@ -251,7 +247,6 @@ namespace eWarehouse.Master
                             bool checkLoginExist = repo.CheckLoginExist(login.UserName, login.TenantCode, "0").Equals(1) ? true : false;
 
                             var localizationManager = new LocalizationManager();
-                            var result1 = new List<Localization>();
                             foreach (MstUser validUser in objResult)
                             {
                                 var localization = localizationManager.GetLocalization(validUser.Culture.Trim(), login.TenantCode);
